@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+
+
+
+namespace BladeII
+{
+	public partial class BladeIIGameDataMgr
+	{	
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+namespace Game3DAbout
+{
+	public class C3DBackpack : Entity
+	{
+		public override int key()
+		{
+			return (int)this.m_objType;
+		}
+		
+		/// <summary>
+		/// Backpacks ignore animation requests.
+		/// </summary>
+		public override void PlayAnimation(string anim, float fadetime)
+		{
+			
+		}
+
+		/// <summary>
+		/// Marked ready right after base init, with no asynchronous wait.
+		/// </summary>
+		protected override void InitCompoment()
+		{
+			base.InitCompoment();
+			this.m_isReady = true;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MonoHeap
+{
+    public static void PrintMonoHeapInfo(string ExtraInfo, bool CheckBreak, long breakPointValue)
+    {
+
+    }
+}
