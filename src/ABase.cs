@@ -7,9 +7,9 @@ public static class ABase
 {	
 	 
    [DllImport("PrilemexMobile")]
-    public static extern void exp_a_memcpy([MarshalAs(UnmanagedType.LPStruct)]IntPtr dest, [MarshalAs(UnmanagedType.LPStruct)]IntPtr src, int count);
+    public static extern void exp_a_memcpy(IntPtr dest, IntPtr src, int count);
    [DllImport("PrilemexMobile")]
-    public static extern void exp_a_memset([MarshalAs(UnmanagedType.LPStruct)]IntPtr dest, int c, int count);
+    public static extern void exp_a_memset(IntPtr dest, int c, int count);
 
 	/// <summary>
 	/// Uses 64-bit arithmetic; in a 32-bit process the IntPtr constructor throws if the sum does

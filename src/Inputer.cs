@@ -4,7 +4,7 @@ public class Inputer
 {
     private static Inputer s_instance = null;
     private C3DCharacter m_player = null;
-    public JoyStickDragObject m_joyStick = null;
+    public JoyStickBackground m_joyStick = null;
     public Inputer()
     {
 
@@ -54,7 +54,7 @@ public class Inputer
         //m_joyStick是虚拟摇杆
         if (m_joyStick != null)
         {
-            moveOffset = m_joyStick.DoUpdate();
+            moveOffset = m_joyStick.OffsetFromOrigin;
             if (moveOffset != Vector3.zero)
             {
                 moveOffset.z = moveOffset.y;

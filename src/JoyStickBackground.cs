@@ -32,6 +32,7 @@ public class JoyStickBackground : MonoBehaviour {
 	{
 		// Captured once, in local space. Every release snaps the thumb back here.
 		originPos = thumb.localPosition;
+		Inputer.Instance.m_joyStick = this;
 	}
 	
 	void Start ()
@@ -82,6 +83,7 @@ public class JoyStickBackground : MonoBehaviour {
 			{
 				mPressed = false;
 				thumb.localPosition = originPos;
+				OffsetFromOrigin = Vector3.zero;
 			}
 		}
 	}

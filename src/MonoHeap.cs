@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MonoHeap
 {
-    public static void PrintMonoHeapInfo(string ExtraInfo, bool CheckBreak, long breakPointValue)
+    public static void PrintMonoHeapInfo(string ExtraInfo, bool CheckBreak = false, long breakPointValue = 0)
     {
 
     }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game3DAbout;
-using AssistGame;
 
 namespace Game3DAbout
 {

@@ -1,4 +1,3 @@
-using game.tools.assetbundle;
 using LuaInterface;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using AssistGame;
 using UnityEngine;
 
 namespace Game3DAbout

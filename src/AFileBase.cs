@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of AFile and AFileImage.
+/// </summary>
+public abstract class AFileBase
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A pool that ObjPoolGCHolder can empty.
+/// </summary>
+public interface IPoolGCInterface
+{
+    void gc();
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace LANRAREL.Common
+{
+    public abstract class MarshalData : Marshal, ICloneable
+    {
+        public abstract object Clone();
+        public abstract OctetsStream marshal(OctetsStream os);
+        public abstract OctetsStream unmarshal(OctetsStream os);
+    }
+}

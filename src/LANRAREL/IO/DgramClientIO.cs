@@ -1,0 +1,17 @@
+using System.Net.Sockets;
+
+namespace LANRAREL.IO
+{
+    // A UDP socket tied to the session's peer address; a lost or refused datagram is not an error.
+    public class DgramClientIO : PollIO
+    {
+        public DgramClientIO(Socket sock, NetSession session) : base(sock, session)
+        {
+            sock.Connect(session.getPeerAddress());
+        }
+
+        protected override void OnError()
+        {
+        }
+    }
+}

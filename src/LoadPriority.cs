@@ -1,0 +1,9 @@
+/// <summary>
+/// A higher value is served first.
+/// </summary>
+public enum LoadPriority
+{
+    eLow,
+    eNormal,
+    eHigh,
+}
