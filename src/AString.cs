@@ -188,7 +188,7 @@ public class AString
 	}
 	public bool Equals(AString Str)
 	{
-		return Equals(Str.m_Data);
+		return !ReferenceEquals(Str, null) && Equals(Str.m_Data);
 	}
 	/// <summary>
 	/// Equal contents count as equal even when one side has a null array and the other an empty
@@ -469,7 +469,7 @@ public class AStringEx
 	}
 	public bool Equals(AStringEx Str)
 	{
-		return Equals(Str.m_Data);
+		return !ReferenceEquals(Str, null) && Equals(Str.m_Data);
 	}
 	public override bool Equals(object obj)
 	{

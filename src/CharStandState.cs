@@ -8,6 +8,4 @@ public enum CharStandState
     e_prowl,
     e_prone,
     e_supine,
-    // AnimStateMachine's name for standing.
-    e_stand = e_standing,
 }

@@ -369,9 +369,9 @@ namespace Game3DAbout
 		{
 			float rate = 1f;
 			StateAnimNames animName;
-			if (eState == CharStates.e_standing)
+			if (eState == CharStates.e_idle)
 			{
-				if (m_standState == CharStandState.e_stand)
+				if (m_standState == CharStandState.e_standing)
 				{
 					animName = ((!m_isFighting) ? StateAnimNames.stand : StateAnimNames.fightStand);
 				}

@@ -4,7 +4,8 @@ using LANRAREL.Rpcdata;
 
 // The protocols after Challenge (type 1, server to client on connect, server_rand1 = 16 random bytes):
 //  2 Response            C->S user, key, client_rand, client_id, exe_ver, res_ver, device_id
-//                             key = Connection.Digest(password, server_rand1, client_rand, 0)
+//                             key = Connection.Digest(password, server_rand1, client_rand, 0), that is
+//                             HMAC-SHA256 keyed with the password (UTF-8) over server_rand1, client_rand, use
 //  3 LoginResult         S->C retcode: OK, AUTH_FAILED or OUT_OF_DATE (the server closes unless OK)
 //  4 ClientGameProtocol  C->S C2SGameProtocol, roles, camps (LongVector)
 //  5 ServerGameProtocol  S->C data

@@ -648,18 +648,8 @@ AM_EXPORT float DataPoolVariable_ToFloat(void* var)
     return n->cat == FLOAT ? (float)n->f : (float)n->i;
 }
 
-// The returned handle is the text itself (UTF-8, NUL-terminated); clstd_String_Free frees it.
-AM_EXPORT void* DataPoolVariable_ToStringA(void* var, const char** text, int32_t* length)
-{
-    std::string s = Text(NodeOf(var));
-    char* buf = (char*)malloc(s.size() + 1);
-    memcpy(buf, s.c_str(), s.size() + 1);
-    *text = buf;
-    *length = (int32_t)s.size();
-    return buf;
-}
-
-// As ToStringA, in UTF-16 with the length in UTF-16 units.
+// The returned handle is the text itself (UTF-16, NUL-terminated, the length in UTF-16 units);
+// clstd_String_Free frees it.
 AM_EXPORT void* DataPoolVariable_ToStringW(void* var, const char16_t** text, int32_t* length)
 {
     std::u16string s = ToUtf16(Text(NodeOf(var)));
