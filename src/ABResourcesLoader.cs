@@ -130,7 +130,14 @@ class ABResourcesLoader : ResLoaderBase
                 m_abLoader.UnloadAssetObject(path, obj);
                 m_PathToFilInPck.Remove(path);
             }
-            m_cacheData.Remove(path);
+            foreach (var pair in m_cacheData)
+            {
+                if (pair.Value == obj)
+                {
+                    m_cacheData.Remove(pair.Key);
+                    break;
+                }
+            }
             m_ObjToPath.Remove(obj);
         }
     }

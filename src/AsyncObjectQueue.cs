@@ -36,7 +36,7 @@ public abstract class IAsyncObject
         for (int i = m_waitResources.Count - 1; i >= 0; --i)
         {
             AsyncLoadInfo loadInfo = m_waitResources[i];
-            if (loadInfo.m_state == LoadState.e_loaded || loadInfo.m_state == LoadState.e_invalid)
+            if (loadInfo.m_state == LoadState.e_loaded || loadInfo.m_state == LoadState.e_invalid || loadInfo.m_state == LoadState.e_loadFailed)
             {
                 m_waitResources.RemoveAt(i);
 

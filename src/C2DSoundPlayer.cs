@@ -291,6 +291,7 @@ public class C2DSoundPlayer : MonoBehaviour
 						if (m_nextSnd.m_name != string.Empty)
 						{
 							m_isPlaying = false;
+							m_isSwaping = true;
 						}
 						else
 						{

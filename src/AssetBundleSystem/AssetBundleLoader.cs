@@ -69,6 +69,8 @@ namespace AssetBundleSystem
             var req = new LoadAssetObjAsyncRequest();
             if (AFileWrapper.exp_af_IsFileExist(fileInPck))
                 _mb.StartCoroutine(_LoadAssetObjectCoroutine(fileInPck, assetName, type, _assetBundleUnloadMode, req));
+            else
+                req.isDone = true;
             return req;
         }
 

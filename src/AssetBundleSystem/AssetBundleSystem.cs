@@ -22,13 +22,13 @@ namespace AssetBundleSystem
         /// <summary>
         /// Counts how many times each loaded object was handed out.
         /// </summary>
-        public Dictionary<Object, int> objToReferenceCount = new Dictionary<Object, int>();
-        public Dictionary<string, Object> assetNameToObj = new Dictionary<string, Object>();
+        public Dictionary<Object, int> objToReferenceCount;
+        public Dictionary<string, Object> assetNameToObj;
 
         /// <summary>
         /// The two sets form a two-way dependency graph between bundles.
         /// </summary>
-        public HashSet<AssetBundleInfo> infosDependOn = new HashSet<AssetBundleInfo>();
-        public HashSet<AssetBundleInfo> infosSupplyTo = new HashSet<AssetBundleInfo>();
+        public HashSet<AssetBundleInfo> infosDependOn;
+        public HashSet<AssetBundleInfo> infosSupplyTo;
     }
 }

@@ -223,7 +223,7 @@ namespace Game3DAbout
                         // takes the slot.
                         recycleEquip(i);
                         m_equipObject[i] = m_waittingDatas[i].obj;
-                        m_switchRenders[i] = m_waittingDatas[i].obj.GetComponentInChildren<SkinnedMeshRenderer>();
+                        m_switchRenders[i] = m_waittingDatas[i].obj.GetComponentInChildren<SkinnedMeshRenderer>(true);
                     }
                     m_waittingDatas[i] = WaitingData.defaultValue;
                 }
@@ -237,7 +237,7 @@ namespace Game3DAbout
                     {
                         recycleEquip(i);
                         m_equipObject[i] = m_waittingDatas[i].obj;
-                        m_switchRenders[i] = m_waittingDatas[i].obj.GetComponentInChildren<SkinnedMeshRenderer>();
+                        m_switchRenders[i] = m_waittingDatas[i].obj.GetComponentInChildren<SkinnedMeshRenderer>(true);
                     }
                     // An empty slot falls back to its base part; a filled slot shows the equipment
                     // and hides the base part. Base renderers must exist for all four slots.

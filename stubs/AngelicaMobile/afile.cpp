@@ -12,7 +12,9 @@
 namespace
 {
 // A package "package/x.pck" is a directory; it holds the files under its alias ("x/a.txt" is
-// "package/x.pck/a.txt").
+// "package/x.pck/a.txt"). Or it is a pack file, read only for the offsets of asset bundles: its
+// entries one after another, each a line with the file's name and then the file's bytes up to a
+// NUL byte (the offset of "x/a.unity3d" is where the bytes after the line "a.unity3d" start).
 struct Mount
 {
     std::string alias, dir;
@@ -129,12 +131,70 @@ std::string InMounts(const std::vector<Mount>& mounts, const std::string& first,
     return "";
 }
 
+bool ReadWhole(const std::string& full, std::string& out)
+{
+    FILE* f = full.empty() ? nullptr : fopen(full.c_str(), "rb");
+    if (!f)
+        return false;
+    out.clear();
+    char buf[65536];
+    size_t n;
+    while ((n = fread(buf, 1, sizeof buf, f)) > 0)
+        out.append(buf, n);
+    bool ok = !ferror(f);
+    fclose(f);
+    return ok;
+}
+
+// Offset of the file's bytes in a pack file mounted under the alias, or -1.
+int32_t InPackFiles(const std::vector<Mount>& mounts, const std::string& first, const std::string& rest)
+{
+    for (const Mount& m : mounts)
+    {
+        std::string s;
+        if (strcasecmp(m.alias.c_str(), first.c_str()) != 0 || Kind(m.dir) != 1 || !ReadWhole(m.dir, s))
+            continue;
+        for (size_t pos = 0; pos < s.size();)
+        {
+            size_t nl = s.find('\n', pos), end = s.find('\0', pos);
+            if (end == std::string::npos)
+                end = s.size();
+            if (nl < end && strcasecmp(s.substr(pos, nl - pos).c_str(), rest.c_str()) == 0)
+                return (int32_t)(nl + 1);
+            pos = end + 1;
+        }
+    }
+    return -1;
+}
+
+// A file in a mounted pack file: its offset there, and 1 in isInner when it is a backup package's.
+int32_t PackOffset(const std::string& path, int32_t* isInner)
+{
+    std::string p = Normalize(path);
+    size_t slash = p.find('/');
+    if (slash == std::string::npos)
+        return -1;
+    std::lock_guard<std::mutex> guard(g_lock);
+    *isInner = 0;
+    int32_t offset = InPackFiles(g_mounts, p.substr(0, slash), p.substr(slash + 1));
+    if (offset < 0)
+    {
+        *isInner = 1;
+        offset = InPackFiles(g_backupMounts, p.substr(0, slash), p.substr(slash + 1));
+    }
+    return offset;
+}
+
 int32_t OpenPackage(std::vector<Mount>& mounts, const std::string& root, const uint8_t* pck, int32_t pckLen,
               const uint8_t* alias, int32_t aliasLen)
 {
     std::string p = Normalize(std::string((const char*)pck, pckLen));
     std::string a((const char*)alias, aliasLen);
-    std::string dir = !p.empty() && p[0] == '/' ? Lookup("/", p.substr(1), 2) : Lookup(root, p, 2);
+    bool abs = !p.empty() && p[0] == '/';
+    std::string base = abs ? "/" : root, rel = abs ? p.substr(1) : p;
+    std::string dir = Lookup(base, rel, 2);
+    if (dir.empty())
+        dir = Lookup(base, rel, 1);
     if (dir.empty())
         return 0;
     for (Mount& m : mounts)
@@ -174,18 +234,7 @@ std::string af_resolve(const std::string& path)
 
 bool af_read(const std::string& path, std::string& out)
 {
-    std::string full = af_resolve(path);
-    FILE* f = full.empty() ? nullptr : fopen(full.c_str(), "rb");
-    if (!f)
-        return false;
-    out.clear();
-    char buf[65536];
-    size_t n;
-    while ((n = fread(buf, 1, sizeof buf, f)) > 0)
-        out.append(buf, n);
-    bool ok = !ferror(f);
-    fclose(f);
-    return ok;
+    return ReadWhole(af_resolve(path), out);
 }
 
 AM_EXPORT int32_t exp_af_Initialize() { return 1; }
@@ -244,11 +293,11 @@ AM_EXPORT void exp_af_ReleaseFileBuffer(void* buffer)
     free(buffer);
 }
 
-// No file lies inside a packed file at an offset here: not found.
-AM_EXPORT int32_t exp_af_GetFileOffset(const char*, char*, int32_t, int32_t* isInner)
+// Only files in pack files have an offset; -1 for any other.
+AM_EXPORT int32_t exp_af_GetFileOffset(const char* file, char*, int32_t, int32_t* isInner)
 {
     *isInner = 0;
-    return -1;
+    return file ? PackOffset(file, isInner) : -1;
 }
 
 AM_EXPORT int32_t exp_af_OpenFilePackage(const uint8_t* pck, int32_t pckLen, const uint8_t* alias, int32_t aliasLen)
@@ -272,5 +321,6 @@ AM_EXPORT void exp_af_CloseAllFilePackages()
 
 AM_EXPORT int32_t exp_af_IsFileExist(const char* file)
 {
-    return file && !af_resolve(file).empty();
+    int32_t inner;
+    return file && (!af_resolve(file).empty() || PackOffset(file, &inner) >= 0);
 }

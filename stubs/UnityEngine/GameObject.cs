@@ -137,14 +137,14 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            if (!activeInHierarchy)
+            if (!includeInactive && !activeInHierarchy)
             {
                 return default;
             }
             var list = new List<T>();
-            Collect(this, list, false, true);
+            Collect(this, list, includeInactive, true);
             return list.Count > 0 ? list[0] : default;
         }
 

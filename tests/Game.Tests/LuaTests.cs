@@ -5,28 +5,20 @@ using Xunit;
 
 /// <summary>
 /// Jobs that run in LuaClient's Lua state: the wraps, data pools as Lua tables, Lua timer events
-/// and game events, and the entry script. lua/main.lua comes from the repository's
-/// data/StreamingAssets/res_base, read through the file layer as its backup dir.
+/// and game events, and the entry script. lua/main.lua comes from the repository's data/ (copied
+/// as gamedata/), its StreamingAssets/res_base read through the file layer as the backup dir.
 /// </summary>
 public class LuaTests : IDisposable
 {
     static readonly string TestData = Path.Combine(AppContext.BaseDirectory, "Data");
 
-    static string ResBase()
-    {
-        string dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "data", "StreamingAssets", "res_base")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        return Path.Combine(dir, "data", "StreamingAssets", "res_base");
-    }
+    static readonly string ResBase = Path.Combine(AppContext.BaseDirectory, "gamedata", "StreamingAssets", "res_base");
 
     static bool StartLua(string baseDir)
     {
         AFileWrapper.exp_af_CloseAllFilePackages();
         AFileWrapper.exp_af_SetBaseDir(baseDir);
-        AFileWrapper.exp_af_SetBackupBaseDir(ResBase());
+        AFileWrapper.exp_af_SetBackupBaseDir(ResBase);
         return LuaClient.Instance.Init();
     }
 

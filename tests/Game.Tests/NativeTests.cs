@@ -290,6 +290,7 @@ public class NativeTests
         Assert.Equal(new[] { "OnHit", "OnEnd" }, events.Select(e => e.functionName));
         Assert.Equal(0.9f, events[1].time);
         Assert.Null(DataAnimEvent.TryGetAnimEventByName("walk"));
+        mgr.Release();
     }
 
     [Fact]

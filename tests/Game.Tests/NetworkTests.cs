@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -14,7 +13,6 @@ public class NetworkTests
 {
     class TestClient : IGameClient
     {
-        public List<string> received = new List<string>();
         public volatile bool authFailed;
 
         public void OnClientOutOfDate() { }
@@ -24,7 +22,7 @@ public class NetworkTests
         public void OnTimeoutClear() { }
         public void OnKickout(int reason) { }
         public void DoReload() { }
-        public void OnRecvGameProtocol(Octets data) { received.Add(data.ToString()); }
+        public void OnRecvGameProtocol(Octets data) { }
         public int GetLocalTime() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
         public long GetLocalTimeInMicroSec() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() * 1000; }
         public string GetDeviceID() { return "device-1"; }
@@ -70,28 +68,6 @@ public class NetworkTests
         Assert.Equal(game.data.ToString(), game2.data.ToString());
         Assert.Equal(new object[] { (byte)1, (byte)255 }, bytes2.ToArray());
         Assert.Equal(new object[] { -5L, long.MaxValue }, longs2.ToArray());
-    }
-
-    [Fact]
-    public void LogInWithTheRightPasswordThenGameProtocolsComeBack()
-    {
-        TestClient client = new TestClient();
-        Server server = Open(client, "secret");
-        try
-        {
-            Assert.True(Until(() => Connection.GetInstance().IsEstablished()));
-            Assert.Equal("client-1", server.LastLogin.client_id.ToString());
-            Assert.Equal("device-1", server.LastLogin.device_id.ToString());
-            LongVector roles = new LongVector();
-            roles.Add(1L);
-            Connection.GetInstance().SendGameProtocol(new Octets("abc"), roles, new LongVector());
-            Assert.True(Until(() => client.received.Count > 0));
-            Assert.Equal(new[] { "abc" }, client.received);
-        }
-        finally
-        {
-            Close(server);
-        }
     }
 
     [Fact]

@@ -26,6 +26,8 @@ public static class StartedGame
         {
             s_booted = true;
             EngineHost.Reset();
+            // a fresh process has no packs open: close what plain tests opened
+            AFileWrapper.exp_af_CloseAllFilePackages();
             Program.Boot(Data, Persistent, true);
             EngineHost.Step(Program.FrameTime);
         }
