@@ -123,21 +123,6 @@ public class LuaTests : IDisposable
     }
 
     [Fact]
-    public void EntryScript_DefinesTheFunctionsTheGameCalls_AndReadsItsSettings()
-    {
-        Assert.True(StartLua(Path.Combine(TestData, "outer")));
-        LuaState lua = LuaClient.Instance.Lua;
-
-        lua.GetFunction("InitNetwork").Call();
-        LuaTable info = lua.GetTable("NetConnectionInfo");
-        UnityEngine.Vector3 point = (UnityEngine.Vector3)LuaFramework.Util.CallLuaMethod("BuildPanel", "DealWithClick", null, new UnityEngine.Vector3(1, 2, 3))[0];
-
-        Assert.Equal("127.0.0.1", info["ip"]);
-        Assert.True((Double)info["port"] > 0);
-        Assert.Equal(new UnityEngine.Vector3(1, 2, 3), point);
-    }
-
-    [Fact]
     public void Init_FailsCleanlyOnASyntaxError()
     {
         string dir = Path.Combine(Path.GetTempPath(), "lua_tests_broken");

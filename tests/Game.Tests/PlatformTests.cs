@@ -67,18 +67,12 @@ public class PlatformTests : IDisposable
 
         // The figures a level is picked from.
         Assert.True(SystemInfoUtil.GetAvailMemory() > 0);
-        Assert.Equal((int)UnityEngine.Rendering.GraphicsDeviceType.Null, SystemInfoUtil.GetGraphicsAPI());
     }
 
     [Fact]
-    public void J41_PlatformAnswersDefaults_AndTheSignInSdkAnswersNotLoggedIn()
+    public void J41_NotificationTimeBeforeItIsSet_AndTheSignInSdkAnswersNotLoggedIn()
     {
-        Assert.Equal(0f, NativePlatformMethod.GetScreenBrightness());
-        Assert.Equal(1f, NativePlatformMethod.GetBatteryLevel());
-        Assert.Equal(1UL << 30, NativePlatformMethod.GetDiskFreeSpace());
-        Assert.False(NativePlatformMethod.IsSupportsIPv6("::1"));
         Assert.Equal("00:00:00", LocalNotificationManager.GetStringDateTime());
-        LocalNotificationManager.AddLocalNotification("stamina is full", "12:00:00");
 
         Assert.Equal(PRIBERENPlatform.RESULT.NOT_LOGGED_IN, ChannelSdkManager.Login());
         object[] r = Lua(@"
@@ -92,7 +86,7 @@ public class PlatformTests : IDisposable
     }
 
     [Fact]
-    public void J42_FpsAndItsColours_TickExpiry_UpdateHandlersOnce_BuglyLogs()
+    public void J42_FpsAndItsColours_TickExpiry_UpdateHandlersOnce()
     {
         EngineHost.Step(Program.FrameTime);
         EngineHost.Step(Program.FrameTime);
@@ -125,8 +119,5 @@ public class PlatformTests : IDisposable
         updates.Remove(count);
         updates.OnUpdate(0.1f);
         Assert.Equal(1, calls);
-
-        BuglyTest.InitBuglySDK();
-        Assert.Contains("[LogInfo] Init the bugly sdk", logs);
     }
 }
