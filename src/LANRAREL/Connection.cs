@@ -17,7 +17,7 @@ namespace LANRAREL
     {
         static Connection instance = new Connection();
 
-        public int SendTimeout = 10; // seconds without an answer after a game protocol was sent
+        const int SEND_TIMEOUT = 10; // seconds without an answer after a game protocol was sent
 
         IGameClient client;
         string user, password;
@@ -189,7 +189,7 @@ namespace LANRAREL
                     client.OnTimeoutClear();
                 }
             }
-            else if (pending && !timedOut && client.GetLocalTime() - sendTime >= SendTimeout)
+            else if (pending && !timedOut && client.GetLocalTime() - sendTime >= SEND_TIMEOUT)
             {
                 timedOut = true;
                 client.OnSendGameProtocolTimeout();

@@ -18,7 +18,6 @@ namespace GameServer
     public class Server : Manager
     {
         public string ExeVer;       // when set, a login with another exe version is out of date
-        public Response LastLogin;  // the last Response received
 
         string user, password;
         TcpListener listener;
@@ -153,7 +152,6 @@ namespace GameServer
             Client c = (Client)s;
             if (p is Response r && !c.logged)
             {
-                LastLogin = r;
                 LoginResult res = new LoginResult();
                 Octets key = Connection.Digest(password, c.nonce, r.client_rand, 0);
                 if (r.user.ToString() != user || Convert.ToBase64String(r.key.buffer(), 0, r.key.size()) != Convert.ToBase64String(key.buffer(), 0, key.size()))

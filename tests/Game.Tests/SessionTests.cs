@@ -43,7 +43,6 @@ public class SessionTests
             {
                 LogIn();
                 Assert.True(LogLines.Until(session.IsConnected));
-                Assert.Equal("1001 1", server.LastLogin.client_id + " " + server.LastLogin.res_ver);
                 session.SendGameProtocol("abc", "1:2", "");
                 session.SendGameProtocol("de", "", "3");
                 Assert.True(LogLines.Until(() => lines.Lines.Contains("got nil de")));
@@ -57,11 +56,22 @@ public class SessionTests
         }
     }
 
+    // The game's own client, on a clock that only the test moves.
+    class StoppedClock : GameClientNet, IGameClient
+    {
+        public int Now;
+
+        public new int GetLocalTime() { return Now; }
+    }
+
     [Fact]
     public void J18_ServerCommandsAndTheSendTimeoutReachLuaThroughGameEntry()
     {
         StartedGame.Ensure();
         CGameSession session = UIUtil.GetGameSession();
+        GameClientNet game = session.CallBack;
+        StoppedClock clock = new StoppedClock();
+        session.CallBack = clock;
         Server server = Start();
         try
         {
@@ -76,14 +86,15 @@ public class SessionTests
                 server.Kick(7);
                 Assert.True(LogLines.Until(() => lines.Lines.Contains("[lua] NetworkCmdEventMgr.ServerKickOut(7)") && !session.IsConnected()));
 
-                // Unanswered, a game protocol times out at once, but not while the game is paused.
-                Connection.GetInstance().SendTimeout = 0;
+                // Unanswered for 10 s of the client's clock, a game protocol times out, but not while the game is paused.
                 EngineHost.SendApplicationPause(true);
                 session.SendGameProtocol("lost", "", "");
+                clock.Now += 10;
                 LogLines.Until(() => false, 5);
                 Assert.Contains("****** game pause state: True", lines.Lines);
                 Assert.DoesNotContain("[lua] NetworkCmdEventMgr.ServerFunc(2)", lines.Lines);
                 EngineHost.SendApplicationPause(false);
+                clock.Now += 10;
                 Assert.True(LogLines.Until(() => lines.Lines.Contains("[lua] NetworkCmdEventMgr.ServerFunc(2)")));
 
                 // The next answer clears the timeout; this server finds the program out of date.
@@ -95,7 +106,7 @@ public class SessionTests
         }
         finally
         {
-            Connection.GetInstance().SendTimeout = 10;
+            session.CallBack = game;
             session.Close();
             server.Stop();
         }

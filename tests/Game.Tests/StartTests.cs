@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Game3DAbout;
@@ -42,20 +41,27 @@ public class StartTests
     {
         StartedGame.Ensure();
         LuaClient client = LuaClient.Instance;
-        // The entry script defines no per-frame functions, and LuaClient looks them up at Init only.
-        string[] funcs = { "Tick", "LateTick", "FixTick" };
-        FieldInfo[] fields = funcs.Select(f => typeof(LuaClient).GetField(char.ToLower(f[0]) + f.Substring(1) + "Func", BindingFlags.NonPublic | BindingFlags.Instance)).ToArray();
-        for (int i = 0; i < 3; i++)
-        {
-            client.Lua.DoString("function " + funcs[i] + "() print('lua " + funcs[i] + "') end");
-            fields[i].SetValue(client, client.Lua.GetFunction(funcs[i]));
-        }
-        CGame_TimerMgr.Instance.AddNewTimer(0.01f, new TimerEvent[] { new Mark() });
-        GameEngine.Instance.Itc.AsyncRun(() => Debug.Log("itc"));
+        // LuaClient looks the per-frame functions up as it starts: start one whose entry script, read
+        // from the outer data first, defines them, then give the game its own Lua back.
+        string main = Path.Combine(GameEngine.Instance.DataMgr.OuterDataFullPath, "lua/main.lua");
+        Directory.CreateDirectory(Path.GetDirectoryName(main));
+        File.WriteAllText(main, string.Concat(new[] { "Tick", "LateTick", "FixTick" }.Select(f => "function " + f + "() print('lua " + f + "') end\n")));
+        LuaInterface.LuaState game = client.Lua;
         LogLines lines = new LogLines();
-        EngineHost.Step(Program.FrameTime);
-        lines.Dispose();
-        Array.ForEach(fields, f => f.SetValue(client, null));
+        try
+        {
+            Assert.True(client.Init());
+            CGame_TimerMgr.Instance.AddNewTimer(0.01f, new TimerEvent[] { new Mark() });
+            GameEngine.Instance.Itc.AsyncRun(() => Debug.Log("itc"));
+            EngineHost.Step(Program.FrameTime);
+        }
+        finally
+        {
+            lines.Dispose();
+            File.Delete(main);
+            client.Release();
+            client.Lua = game;
+        }
         string[] marks = { "timer", "lua Tick", "itc", "lua LateTick", "lua FixTick" };
         Assert.Equal(marks, lines.Lines.Where(marks.Contains));
     }
