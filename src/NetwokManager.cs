@@ -1,8 +1,10 @@
 using LANRAREL;
 using LANRAREL.IO;
 
-// The game's door to the network: Init starts the network thread, Open logs in to the game server
-// through LANRAREL.Connection, Tick hands what arrived to CallBack on the main thread.
+/// <summary>
+/// The game's door to the network: Init starts the network thread, Open logs in to the game server
+/// through LANRAREL.Connection, Tick hands what arrived to CallBack on the main thread.
+/// </summary>
 public class NetwokManager
 {
     static NetwokManager instance = new NetwokManager();

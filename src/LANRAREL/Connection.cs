@@ -9,10 +9,14 @@ using LANRAREL.IO;
 
 namespace LANRAREL
 {
-    // The link to the game server (TCP) and to its status address (UDP pings). The login: the server
-    // sends Challenge, the client answers Response, the server replies LoginResult; from then on both
-    // directions go through ARCFourSecurity (wire layout: Protocols.cs). Network-thread events reach
-    // the IGameClient at once; game protocols, the send timeout and its clearing in Tick.
+    /// <summary>
+    /// The link to the game server (TCP) and to its status address (UDP pings). The login: the server
+    /// sends Challenge on connect, the client answers Response, the server replies LoginResult. The
+    /// client's frames after Response and the server's after LoginResult OK go through ARCFourSecurity,
+    /// keyed with Digest(password, server_rand1, client_rand, use): use 1 client to server, 2 the other
+    /// way. Network-thread events reach the IGameClient at once; game protocols, the send timeout and
+    /// its clearing in Tick.
+    /// </summary>
     public class Connection : Manager
     {
         static Connection instance = new Connection();

@@ -2,8 +2,10 @@ using LANRAREL.Common;
 
 namespace LANRAREL
 {
-    // What the network library asks of the game and tells it. The outcomes are called on the network
-    // thread, except OnRecvGameProtocol, OnSendGameProtocolTimeout and OnTimeoutClear (NetwokManager.Tick).
+    /// <summary>
+    /// What the network library asks of the game and tells it. The outcomes are called on the network
+    /// thread, except OnRecvGameProtocol, OnSendGameProtocolTimeout and OnTimeoutClear (NetwokManager.Tick).
+    /// </summary>
     public interface IGameClient
     {
         void OnClientOutOfDate();

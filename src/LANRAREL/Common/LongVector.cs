@@ -2,7 +2,9 @@ using System;
 
 namespace LANRAREL.Common
 {
-    // ByteVector's twin for long: the count as compact_uint32, then each value in 8 bytes.
+    /// <summary>
+    /// ByteVector's twin for long: the count as compact_uint32, then each value in 8 bytes.
+    /// </summary>
     public class LongVector : System.Collections.ArrayList, ICloneable, Marshal
     {
         public override object Clone()

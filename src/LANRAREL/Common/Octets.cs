@@ -3,7 +3,9 @@ using System.Text;
 
 namespace LANRAREL.Common
 {
-    // A growable byte buffer: the first size() bytes of buffer() are the data. Text is UTF-8.
+    /// <summary>
+    /// A growable byte buffer: the first size() bytes of buffer() are the data. Text is UTF-8.
+    /// </summary>
     public class Octets : ICloneable
     {
         protected byte[] buf;

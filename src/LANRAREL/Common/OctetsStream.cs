@@ -2,13 +2,17 @@ using System;
 
 namespace LANRAREL.Common
 {
-    // Thrown when a read runs past the data (for a network frame: not all of it has arrived yet).
+    /// <summary>
+    /// Thrown when a read runs past the data (for a network frame: not all of it has arrived yet).
+    /// </summary>
     public class MarshalException : Exception
     {
     }
 
-    // Octets with a read position. Integers are big-endian; compact_uint32 takes 1, 2, 4 or 5 bytes:
-    // 0xxxxxxx | 10xxxxxx x8 | 110xxxxx x24 | 0xE0 x32. An Octets is its compact size, then its bytes.
+    /// <summary>
+    /// Octets with a read position. Integers are big-endian; compact_uint32 takes 1, 2, 4 or 5 bytes:
+    /// 0xxxxxxx | 10xxxxxx x8 | 110xxxxx x24 | 0xE0 x32. An Octets is its compact size, then its bytes.
+    /// </summary>
     public class OctetsStream : Octets
     {
         int pos;

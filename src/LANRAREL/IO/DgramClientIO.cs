@@ -2,7 +2,9 @@ using System.Net.Sockets;
 
 namespace LANRAREL.IO
 {
-    // A UDP socket tied to the session's peer address; a lost or refused datagram is not an error.
+    /// <summary>
+    /// A UDP socket tied to the session's peer address; a lost or refused datagram is not an error.
+    /// </summary>
     public class DgramClientIO : PollIO
     {
         public DgramClientIO(Socket sock, NetSession session) : base(sock, session)

@@ -1,7 +1,9 @@
 namespace LANRAREL.IO
 {
-    // The owner of the sessions to one address: told when a session opens, closes, fails to
-    // connect, and of every protocol it receives (on the network thread).
+    /// <summary>
+    /// The owner of the sessions to one address: told when a session opens, closes, fails to
+    /// connect, and of every protocol it receives (on the network thread).
+    /// </summary>
     public abstract class Manager
     {
         public string HostName;

@@ -5,9 +5,11 @@ using LANRAREL.Common.Security;
 
 namespace LANRAREL.IO
 {
-    // One end of a link: frames protocols out through its PollIO and back in to its Manager. Each
-    // direction may run through a Security; received bytes are deciphered as the frames are read, so
-    // a Security set while handling a frame applies from the next frame on.
+    /// <summary>
+    /// One end of a link: frames protocols out through its PollIO and back in to its Manager. Each
+    /// direction may run through a Security; received bytes are deciphered as the frames are read, so
+    /// a Security set while handling a frame applies from the next frame on.
+    /// </summary>
     public class NetSession : ICloneable
     {
         protected Manager manager;

@@ -6,8 +6,10 @@ using LANRAREL.Common;
 
 namespace LANRAREL.IO
 {
-    // A socket bound to a NetSession. One background thread (Start..Stop) waits on every registered
-    // socket and hands what arrives to its session; sends are made by the caller's thread.
+    /// <summary>
+    /// A socket bound to a NetSession. One background thread (Start..Stop) waits on every registered
+    /// socket and hands what arrives to its session; sends are made by the caller's thread.
+    /// </summary>
     public abstract class PollIO
     {
         static List<PollIO> ios = new List<PollIO>();

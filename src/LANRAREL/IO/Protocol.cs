@@ -3,8 +3,10 @@ using LANRAREL.Common;
 
 namespace LANRAREL.IO
 {
-    // A frame on the wire (TCP and UDP alike): compact_uint32 type, then the marshalled fields as one
-    // Octets (compact_uint32 size + bytes). The types are listed in LANRAREL/Protocols.cs.
+    /// <summary>
+    /// A frame on the wire (TCP and UDP alike): compact_uint32 type, then the marshalled fields as one
+    /// Octets (compact_uint32 size + bytes).
+    /// </summary>
     public abstract class Protocol : MarshalData
     {
         public int type;

@@ -2,7 +2,9 @@ using System;
 
 namespace LANRAREL.Common.Security
 {
-    // A cipher applied in place to each frame of one direction of a link.
+    /// <summary>
+    /// A cipher applied in place to each frame of one direction of a link.
+    /// </summary>
     public abstract class Security : ICloneable
     {
         public const int ARCFOUR = 1;
