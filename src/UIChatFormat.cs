@@ -196,6 +196,7 @@ public class UIChatFormat : MonoBehaviour {
 					line = text.Substring(lastIndex, i - lastIndex+1);
 					lineList.Add (line);
 					lastIndex = i + 1;
+					spaceIndex = 0;
 					
 					mapWidth[index] = curWeight - spaceNum*2.5f;
 					spaceNum = 0;

@@ -34,6 +34,7 @@ public class UILabel : UIWidget
     // Sizes the label to its text as NGUIText measures it.
     public void UpdateNGUIText()
     {
+        NGUIText.encoding = supportEncoding;
         Vector2 size = NGUIText.CalculatePrintedSize(text);
         width = Mathf.CeilToInt(size.x);
         height = Mathf.CeilToInt(size.y);

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Game3DAbout;
 using LuaInterface;
 using UnityEngine;
@@ -17,7 +18,6 @@ public class UITests : IDisposable
 
     public void Dispose()
     {
-        UICamera.currentCamera = null;
         UnityEngine.Object.Destroy(root);
         EngineHost.Step(Program.FrameTime);
     }
@@ -54,26 +54,33 @@ public class UITests : IDisposable
         return r.Length > 0 ? r[0] : null;
     }
 
-    // Disabled, so Camera.main stays the game's.
-    Camera UICam()
+    // The UI camera as its prefab has it, under a UI root.
+    internal static Camera UICam(GameObject uiRoot)
     {
-        Camera cam = Child(root, "uicam", typeof(Camera)).GetComponent<Camera>();
+        Camera cam = Child(uiRoot, "Camera", typeof(UICamera)).GetComponent<Camera>();
         cam.orthographic = true;
-        cam.enabled = false;
-        return UICamera.currentCamera = cam;
+        return cam;
+    }
+
+    UIChatFormat Chat()
+    {
+        GameObject chat = Child(root, "table/chat");
+        Child(chat, "Label", typeof(UILabel));
+        Child(chat, "Background", typeof(UISprite));
+        Child(chat, "face/pic", typeof(UISprite), typeof(UISpriteAnimation));
+        Child(chat, "face").SetActive(false);
+        Child(chat, "emotions");
+        return chat.AddComponent<UIChatFormat>();
     }
 
     [Fact]
     public void J35_ChatLine_EmojiCodesBecomeSpacesAndNamedSprites_LinesWrapAtASpace()
     {
         DataPoolMgr.SetKeyOfArray(DataPoolMgr.EDataPoolStore.Element, "emoji", "emoji", "id");
-        GameObject chat = Child(root, "table/chat");
-        UILabel label = Child(chat, "Label", typeof(UILabel)).GetComponent<UILabel>();
-        UISprite bg = Child(chat, "Background", typeof(UISprite)).GetComponent<UISprite>();
-        Child(chat, "face/pic", typeof(UISprite), typeof(UISpriteAnimation));
-        Child(chat, "face").SetActive(false);
-        Transform emotions = Child(chat, "emotions").transform;
-        UIChatFormat format = chat.AddComponent<UIChatFormat>();
+        UIChatFormat format = Chat();
+        UILabel label = format.transform.Find("Label").GetComponent<UILabel>();
+        UISprite bg = format.transform.Find("Background").GetComponent<UISprite>();
+        Transform emotions = format.transform.Find("emotions");
 
         string text = "hi#e001";
         format.CalculateExpressionPos(ref text);
@@ -95,9 +102,29 @@ public class UITests : IDisposable
     }
 
     [Fact]
+    public void J35_ALineWithNoBreakAfterAWrapWrapsAtTheWidth_ColourCodesTakeNoRoom()
+    {
+        UIChatFormat format = Chat();
+        UILabel label = format.transform.Find("Label").GetComponent<UILabel>();
+        foreach ((string text, string lines) in new[] { ("你好，我想问一下今天晚上几点开始活动", "你好，\n我想问一下今天晚上\n几点开始活动"),
+            ("hello, abcdefghijklmnopqrstuvwxyz", "hello, \nabcdefghijklmnopqr\nstuvwxyz") })
+        {
+            string t = text;
+            var layout = new Thread(() => format.CalculateExpressionPos(ref t)) { IsBackground = true };
+            layout.Start();
+            Assert.True(layout.Join(10000), text);
+            Assert.Equal(lines, label.text);
+        }
+
+        string gm = "[ff8800]GM[-]: restart at 5";
+        format.CalculateLabel(ref gm);
+        Assert.Equal(16 * 10 + 60, format.transform.Find("Background").GetComponent<UISprite>().width);
+    }
+
+    [Fact]
     public void J36_DamageNumbers_RiseAndHide_OffScreenIgnored_33rdReusesSlot0()
     {
-        UICam();
+        UICam(root);
         GameObject ui = Child(root, "UI_damage");
         Child(ui, "Damage/damage", typeof(UILabel));
         UI_damage damage = ui.AddComponent<UI_damage>();
@@ -185,7 +212,7 @@ public class UITests : IDisposable
     [Fact]
     public void J38_AimLocksWhenTheSpreadShrinks_AndTellsLuaOnce()
     {
-        UICam();
+        UICam(root);
         GameObject go = Child(root, "aim", typeof(UIWidget), typeof(TweenAlpha));
         for (int i = 1; i <= 4; i++)
         {

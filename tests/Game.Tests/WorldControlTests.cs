@@ -70,23 +70,32 @@ public partial class WorldTests
         Assert.True(CGamePathFinder.LoadMapData(1));
         C3DCharacter man = NewMan(97, new Vector3(2, 0, 1));
         MainPlayerController.Instance.SetMainPlayer(man);
+        // The stick's collider spans -0.5..0.5 in front of the UI camera, which sees -16/9..16/9 by -1..1.
+        GameObject ui = new GameObject("UI Root");
+        UITests.UICam(ui).orthographicSize = 1;
         GameObject pad = new GameObject("stick");
+        pad.transform.SetParent(ui.transform, false);
+        pad.AddComponent<BoxCollider>();
         pad.SetActive(false);
         JoyStickBackground stick = pad.AddComponent<JoyStickBackground>();
-        stick.thumb = new GameObject("thumb").transform;
+        (stick.thumb, stick.panel) = (new GameObject("thumb").transform, ui.AddComponent<UIPanel>());
         stick.thumb.SetParent(pad.transform, false);
         pad.SetActive(true);
         Assert.Same(stick, Inputer.Instance.m_joyStick);
 
-        stick.OffsetFromOrigin = new Vector3(0.5f, 0.8f, 0);
+        // Pressed at (0.25, 0.25), dragged off the stick to (0.5, 0.8), released there.
+        EngineHost.SetMousePosition(new Vector3(730, 450, 0));
+        EngineHost.SetMouseButton(0, true);
         Frames(1);
-        stick.OffsetFromOrigin = Vector3.zero;
+        EngineHost.SetMousePosition(new Vector3(820, 648, 0));
+        Frames(1);
+        EngineHost.SetMouseButton(0, false);
         Frames(2);
-        LuaTable move = Assert.Single(Calls("MainPlayer.MoveOffset"));
+        LuaTable[] moves = Calls("MainPlayer.MoveOffset").ToArray();
+        Assert.Equal(new[] { 0.125, 0.89 }, Array.ConvertAll(moves, m => Math.Round((double)m[3], 5)));
         Vector3 dir = (CMainCamera.instance.GetCameraRotation() * new Vector3(0.5f, 0, 0.8f)).normalized;
-        Assert.Equal(dir.x, (double)((LuaTable)move[2])["x"], 5);
-        Assert.Equal(dir.z, (double)((LuaTable)move[2])["z"], 5);
-        Assert.Equal(0.89, (double)move[3], 5);
+        Assert.Equal(dir.x, (double)((LuaTable)moves[1][2])["x"], 5);
+        Assert.Equal(dir.z, (double)((LuaTable)moves[1][2])["z"], 5);
         Assert.Single(Calls("MainPlayer.MoveStop"));
 
         // Map 1 blocks x 1.33..2.67, z 2..2.67. A blocked move stops short; one stopped at once slides
@@ -103,7 +112,8 @@ public partial class WorldTests
         Frames(1);
         Assert.True(editor == null);
         Inputer.Instance.m_joyStick = null;
-        Object.Destroy(pad);
+        EngineHost.SetMousePosition(Vector3.zero);
+        Object.Destroy(ui);
         Objects.DestoryObj(97L);
     }
 
@@ -112,14 +122,13 @@ public partial class WorldTests
     {
         CMainCamera cam = CMainCamera.instance;
         Action restore = KeepCamera(cam);
-        Camera uiCamera0 = UICamera.currentCamera;
         GameObject player = new GameObject("player"), ground = new GameObject("ground"), uiCamera = new GameObject("uiCamera");
         player.transform.position = new Vector3(20, 0, 20);
         (cam.target, cam.baseOffset, cam.smoothing) = (player, new Vector3(0, 10, -10), 30);
         cam.transform.rotation = Quaternion.Euler(37, 0, 0);
         ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
         ground.transform.position = new Vector3(22, -0.5f, 22);
-        UICamera.currentCamera = uiCamera.AddComponent<Camera>();
+        uiCamera.AddComponent<UICamera>();
         BuildMap build = Object.Instantiate(ResourcesManager.Instance.LoadGameObject("models/test/buildpanel")).GetComponent<BuildMap>();
 
         GameObject helper = build.mapTarget;
@@ -154,7 +163,6 @@ public partial class WorldTests
         AssertNear(new Vector3(4 / 3f, 0, 8 / 3f), red.vertices[0]);
 
         EngineHost.SetMousePosition(Vector3.zero);
-        UICamera.currentCamera = uiCamera0;
         restore();
         foreach (GameObject go in new[] { player, ground, uiCamera, build.gameObject, helper, map.gameObject, aux.gameObject })
         {
