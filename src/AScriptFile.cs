@@ -265,7 +265,7 @@ public class AScriptFile
             }
             else
             {
-                AString strSrc = AString.RefToBytes(resverd_szToken);
+                AString strSrc = AString.RefToBytes(m_szToken);
                 if (strSrc.CompareNoCase(szToken) == 0)
                     return true;
             }

@@ -227,10 +227,10 @@ public class AString
 		return new AString(str1, new AString(str2));
 	}
 	/// <summary>
-	/// Calls Equals on str1, so a null left operand throws. A null right operand ends up in
-	/// Equals(object) and returns false.
+	/// Two nulls are equal and a null is unequal to any string; otherwise the contents are compared
+	/// as by Equals.
 	/// </summary>
-	public static bool operator ==(AString str1, AString str2) { return str1.Equals(str2); }
+	public static bool operator ==(AString str1, AString str2) { return object.Equals(str1, str2); }
 	public static bool operator !=(AString str1, AString str2) { return !(str1 == str2); }
 
 	public byte this[int n]
@@ -499,7 +499,7 @@ public class AStringEx
 	{
 		return new AStringEx(str1, new AStringEx(str2));
 	}
-	public static bool operator ==(AStringEx str1, AStringEx str2) { return str1.Equals(str2); }
+	public static bool operator ==(AStringEx str1, AStringEx str2) { return object.Equals(str1, str2); }
 	public static bool operator !=(AStringEx str1, AStringEx str2) { return !(str1 == str2); }
 
 	public byte this[int n]

@@ -3,7 +3,7 @@ using System.Threading;
 public static class CThread
 {
     /// <summary>
-    /// Taken on the first call, so the first call must come from the game thread.
+    /// Taken on the first call, which GameEngine.Init makes on the main thread at start-up.
     /// </summary>
     private static readonly int s_gameThreadId = Thread.CurrentThread.ManagedThreadId;
 

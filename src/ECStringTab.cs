@@ -191,7 +191,7 @@ public static int strcmp(char[] src, char[] dst)
         int p1 = 0;
         int p2 = 0;
 
-        while(((ret = src[p1] - dst[p2])==0)  || (dst[p2] == '\0')) // 加上 ||(dst[j]== '\0'，因为c#读取文件时为了统一处理，文件结尾加了char=0 。
+        while(((ret = src[p1] - dst[p2])==0)  && (dst[p2] != '\0'))
         {
                 p1++;
                 p2++;

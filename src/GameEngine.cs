@@ -38,7 +38,9 @@ public class GameEngine
     public IEnumerable Init(MonoBehaviour mbEp)
     {
         Ep = mbEp;
+        CThread.IsInGameThread(); // the first call takes this thread, the main one, as the game thread
         ANativeRuntime.Init();
+        CppLog.SetCppLog();
 
         AudioManager.Instance.Setup();
 

@@ -6,6 +6,7 @@
 #include <mutex>
 #include <vector>
 #include <dirent.h>
+#include <filesystem>
 #include <strings.h>
 #include <sys/stat.h>
 
@@ -272,17 +273,36 @@ AM_EXPORT int32_t exp_af_ReadFileAllBytes(const uint8_t* path, int32_t pathLen, 
     std::string bytes;
     *data = nullptr;
     *length = 0;
-    if (!path || !af_read(std::string((const char*)path, pathLen), bytes))
+    std::string name = path ? std::string((const char*)path, pathLen) : "";
+    if (!af_read(name, bytes))
+    {
+        am_log(2, "Failed to open file: " + name);
         return 0;
+    }
     *data = malloc(bytes.size() ? bytes.size() : 1);
     memcpy(*data, bytes.data(), bytes.size());
     *length = (int32_t)bytes.size();
     return 1;
 }
 
-// Asset bundles are not unpacked to disk here: always the Fail code (0).
-AM_EXPORT int32_t exp_af_ReadAndWriteToDisk(const uint8_t*, int32_t, void** data, int32_t* length, const uint8_t*, int32_t)
+// Reads the file as ReadFileAllBytes does and writes a copy at specPath, making its folders: the Pack
+// code (1) with the bytes, else the Fail code (0) with NULL.
+AM_EXPORT int32_t exp_af_ReadAndWriteToDisk(const uint8_t* path, int32_t pathLen, void** data, int32_t* length,
+                                            const uint8_t* specPath, int32_t specPathLen)
 {
+    if (!exp_af_ReadFileAllBytes(path, pathLen, data, length))
+        return 0;
+    std::filesystem::path to(specPath ? std::string((const char*)specPath, specPathLen) : "");
+    std::error_code ec;
+    std::filesystem::create_directories(to.parent_path(), ec);
+    FILE* f = to.empty() ? nullptr : fopen(to.c_str(), "wb");
+    bool ok = f && fwrite(*data, 1, *length, f) == (size_t)*length;
+    if (f && fclose(f) != 0)
+        ok = false;
+    if (ok)
+        return 1;
+    am_log(3, "Failed to write file: " + to.string());
+    free(*data);
     *data = nullptr;
     *length = 0;
     return 0;

@@ -8,8 +8,22 @@ AM_EXPORT void setupAssetFILEWrapper() {}
 // The delegates handed in are temporaries on the managed side, so they are never kept or called.
 AM_EXPORT void exp_init_encodingConverter(void*, void*) {}
 
-// Nothing is logged from here.
-AM_EXPORT int32_t SetLogFunc(void*) { return 1; }
+namespace
+{
+void (*g_log)(int32_t, const char*, int32_t) = nullptr;
+}
+
+AM_EXPORT int32_t SetLogFunc(void (*cb)(int32_t, const char*, int32_t))
+{
+    g_log = cb;
+    return 1;
+}
+
+void am_log(int level, const std::string& text)
+{
+    if (g_log)
+        g_log(level, text.data(), (int32_t)text.size());
+}
 
 AM_EXPORT int32_t IsSupportsIPv6(const char*) { return 0; }
 

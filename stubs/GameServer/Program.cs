@@ -20,7 +20,14 @@ namespace GameServer
                 string[] cmd = line.Split(' ', 2);
                 if (cmd[0] == "kick")
                 {
-                    server.Kick(int.Parse(cmd[1]));
+                    if (cmd.Length > 1 && int.TryParse(cmd[1], out int reason))
+                    {
+                        server.Kick(reason);
+                    }
+                    else
+                    {
+                        Console.WriteLine("GameServer: kick takes a number: kick <reason>");
+                    }
                 }
                 else if (cmd[0] == "maintain")
                 {

@@ -171,10 +171,15 @@ namespace GameServer
                     c.Close();
                     return;
                 }
-                c.SetISecurity(Connection.NewSecurity(password, c.nonce, r.client_rand, 1));
-                c.Send(res);
-                c.SetOSecurity(Connection.NewSecurity(password, c.nonce, r.client_rand, 2));
-                c.logged = true;
+                // Logged in first, under the lock that Send takes, so a command from another thread
+                // finds the client and goes out after the LoginResult, with the key.
+                lock (c)
+                {
+                    c.logged = true;
+                    c.SetISecurity(Connection.NewSecurity(password, c.nonce, r.client_rand, 1));
+                    c.Send(res);
+                    c.SetOSecurity(Connection.NewSecurity(password, c.nonce, r.client_rand, 2));
+                }
             }
             else if (p is ClientGameProtocol g && c.logged)
             {

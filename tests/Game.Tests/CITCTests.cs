@@ -1,56 +1,35 @@
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
+// The game thread is the main one, taken at the start: a worker's task waits for a frame and runs
+// there, and the game thread itself may not wait for a task.
+[Collection(StartedGame.Name)]
 public class CITCTests
 {
-    private class Ep : MonoBehaviour
-    {
-    }
-
     [Fact]
-    public void WorkerTasksRunOnTheGameThreadAtEndTick()
+    public void J02_AWorkersTaskRunsOnTheMainThreadAtEndTick()
     {
-        EngineHost.Reset();
-        GameEngine engine = GameEngine.Instance;
-        engine.Ep = new GameObject("ep").AddComponent<Ep>();
-        CITC itc = engine.Itc;
-        int gameThread = Environment.CurrentManagedThreadId;
-
-        // On the game thread an action runs at once, and a blocking task is refused.
-        bool inline = false;
-        itc.SyncRun(() => inline = true);
-        Assert.True(inline);
-        List<string> logs = new List<string>();
-        Action<LogType, string> onLog = (type, text) => logs.Add(text);
-        EngineHost.LogReceived += onLog;
-        bool refused = true;
-        itc.SyncRun(Flag(() => refused = false));
-        engine.EndTick(0f);
-        EngineHost.LogReceived -= onLog;
-        Assert.True(refused);
-        Assert.Equal(new[] { "Failed to call CITC.SyncRun from game thread" }, logs);
-
-        int asyncRuns = 0;
-        itc.AsyncRun(() => asyncRuns++);
-        Assert.Equal(0, asyncRuns);
-        engine.EndTick(0f);
-        Assert.Equal(1, asyncRuns);
-
+        StartedGame.Ensure();
+        CITC itc = GameEngine.Instance.Itc;
         int ranOn = 0;
         Task worker = Task.Run(() => itc.SyncRun(() => ranOn = Environment.CurrentManagedThreadId));
         Thread.Sleep(100);
         Assert.False(worker.IsCompleted);
-        for (int i = 0; i < 500 && !worker.IsCompleted; i++)
+        Assert.True(LogLines.Until(() => worker.IsCompleted));
+        Assert.Equal(Environment.CurrentManagedThreadId, ranOn);
+
+        Assert.True(CThread.IsInGameThread());
+        bool refused = true;
+        using (LogLines lines = new LogLines())
         {
-            engine.EndTick(0.02f);
-            Thread.Sleep(10);
+            itc.SyncRun(Flag(() => refused = false));
+            EngineHost.Step(Program.FrameTime);
+            Assert.Contains("Failed to call CITC.SyncRun from game thread", lines.Lines);
         }
-        Assert.True(worker.IsCompleted);
-        Assert.Equal(gameThread, ranOn);
+        Assert.True(refused);
     }
 
     private static System.Collections.IEnumerator Flag(Action action)

@@ -123,6 +123,12 @@ public class NativeTests
         Assert.True(ini.Open(B("configs/game.ini")));
         Assert.Equal(5, ini.GetValueAsInt(B("player"), B("level"), 0));
         Assert.Equal("hero", ini.GetValueAsString(B("PLAYER"), B("name")).ToString().TrimEnd());
+        // A key or a section that the file lacks gives the default.
+        Assert.Equal(3, ini.GetValueAsInt(B("player"), B("none"), 3));
+        Assert.Equal(1.5f, ini.GetValueAsFloat(B("none"), B("level"), 1.5f));
+        Assert.Equal("x", ini.GetValueAsString(B("player"), B("none"), B("x")).ToString());
+        Assert.False(ini.GetValueAsIntArray(B("player"), B("none"), 1, new int[1]));
+        Assert.False(ini.GetValueAsFloatArray(B("none"), B("level"), 1, new float[1]));
 
         Assert.True(ini.WriteIntValue(B("player"), B("level"), 9));
         string saved = Path.GetTempFileName();
@@ -153,6 +159,26 @@ public class NativeTests
         AWScriptFile wide = new AWScriptFile();
         Assert.True(wide.Open(new AString("configs/wscript.txt", true)));
         Assert.Equal(expected, Tokens(() => wide.GetNextToken(true), () => wide.CurrentTokenAstring(true)));
+    }
+
+    // Without case the token is as it is; with case strcmp wants it zero-terminated.
+    [Fact]
+    public void J08_ScriptFiles_MatchTokenWithAndWithoutCase()
+    {
+        MountTestData();
+        AScriptFile script = new AScriptFile();
+        Assert.True(script.Open(new AString("configs/script.txt", true)));
+        Assert.True(script.MatchToken(B("B"), false));
+        Assert.True(script.MatchToken(B("d e\0"), true));
+        Assert.True(script.GetNextToken(true));
+        Assert.Equal("f g", script.CurrentTokenAstring(true));
+
+        AWScriptFile wide = new AWScriptFile();
+        Assert.True(wide.Open(new AString("configs/wscript.txt", true)));
+        Assert.True(wide.MatchToken("B".ToCharArray(), false));
+        Assert.True(wide.MatchToken("d e\0".ToCharArray(), true));
+        Assert.True(wide.GetNextToken(true));
+        Assert.Equal("f g", wide.CurrentTokenAstring(true));
     }
 
     [Fact]

@@ -78,6 +78,29 @@ public class StartTests
         Assert.Equal(new byte[] { 0x61, 0xEF, 0xBF, 0xBD }, game.LoadSepFile("sep.txt"));
         Assert.Null(game.LoadSepFile("serverlist"));
     }
+
+    // A file read through the native layer is copied to the given path; the native layer's own
+    // failures reach the game's log at their level.
+    [Fact]
+    public void J06_OpenCopiesToDiskAndNativeFailuresAreLoggedAtTheirLevel()
+    {
+        StartedGame.Ensure();
+        CDataManager dataMgr = GameEngine.Instance.DataMgr;
+        dataMgr.DeleteUnpackedAbDir();
+        string copy = Path.Combine(dataMgr.UnpackedAbFullPath, "lua/main.lua");
+        AFileImage image = new AFileImage();
+        Assert.Equal(e_OpenAbRet.Pack, image.Open(new AString("lua/main.lua", true), true, new AString(copy, true)));
+        Assert.Equal(image.GetBuffer(), File.ReadAllBytes(copy));
+
+        List<(LogType, string)> logs = new List<(LogType, string)>();
+        Action<LogType, string> onLog = (type, text) => logs.Add((type, text));
+        EngineHost.LogReceived += onLog;
+        Assert.Null(UIUtil.LoadAFile("lua/none.lua"));
+        Assert.Equal(e_OpenAbRet.Fail, image.Open(new AString("lua/main.lua", true), true, new AString(dataMgr.UnpackedAbFullPath, true)));
+        EngineHost.LogReceived -= onLog;
+        Assert.Contains((LogType.Warning, "Failed to open file: lua/none.lua"), logs);
+        Assert.Contains((LogType.Error, "Failed to write file: " + dataMgr.UnpackedAbFullPath), logs);
+    }
 }
 
 // The quit releases the patcher, Lua, the game, then the engine (the network).
