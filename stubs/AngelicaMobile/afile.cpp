@@ -238,9 +238,6 @@ bool af_read(const std::string& path, std::string& out)
     return ReadWhole(af_resolve(path), out);
 }
 
-AM_EXPORT int32_t exp_af_Initialize() { return 1; }
-AM_EXPORT int32_t exp_af_Finalize() { return 1; }
-AM_EXPORT void exp_af_SetReadOnly(int32_t) {}
 AM_EXPORT void exp_af_SetKeepFullPath(int32_t) {}
 AM_EXPORT void exp_af_SetAlgorithmID(int32_t) {}
 AM_EXPORT void exp_af_SetUnity3dLZMA(int32_t) {}

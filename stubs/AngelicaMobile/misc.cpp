@@ -25,17 +25,6 @@ void am_log(int level, const std::string& text)
         g_log(level, text.data(), (int32_t)text.size());
 }
 
-AM_EXPORT int32_t IsSupportsIPv6(const char*) { return 0; }
-
-AM_EXPORT int32_t encrypt_Response(const uint8_t*, int32_t, uint8_t*, int32_t) { return 0; }
-
-// No packed data exists here.
-AM_EXPORT int32_t AFilePackage_Uncompress(const uint8_t*, uint32_t, uint8_t*, uint32_t* fileLength)
-{
-    *fileLength = 0;
-    return -1;
-}
-
 // Voice codec format (the stand-in's own): "ACD1", the uint32 sample count, then the float
 // samples as they are, so a round trip gives them back unchanged. The mode is not used.
 namespace

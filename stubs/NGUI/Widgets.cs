@@ -16,11 +16,7 @@ public class UIWidget : UIRect
     public Pivot pivot = Pivot.Center;
 }
 
-public abstract class UIBasicSprite : UIWidget
-{
-}
-
-public class UISprite : UIBasicSprite
+public class UISprite : UIWidget
 {
     public string spriteName;
 }

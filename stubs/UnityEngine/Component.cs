@@ -86,15 +86,13 @@ namespace UnityEngine
     internal enum Msg
     {
         Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnGUI, OnDisable, OnDestroy,
-        OnApplicationPause, OnApplicationFocus, OnApplicationQuit,
+        OnApplicationPause, OnApplicationQuit,
     }
 
     internal static class Messages
     {
         static readonly Dictionary<Type, MethodInfo[]> s_cache = new Dictionary<Type, MethodInfo[]>();
         static readonly string[] s_names = Enum.GetNames(typeof(Msg));
-
-        internal static bool Has(Behaviour b, Msg m) => Methods(b.GetType())[(int)m] != null;
 
         internal static void Send(Behaviour b, Msg m, object arg = null)
         {

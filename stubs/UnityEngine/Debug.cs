@@ -1,4 +1,4 @@
-// Stand-in for the engine's Debug log: messages to stdout, warnings and errors to stderr; never throws.
+// Stand-in for the engine's Debug log: messages to stdout, warnings and errors to stderr.
 using System;
 
 namespace UnityEngine
@@ -36,15 +36,8 @@ namespace UnityEngine
 
         internal static void Write(LogType type, string text)
         {
-            try
-            {
-                (type == LogType.Log ? Console.Out : Console.Error).WriteLine(text);
-                EngineHost.RaiseLog(type, text);
-            }
-            catch (Exception e)
-            {
-                Console.Error.WriteLine(e);
-            }
+            (type == LogType.Log ? Console.Out : Console.Error).WriteLine(text);
+            EngineHost.RaiseLog(type, text);
         }
     }
 }

@@ -135,7 +135,6 @@ namespace UnityEngine
         }
 
         public static void SendApplicationPause(bool paused) => Broadcast(Msg.OnApplicationPause, paused);
-        public static void SendApplicationFocus(bool focused) => Broadcast(Msg.OnApplicationFocus, focused);
         public static void SendApplicationQuit() => Broadcast(Msg.OnApplicationQuit, null);
 
         static void Broadcast(Msg msg, object arg)

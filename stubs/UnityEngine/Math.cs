@@ -219,7 +219,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
 
         public static float Sin(float f) => MathF.Sin(f);
@@ -275,9 +274,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random s_rng = new System.Random();
-
-        public static void InitState(int seed) => s_rng = new System.Random(seed);
+        static readonly System.Random s_rng = new System.Random();
 
         public static Vector3 insideUnitSphere
         {

@@ -246,7 +246,6 @@ namespace UnityEngine
 
     public enum Space
     {
-        World = 0,
         Self = 1,
     }
 

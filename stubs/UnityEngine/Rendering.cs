@@ -22,7 +22,6 @@ namespace UnityEngine.Rendering
     public enum GraphicsDeviceType
     {
         Null = 4,
-        OpenGLCore = 17,
     }
 }
 
@@ -35,8 +34,6 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        RGB24 = 3,
-        RGBA32 = 4,
     }
 
     public class Shader : Object

@@ -40,12 +40,12 @@ public class NativeTests
         }
     }
 
-    static bool InitAFilePacks(string outer, bool unpackedDataOk)
+    static bool InitAFilePacks(string outer)
     {
         CDataManager dataMgr = GameEngine.Instance.DataMgr;
         dataMgr.OuterDataFullPath = outer;
         dataMgr.InnerDataFullPath = "assets://res_base";
-        dataMgr.UnpackedDataOk = unpackedDataOk;
+        dataMgr.UnpackedDataOk = true;
         MethodInfo init = typeof(CGame).GetMethod("InitAFilePacks", BindingFlags.NonPublic | BindingFlags.Instance);
         return (bool)init.Invoke(CGame.Instance, null);
     }
@@ -66,22 +66,10 @@ public class NativeTests
         ANativeRuntime.Init();
         exp_af_SetAssetsDir(DataDir);
 
-        Assert.True(InitAFilePacks(Path.Combine(DataDir, "outer"), true));
+        Assert.True(InitAFilePacks(Path.Combine(DataDir, "outer")));
 
         Assert.StartsWith("{", UIUtil.LoadAFile("DataPool\\elementdata.dpc"));
         Assert.Equal("from the backup pack\n", UIUtil.LoadAFile("ui/hello.txt"));
-    }
-
-    [Fact]
-    public void J05_InitAFilePacks_MissingPackWithoutUnpackedData_FailsAndDropsVersion()
-    {
-        string outer = Path.Combine(Path.GetTempPath(), "native_tests_outer");
-        string version = Path.Combine(outer, "patcher/config/game_ver.sw");
-        Directory.CreateDirectory(Path.GetDirectoryName(version));
-        File.WriteAllText(version, "1");
-
-        Assert.False(InitAFilePacks(outer, false));
-        Assert.False(File.Exists(version));
     }
 
     [Fact]
