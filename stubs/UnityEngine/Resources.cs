@@ -4,8 +4,9 @@
 //   <path> : <Type>[, <Type>...]
 // "." is the root (named after the file), "a/b" is child b of child a (parents made as needed), and a
 // "<path>" line without ':' makes the object only. Component types by full or short name from any loaded
-// assembly ("Camera", "AudioSource", "CMainCamera", "Game3DAbout.CMainCamera"). Blank lines and lines
-// starting with '#' are skipped.
+// assembly or one they reference ("Camera", "AudioSource", "CMainCamera", "Game3DAbout.CMainCamera"). Blank
+// lines and lines starting with '#' are skipped. An Animation of the prefab at load path p holds, each under
+// its name, the clips kept as "assets/resources/<p>/<clip>.anim", where the game loads its clips from.
 // Any other asset is a blank object of the requested type named after the file; its lines may set
 //   length = <seconds>   (AudioClip, AnimationClip; default 1)
 //   wrapMode = <WrapMode> (AnimationClip, e.g. Loop)
@@ -42,7 +43,7 @@ namespace UnityEngine
             Object obj;
             if (s_cache.TryGetValue(key, out obj) && obj != null)
                 return obj;
-            obj = Create(Path.GetFileNameWithoutExtension(file), File.ReadAllText(file), type);
+            obj = Create(Path.GetFileNameWithoutExtension(file), File.ReadAllText(file), type, path);
             s_cache[key] = obj;
             return obj;
         }
@@ -60,7 +61,7 @@ namespace UnityEngine
         {
         }
 
-        internal static string FindFile(string path)
+        internal static string FindFile(string path, bool folder = false)
         {
             var dir = EngineHost.ResourcesPath;
             if (string.IsNullOrEmpty(dir) || string.IsNullOrEmpty(path))
@@ -70,7 +71,7 @@ namespace UnityEngine
             {
                 if (!Directory.Exists(dir))
                     return null;
-                var last = i == parts.Length - 1;
+                var last = i == parts.Length - 1 && !folder;
                 var entries = last ? Directory.GetFiles(dir) : Directory.GetDirectories(dir);
                 Array.Sort(entries, StringComparer.Ordinal);
                 dir = null;
@@ -90,10 +91,10 @@ namespace UnityEngine
         }
 
         // A prefab for GameObject (or plain Object), else a blank object of the type with the text's settings.
-        internal static Object Create(string name, string text, Type type)
+        internal static Object Create(string name, string text, Type type, string path = null)
         {
             if (type == typeof(GameObject) || type == typeof(Object))
-                return CreatePrefab(name, text);
+                return CreatePrefab(name, text, path);
             if (type == typeof(Texture))
                 type = typeof(Texture2D);
             var obj = (Object)Activator.CreateInstance(type, true);
@@ -121,7 +122,7 @@ namespace UnityEngine
             return obj;
         }
 
-        static GameObject CreatePrefab(string name, string text)
+        static GameObject CreatePrefab(string name, string text, string path)
         {
             var root = GameObject.CreateAsset(name);
             var objects = new Dictionary<string, GameObject> { { ".", root } };
@@ -145,9 +146,25 @@ namespace UnityEngine
                     var c = go.AddComponent(t);
                     if (c is SkinnedMeshRenderer)
                         ((SkinnedMeshRenderer)c).sharedMesh = new Mesh { name = go.name };
+                    if (c is Animation && path != null)
+                        AddClips((Animation)c, "assets/resources/" + path);
                 }
             }
             return root;
+        }
+
+        static void AddClips(Animation anim, string folder)
+        {
+            var dir = FindFile(folder, true);
+            if (dir == null)
+                return;
+            var files = Directory.GetFiles(dir, "*.anim");
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (var file in files)
+            {
+                var clip = (AnimationClip)Load(folder + "/" + Path.GetFileNameWithoutExtension(file), typeof(AnimationClip));
+                anim.AddClip(clip, clip.name);
+            }
         }
 
         static GameObject Child(Dictionary<string, GameObject> objects, string path)
@@ -168,6 +185,24 @@ namespace UnityEngine
             Type found;
             if (s_types.TryGetValue(name, out found))
                 return found;
+            found = FindLoadedType(name);
+            if (found == null)
+            {
+                // the type may be in an assembly that nothing has touched yet: load what the loaded ones reference
+                foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    foreach (var reference in asm.GetReferencedAssemblies())
+                        Assembly.Load(reference);
+                }
+                found = FindLoadedType(name);
+            }
+            s_types[name] = found;
+            return found;
+        }
+
+        static Type FindLoadedType(string name)
+        {
+            Type found = null;
             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach (var asm in assemblies)
             {
@@ -197,7 +232,6 @@ namespace UnityEngine
                     }
                 }
             }
-            s_types[name] = found;
             return found;
         }
     }

@@ -185,12 +185,7 @@ public partial class WorldTests
         Frames(3);
         C3DUIModel ui = Objects.CreateUIModel(man);
         Transform model = ui.gameObject.transform.GetChild(0);
-        // The clips the engine's prefab would carry.
         Animation anim = model.GetComponent<Animation>();
-        foreach (AnimationState s in man.gameObject.GetComponent<Animation>())
-        {
-            anim.AddClip(s.clip, s.name);
-        }
         Frames(2);
         Assert.True(model.GetComponentInChildren<AudioListener>() == null && model.Find("HeadText") == null);
         Assert.Equal(LayerMask.NameToLayer("UIModel"), model.Find("bip/weapon/sword(Clone)").gameObject.layer);
