@@ -4,15 +4,15 @@ namespace AssetBundleSystem
 {
     /// <summary>
     /// Names of one asset bundle. Asset name: "assets/resources/ui/icon a.png" (a scene:
-    /// "assets/scene/x.unity"); file in pck: the part after "assets/resources/" (or "assets/"),
-    /// spaces as '_', plus ".unity3d": "ui/icon_a.png.unity3d", whose first folder is its pack
-    /// "ui"; relative file (the name in the manifest): the asset name the same way,
-    /// "assets/resources/ui/icon_a.png.unity3d".
+    /// "assets/art/scene/map/x.unity"); file in pck: the part after "assets/resources/" (or
+    /// "assets/art/"), spaces as '_', plus ".unity3d": "ui/icon_a.png.unity3d", whose first folder
+    /// is its pack "ui" (a scene's is "scene", the pack CGame opens); relative file (the name in the
+    /// manifest): the asset name the same way, "assets/resources/ui/icon_a.png.unity3d".
     /// </summary>
     public static class AssetBundleLoadUtility
     {
         const string ResourcesPrefix = "assets/resources/";
-        const string ScenePrefix = "assets/";
+        const string ScenePrefix = "assets/art/";
         const string Ext = ".unity3d";
 
         public static string manifestInPck = "other/assetbundles" + Ext;

@@ -47,7 +47,8 @@ public class NativeTests
         dataMgr.InnerDataFullPath = "assets://res_base";
         dataMgr.UnpackedDataOk = unpackedDataOk;
         MethodInfo init = typeof(CGame).GetMethod("InitAFilePacks", BindingFlags.NonPublic | BindingFlags.Instance);
-        return (bool)init.Invoke(CGame.Instance, null);
+        // On a CGame of its own: the game's one, made before the game starts, would keep no live GameEngine.Ep.
+        return (bool)init.Invoke(Activator.CreateInstance(typeof(CGame), true), null);
     }
 
     static List<string> Tokens(Func<bool> next, Func<string> current)

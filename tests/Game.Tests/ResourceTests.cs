@@ -96,7 +96,7 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
     }
 
     // Pack files of the native stand-in (entries: a name line, then the bundle text up to a NUL), mounted:
-    // "other" (manifest; box needing mat and a missing bundle; nothing.mat without its asset) and "art"
+    // "other" (manifest; box needing mat and a missing bundle; nothing.mat without its asset) and "scene"
     // (a scene) under <tmp>/outer, and "ob" only inside an OBB file at 4096 (its .txt entry skipped).
     static AssetBundleLoader NewBundleLoader(AssetBundleUnloadMode mode)
     {
@@ -108,7 +108,7 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
                 + "assets/resources/other/mat.mat.unity3d, assets/resources/other/gone.unity3d\n" + b + "mat.mat.unity3d\n" + b
                 + "nothing.mat.unity3d\nbundle assets/art/scene/map/town.unity.unity3d\0box.prefab.unity3d\n" + Box
                 + "\0mat.mat.unity3d\n" + Mat + "\0nothing.mat.unity3d\nsomething" },
-            new[] { "outer/art.pck", "art", "scene/map/town.unity.unity3d\ntown" },
+            new[] { "outer/scene.pck", "scene", "map/town.unity.unity3d\ntown" },
             new[] { "ob.pck", "ob", "cup.prefab.unity3d\nassets/resources/ob/cup.prefab" },
         };
         Directory.CreateDirectory(dir + "outer");
@@ -153,7 +153,7 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         LoadSceneAssetBundleAsyncRequest noScene = late.LoadSceneAssetBundleAsync("assets/art/Scene/map/none.unity");
         Step(4);
         Assert.True(async.obj is Material && scene.isDone && scene.filesInPckFail == null);
-        Assert.Equal(new[] { "art/scene/map/none.unity.unity3d" }, noScene.filesInPckFail);
+        Assert.Equal(new[] { "scene/map/none.unity.unity3d" }, noScene.filesInPckFail);
     }
 
     [Fact]
@@ -229,6 +229,35 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         Assert.True(own.enabled && !go.GetComponent<AudioListener>().enabled);
         Assert.Null(ResourcesManager.Instance.GetCache("other/maincamera"));
         Object.Destroy(go);
+    }
+
+    // AB mode: the scene's bundle is read from the scene pack, opened as CGame.InitAFilePacks opens it.
+    [Fact]
+    public void AbSceneLoadsItsBundleFromTheScenePackEachTime()
+    {
+        StartedGame.Ensure();
+        LuaState lua = LuaClient.Instance.Lua;
+        lua.DoString("abCalls = 0 function OnAbScene() abCalls = abCalls + 1 return abCalls end", "ResourceTests");
+        string pck = Path.Combine(GameEngine.Instance.DataMgr.OuterDataFullPath, "package/scene.pck");
+        Directory.CreateDirectory(Path.GetDirectoryName(pck));
+        File.WriteAllText(pck, "map/worldmap01.unity.unity3d\nworldmap01\0");
+        byte[] name = Encoding.ASCII.GetBytes("package/scene.pck"), alias = Encoding.ASCII.GetBytes("scene");
+        Assert.True(AFileWrapper.exp_af_OpenFilePackage(name, name.Length, alias, alias.Length));
+        ResourcesManager.Instance.useABResources = true;
+        try
+        {
+            GameSceneManager.instance.LoadScene("worldmap01", lua.GetFunction("OnAbScene"));
+            Step(6);
+            GameSceneManager.instance.LoadScene("worldmap01", lua.GetFunction("OnAbScene"));
+            Step(6);
+            Assert.Equal(3L, Convert.ToInt64(lua.GetFunction("OnAbScene").Invoke()[0]));
+        }
+        finally
+        {
+            ResourcesManager.Instance.useABResources = false;
+            GlobalEventDispatcher.Instance.dispatchEvent(GlobalEvents.e_LoadSceneFinished);
+            File.Delete(pck);
+        }
     }
 
     [Fact]

@@ -173,7 +173,8 @@ public class StartStepTests : IDisposable
         {
             using (LogLines lines = new LogLines())
             {
-                Assert.True(CGame.Instance.Init());
+                // On a CGame of its own: the game's one, made before the game starts, would keep no live GameEngine.Ep.
+                Assert.True(((CGame)Activator.CreateInstance(typeof(CGame), true)).Init());
                 Assert.Contains("Failed to open: package/configs.pck", lines.Lines);
                 Assert.Contains("Init File Packs Error", lines.Lines);
             }
