@@ -11,8 +11,6 @@ namespace UnityEngine
         Once = 1,
         Clamp = 1,
         Loop = 2,
-        PingPong = 4,
-        ClampForever = 8,
     }
 
     public enum AnimationBlendMode
@@ -27,11 +25,7 @@ namespace UnityEngine
         BasedOnRenderers = 1,
     }
 
-    public class Motion : Object
-    {
-    }
-
-    public sealed class AnimationClip : Motion
+    public sealed class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
@@ -96,16 +90,8 @@ namespace UnityEngine
                 }
             }
             time += speed * dt;
-            var mode = wrapMode;
-            if (mode == WrapMode.Loop || mode == WrapMode.PingPong)
-                return;
-            if (time >= length)
-            {
-                if (mode == WrapMode.ClampForever)
-                    time = length;
-                else
-                    Stop();
-            }
+            if (wrapMode != WrapMode.Loop && time >= length)
+                Stop();
         }
     }
 
