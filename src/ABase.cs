@@ -151,7 +151,7 @@ public static class ABase
 
 				if (c1 != null)
 				{
-					if (c1.CompareTo(Activator.CreateInstance(f1.FieldType)) != 0)
+					if (c1.CompareTo(f1.FieldType.IsValueType ? Activator.CreateInstance(f1.FieldType) : null) != 0)
 					{
 						return false;
 					}

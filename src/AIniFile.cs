@@ -110,10 +110,11 @@ public class AIniFile
         System.IO.FileStream fs = new System.IO.FileStream(szFile, System.IO.FileMode.Truncate, System.IO.FileAccess.Write, System.IO.FileShare.Write);
         if(fs == null) return false;
         fs.Close();
-        StreamWriter streamWriter = new StreamWriter(szFile, true, System.Text.Encoding.ASCII);
+        // Latin1 maps each byte to one char and back, so code page 936 text is written unchanged.
+        StreamWriter streamWriter = new StreamWriter(szFile, true, System.Text.Encoding.Latin1);
         int i, j;
         string strLine;
-        Encoding encoding = Encoding.ASCII;
+        Encoding encoding = Encoding.Latin1;
         for (i = 0; i < _sects.Count; i++)
         {
             s_SECTION pSection = _sects[i];
@@ -125,12 +126,12 @@ public class AIniFile
             }
 			else
             {
-                strLine = "[" + pSection.Name.ToString() + "]";
+                strLine = "[" + encoding.GetString(pSection.Name.AnsiStr) + "]";
                 streamWriter.WriteLine(strLine);
                 for (j = 0; j < pSection.Keys.Count; j++)
                 {
                     s_KEY key = pSection.Keys[j];
-                    strLine = key.Key.ToString() + " = " + key.Value.ToString();
+                    strLine = encoding.GetString(key.Key.AnsiStr) + " = " + encoding.GetString(key.Value.AnsiStr);
                     streamWriter.WriteLine(strLine);
                 }
                 streamWriter.Write('\n');
@@ -241,7 +242,7 @@ public class AIniFile
         s_KEY pKey = GetKey(szSect, szKey);
         if (pKey == null)
             return false;
-        pKey.Value = new AString(fValue.ToString(), true);
+        pKey.Value = new AString(fValue.ToString(System.Globalization.CultureInfo.InvariantCulture), true);
         return true;
     }
 
@@ -309,9 +310,9 @@ public class AIniFile
     }
 
     /// <summary>
-    /// ARectI is a struct passed by value, so SetRect here changes only the local copy.
+    /// ARectI is a struct, so it is passed by reference to be filled.
     /// </summary>
-    public bool GetValueAsIntRect(byte[] szSect, byte[] szKey, ARectI pRect)
+    public bool GetValueAsIntRect(byte[] szSect, byte[] szKey, ref ARectI pRect)
     {
         int[] buf = new int[4];
 

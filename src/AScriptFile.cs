@@ -301,7 +301,7 @@ public class AScriptFile
             // Maps each byte straight to a char, so only single-byte text comes through unchanged.
             temp += ((char)m_szToken[i]);
         }
-        return Convert.ToSingle(temp);
+        return Convert.ToSingle(temp, System.Globalization.CultureInfo.InvariantCulture);
     }
 
 	public int GetNextTokenAsInt(bool bCrossLine)
@@ -334,7 +334,7 @@ public class AScriptFile
 		{
 			temp += ((char)m_szToken[i]);
 		}
-		return Convert.ToSingle(temp);
+		return Convert.ToSingle(temp, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	public int PeekNextTokenAsInt(bool bCrossLine)
@@ -369,7 +369,7 @@ public class AScriptFile
         {
             temp += ((char)m_szToken[i]);
         }
-        return Convert.ToSingle(temp);
+        return Convert.ToSingle(temp, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public int CurrentTokenAsInt(bool bCrossLine)

@@ -29,8 +29,8 @@ public class AString
 		if (length > 0)
 		{
 			m_Data = new byte[length];
-			System.Array.Copy(str1.m_Data, m_Data, str1.Length);
-			System.Array.Copy(str2.m_Data, 0, m_Data, str1.Length, str2.Length);
+			if (str1.Length > 0) System.Array.Copy(str1.m_Data, m_Data, str1.Length);
+			if (str2.Length > 0) System.Array.Copy(str2.m_Data, 0, m_Data, str1.Length, str2.Length);
 		}
 	}
 	/// <summary>
@@ -303,12 +303,13 @@ public class AString
 		if (IsEmpty()) return 0.0f;
 		System.Text.Encoding enc = System.Text.Encoding.ASCII; 
 		string str = enc.GetString(m_Data);
-		float res = System.Convert.ToSingle(str);
+		float res = System.Convert.ToSingle(str, System.Globalization.CultureInfo.InvariantCulture);
 		return res;
 	}
 
 	public override string ToString()
 	{
+		if (IsEmpty()) return string.Empty;
 		return System.Text.Encoding.Default.GetString(m_Data);
 	}
 	
@@ -341,8 +342,8 @@ public class AStringEx
 		if (length > 0)
 		{
 			m_Data = new byte[length];
-			System.Array.Copy(str1.m_Data, m_Data, str1.Length);
-			System.Array.Copy(str2.m_Data, 0, m_Data, str1.Length, str2.Length);
+			if (str1.Length > 0) System.Array.Copy(str1.m_Data, m_Data, str1.Length);
+			if (str2.Length > 0) System.Array.Copy(str2.m_Data, 0, m_Data, str1.Length, str2.Length);
 		}
 	}
 	public AStringEx(char[] szUniStr, bool bCastOnly = true)
@@ -559,12 +560,13 @@ public class AStringEx
 		if (IsEmpty()) return 0.0f;
 		System.Text.Encoding enc = System.Text.Encoding.ASCII; 
 		string str = enc.GetString(m_Data);
-		float res = System.Convert.ToSingle(str);
+		float res = System.Convert.ToSingle(str, System.Globalization.CultureInfo.InvariantCulture);
 		return res;
 	}
 
 	public override string ToString()
 	{
+		if (IsEmpty()) return string.Empty;
 		return System.Text.Encoding.ASCII.GetString(m_Data);
 	}
 

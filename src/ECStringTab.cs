@@ -433,7 +433,7 @@ public float GetNextTokenAsFloat(bool bCrossLine)
 	for(int i=0;i<m_szToken.Length;++i)
 		holdString +=m_szToken[i];	
 	
-	return System.Convert.ToSingle(holdString);
+	return System.Convert.ToSingle(holdString, System.Globalization.CultureInfo.InvariantCulture);
 }
 
 public int GetNextTokenAsInt(bool bCrossLine)
@@ -464,7 +464,7 @@ public float PeekNextTokenAsFloat(bool bCrossLine)
 	for(int i=0;i<m_szToken.Length;++i)
 		holdString +=m_szToken[i];
 	
-	return System.Convert.ToSingle(holdString);
+	return System.Convert.ToSingle(holdString, System.Globalization.CultureInfo.InvariantCulture);
 }
 	
 public int PeekNextTokenAsInt(bool bCrossLine)
@@ -493,7 +493,7 @@ public float CurrentTokenAsFloat(bool bCrossLine)
 	for(int i=0;i<m_szToken.Length;++i)
 		holdString +=m_szToken[i];
 	
-	return System.Convert.ToSingle(holdString);
+	return System.Convert.ToSingle(holdString, System.Globalization.CultureInfo.InvariantCulture);
 }
 
 public int CurrentTokenAsInt(bool bCrossLine)

@@ -36,8 +36,7 @@ public sealed class FilterHelper
             return t;
         }
 
-        // Only the first listed word found in the text is masked, including all its occurrences,
-        // and then the method returns.
+        // Each listed word found in the text is masked, with all its occurrences.
         foreach(string w in SentiWords)
         {
             if (t.Contains(w) && !w.Equals(string.Empty))
@@ -51,7 +50,7 @@ public sealed class FilterHelper
                     preplaceString = preplaceString + "*";
                 }
                 temp = temp.Replace(w, preplaceString);
-                return temp;
+                t = temp;
             }
         }
 

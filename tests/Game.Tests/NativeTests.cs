@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -119,14 +120,49 @@ public class NativeTests
         Assert.False(ini.GetValueAsIntArray(B("player"), B("none"), 1, new int[1]));
         Assert.False(ini.GetValueAsFloatArray(B("none"), B("level"), 1, new float[1]));
 
+        Assert.True(ini.WriteStringValue(B("player"), B("rect"), B("1, 2 3,4")));
+        ARectI rect = new ARectI();
+        Assert.True(ini.GetValueAsIntRect(B("player"), B("rect"), ref rect));
+        Assert.Equal(new ARectI(1, 2, 3, 4), rect);
+
         Assert.True(ini.WriteIntValue(B("player"), B("level"), 9));
+        Assert.True(ini.WriteStringValue(B("player"), B("name"), new byte[] { 0xD6, 0xD0 }));
         string saved = Path.GetTempFileName();
         Assert.True(ini.Save(saved));
-        string text = File.ReadAllText(saved);
+        string text = File.ReadAllText(saved, Encoding.Latin1);
         Assert.StartsWith("; settings", text);
         Assert.Contains("[player]", text);
         Assert.Contains("level = 9", text);
+        // Code page 936 bytes are saved as they are.
+        Assert.Contains("name = \u00D6\u00D0", text);
         File.Delete(saved);
+    }
+
+    // Decimals are written and read with a point, whatever the machine's culture.
+    [Fact]
+    public void J07_J08_DecimalsKeepTheirPointInEveryCulture()
+    {
+        MountTestData();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            AIniFile ini = new AIniFile();
+            Assert.True(ini.Open(B("configs/game.ini")));
+            Assert.True(ini.WriteFloatValue(B("player"), B("speed"), 1.5f));
+            Assert.Equal("1.5", ini.GetValueAsString(B("player"), B("speed")).ToString());
+            Assert.Equal(1.5f, ini.GetValueAsFloat(B("player"), B("speed"), 0));
+
+            AScriptFile script = new AScriptFile();
+            Assert.True(script.Open(new AString("configs/numbers.txt", true)));
+            Assert.Equal(1.5f, script.GetNextTokenAsFloat(true));
+            Assert.Equal(2.5f, script.PeekNextTokenAsFloat(true));
+            Assert.Equal(2.5f, script.CurrentTokenAsFloat(true));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

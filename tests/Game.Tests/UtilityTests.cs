@@ -9,12 +9,28 @@ public class UtilityTests
         Assert.Equal(2, AString.StrLen(new byte[] { 0x61, 0x62, 0, 0x63 }));
         Assert.Equal(0, new AString("AB").CompareNoCase(new AString("ab").AnsiStr));
         Assert.Equal(-1, new AString("B").CompareNoCase(new AString("a").AnsiStr));
+        Assert.Equal("ab", new AString(new AString(), new AString("ab")).ToString());
+        Assert.Equal("", new AString().ToString());
+#pragma warning disable CS0618
+        Assert.Equal("ab", new AStringEx(new AStringEx("ab"), new AStringEx()).ToString());
+        Assert.Equal("", new AStringEx().ToString());
+#pragma warning restore CS0618
 
         ARectI rc = new ARectI(0, 0, 10, 10);
         Assert.True(rc.PtInRect(9, 9));
         Assert.False(rc.PtInRect(10, 0));
         rc.Deflate(2, 3);
         Assert.Equal(new ARectI(2, 3, 8, 7), rc);
+
+        FilterHelper filter = new FilterHelper();
+        filter.Init("bad,,evil");
+        Assert.Equal("so *** ****", filter.FilterString("so bad evil"));
+        Assert.False(ABase.isEmpty(new Named()));
+    }
+
+    class Named
+    {
+        public string name = "x";
     }
 
     [Fact]
