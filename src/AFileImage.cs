@@ -379,9 +379,8 @@ public class AFileImage : AFileBase
 	{
 		object obj;
 		bool b = ReadStructure(typeof(T), out obj);
-		// Casting a null result to a value-type T throws, so for a struct T a read at the end
-		// raises instead of returning false.
-		rtn = (T)obj;
+		// A failed read gives default(T), as a null result can't be cast to a value-type T.
+		rtn = obj == null ? default(T) : (T)obj;
 		return b;
 	}
 
@@ -389,7 +388,7 @@ public class AFileImage : AFileBase
 	{
 		object obj;
 		bool b = ReadStructureReflection(typeof(T), out obj);
-		rtn = (T)obj;
+		rtn = obj == null ? default(T) : (T)obj;
 		return b;
 	}
 
@@ -423,7 +422,11 @@ public class AFileImage : AFileBase
 			for (int i = 0; i < array.Length; ++i)
 			{
                 object elementValue;
-                ReadStructureReflection(elementType, out elementValue);
+                if (!ReadStructureReflection(elementType, out elementValue))
+                {
+                    obj = null;
+                    return false;
+                }
 				array.SetValue(elementValue, i);
 				// The element type must implement IComparable, otherwise the 'as' cast yields null
 				// and the call throws.
@@ -570,11 +573,13 @@ public class AFileImage : AFileBase
 		if (type.IsEnum)
 		{
 			System.Type baseType = System.Enum.GetUnderlyingType(type);
-			ReadStructure(baseType, out obj);
+			if (!ReadStructure(baseType, out obj))
+				return false;
 		}
 		else if (type.IsValueType || type == typeof(string))
 		{
-			ReadStructure(type, out obj);
+			if (!ReadStructure(type, out obj))
+				return false;
 		}
 		else if (type.IsArray)
 		{
@@ -609,7 +614,8 @@ public class AFileImage : AFileBase
 				}
 				else
 				{
-					ReadStructureReflection(f.FieldType, out o);
+					if (!ReadStructureReflection(f.FieldType, out o))
+						return false;
 					f.SetValue(obj, o);
 				}
 			}

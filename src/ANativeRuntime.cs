@@ -35,7 +35,10 @@ public static class ANativeRuntime
 
 	private static void InitEncodingConvertor()
 	{
-		exp_init_encodingConverter(WcsToMbsConverter, MbsToWcsConverter);
+		// The fields keep the delegates alive while the native library holds them.
+		wcToMbFunc = WcsToMbsConverter;
+		mbToWcFunc = MbsToWcsConverter;
+		exp_init_encodingConverter(wcToMbFunc, mbToWcFunc);
 	}
 
 	/// <summary>

@@ -283,12 +283,12 @@ public class CGame
         FileStream fs = null;
         try
         {
-            // Truncate requires an existing file; if it is missing the exception is swallowed and
-            // nothing is written.
-            fs = new FileStream( path, FileMode.Truncate, FileAccess.Write );
+            // Create makes the file when it is missing and empties it when it exists.
+            fs = new FileStream( path, FileMode.Create, FileAccess.Write );
         }
-        catch ( Exception )
+        catch ( Exception e )
         {
+            Debug.LogError( string.Format( "Failed to write: {0} {1}", path, e.Message ) );
         }
 
         if ( fs != null )

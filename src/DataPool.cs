@@ -509,19 +509,17 @@ public class DataPoolIterator {
     /// <summary>
     /// 获得数组迭代器
     /// </summary>
-    public DataPoolIterator array_begin() {
-        // The native call returns an element iterator handle, but the result is wrapped here as a
-        // member iterator.
+    public DataPoolElementIterator array_begin() {
         IntPtr ptr = DataPoolIterator_ArrayBegin(cobj);
-        return new DataPoolIterator(ptr);
+        return new DataPoolElementIterator(ptr);
     }
 
     /// <summary>
     /// 获得数组迭代器
     /// </summary>
-    public DataPoolIterator array_end() {
+    public DataPoolElementIterator array_end() {
         IntPtr ptr = DataPoolIterator_ArrayEnd(cobj);
-        return new DataPoolIterator(ptr);
+        return new DataPoolElementIterator(ptr);
     }
 
     /// <summary>
@@ -848,6 +846,7 @@ public class TestDataPool : MonoBehaviour {
         for (DataPoolIterator it = testPool.begin(), it_e = testPool.end(); it != it_e; it++) {
             Debug.Log(it.VariableName());
         }
+        testPool.Release();
     }
 
 
@@ -910,12 +909,14 @@ public class TestDataPool : MonoBehaviour {
             Debug.Log("== FindByKey ==");
         }
         varEquipmentEssence = poolEssence.FindByKey("essence", 12701);
-        // FindByKey returns null when the key is absent, and this line does not check for it.
-        Debug.Log(varEquipmentEssence.VariableName());
+        // FindByKey returns null when the key is absent.
+        if (varEquipmentEssence != null)
+            Debug.Log(varEquipmentEssence.VariableName());
 
         DataPoolVariable varSomeEssence = poolEssence.Query("loot_object_essence");
         Debug.Log(varSomeEssence.VariableName() + "[" + varSomeEssence.GetLength() + "]");
         EnumArray(varSomeEssence.array_begin(), varSomeEssence.array_end());
+        poolEssence.Release();
     }
 
 	// Use this for initialization

@@ -67,17 +67,18 @@ public class StartTests
     }
 
     [Fact]
-    public void J04_SepFilesAreReadAsUtf8AndWrittenOnlyWhenTheyExist()
+    public void J04_SepFilesAreReadAsUtf8AndWritten()
     {
         StartedGame.Ensure();
         CGame game = CGame.Instance;
         string path = Path.Combine(GameEngine.Instance.DataMgr.OuterDataFullPath, "sep.txt");
         File.Delete(path);
 
-        game.WriteSepFile("sep.txt", "lost");
-        Assert.False(File.Exists(path));
         Assert.Empty(game.LoadSepFile("sep.txt"));
         Assert.True(File.Exists(path));
+        File.Delete(path);
+        game.WriteSepFile("sep.txt", "a new file");
+        Assert.Equal("a new file", File.ReadAllText(path));
         game.WriteSepFile("sep.txt", "h\u00e9");
         Assert.Equal("h\u00e9", File.ReadAllText(path));
         File.WriteAllBytes(path, new byte[] { 0x61, 0xFF });
