@@ -151,8 +151,9 @@ namespace AssetBundleSystem
 
             var add = false;
             // add marks an object freshly read from the bundle. Only such objects go into the name
-            // cache, whose Add throws on a name already present.
-            if (null == obj && null != info.assetBundle)
+            // cache, whose Add throws on a name already present, so a kept bundle is read only for
+            // a name not cached yet.
+            if (null == obj && null != info.assetBundle && (null == info.assetNameToObj || !info.assetNameToObj.TryGetValue(assetName, out obj)))
             {
                 var abReq = info.assetBundle.LoadAssetAsync(assetName, type);
                 while (!abReq.isDone)
@@ -255,7 +256,7 @@ namespace AssetBundleSystem
                 return req;
 
             var add = false;
-            if (null == obj && null != info.assetBundle)
+            if (null == obj && null != info.assetBundle && (null == info.assetNameToObj || !info.assetNameToObj.TryGetValue(assetName, out obj)))
             {
                 obj = info.assetBundle.LoadAsset(assetName, type);
                 add = true;
@@ -413,6 +414,14 @@ namespace AssetBundleSystem
                 if (null == result.filesInPckFail)
                     result.filesInPckFail = new List<string>();
                 result.filesInPckFail.Add(fileInPck);
+                // A new info is never registered, so the dependencies bound to it are released here.
+                if (null == infoIn)
+                {
+                    var r = new AsyncResult();
+                    _mb.StartCoroutine(_CheckToRemoveAssetBundleInfosRecursiveCoroutine(info, r));
+                    while (!r.isDone)
+                        yield return null;
+                }
                 result.isDone = true;
                 Debug.LogWarningFormat("Failed to load asset bundle {0}", fileInPck);
                 yield break;
@@ -530,6 +539,13 @@ namespace AssetBundleSystem
             _filesInPckLocked.Add(fileInPck);
 
             var info = _GetAssetBundleInfo(fileInPck);
+            // A scene that failed to load, or was never loaded or already unloaded, has no info.
+            if (null == info)
+            {
+                req.isDone = true;
+                _filesInPckLocked.Remove(fileInPck);
+                yield break;
+            }
             // Early mode unloads the bundle at once and removes the info when no object is
             // counted. Otherwise the info goes only when nothing uses or depends on it.
             if (unloadMode == AssetBundleUnloadMode.Early)

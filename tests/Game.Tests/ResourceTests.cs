@@ -153,6 +153,10 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         LoadSceneAssetBundleAsyncRequest noScene = late.LoadSceneAssetBundleAsync("assets/art/Scene/map/none.unity");
         Step(4);
         Assert.True(async.obj is Material && scene.isDone && scene.filesInPckFail == null);
+        Assert.Same(async.obj, late.LoadAssetObject<Material>(Mat).obj);
+        LoadAssetObjAsyncRequest again = late.LoadAssetObjectAsync<Material>(Mat);
+        Step(2);
+        Assert.Same(async.obj, again.obj);
         Assert.Equal(new[] { "scene/map/none.unity.unity3d" }, noScene.filesInPckFail);
     }
 
@@ -188,6 +192,9 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
             Step(1);
         }
         Assert.Equal("-other/absent-other/nothing+mat", waiter.done);
+        UnloadSceneAssetBundleAsyncRequest unload = early.UnloadSceneAssetBundleAsync("assets/art/Scene/map/town.unity");
+        Step(1);
+        Assert.True(unload.isDone);
     }
 
     [Fact]
