@@ -37,14 +37,15 @@ public class AsyncResourcesLoadInfo : AsyncLoadInfo, INoKeyPoolObj
     public System.Type m_assetType;
     UnityEngine.Object m_asset;
     ResourceRequest m_request;
+    bool m_innerTried;
     public override UnityEngine.Object asset
     {
         get { return m_asset; }
         set { m_asset = value; }
     }
     /// <summary>
-    /// Falls back to an "inner/" prefix if no request is returned. Always returns true; the outcome
-    /// is carried in m_state.
+    /// Falls back to an "inner/" prefix if no request is returned; OnUpdate does the same when the
+    /// request finds no asset. Always returns true; the outcome is carried in m_state.
     /// </summary>
     public override bool DoLoad()
     {
@@ -58,8 +59,8 @@ public class AsyncResourcesLoadInfo : AsyncLoadInfo, INoKeyPoolObj
         return true;
     }
     /// <summary>
-    /// Returns true once finished, or when the load is not in progress. A missing asset ends as
-    /// e_invalid.
+    /// Returns true once finished, or when the load is not in progress. An asset missing under both
+    /// paths ends as e_invalid.
     /// </summary>
     public override bool OnUpdate()
     {
@@ -68,6 +69,12 @@ public class AsyncResourcesLoadInfo : AsyncLoadInfo, INoKeyPoolObj
             if (m_request.isDone)
             {
                 m_asset = m_request.asset;
+                if (m_asset == null && !m_innerTried)
+                {
+                    m_innerTried = true;
+                    m_request = Resources.LoadAsync(string.Format("inner/{0}", m_path), m_assetType);
+                    return false;
+                }
                 m_state = (m_asset != null ? LoadState.e_loaded : LoadState.e_invalid);
                 return true;
             }
@@ -80,6 +87,7 @@ public class AsyncResourcesLoadInfo : AsyncLoadInfo, INoKeyPoolObj
     {
         m_asset = null;
         m_request = null;
+        m_innerTried = false;
         m_assetType = null;
         base.reset();
     }

@@ -78,20 +78,21 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         AsyncLoadInfo low = loader.AsyncLoadResources<AudioClip>("tests/m1", ".mp3", LoadPriority.eLow);
         AsyncLoadInfo missing = loader.AsyncLoadResources<AudioClip>("tests/none", ".mp3", LoadPriority.eNormal);
         AsyncLoadInfo high = loader.AsyncLoadResources<AudioClip>("tests/m2", ".mp3", LoadPriority.eHigh);
+        AsyncLoadInfo inner = loader.AsyncLoadResources<AudioClip>("tests/deep", ".wav", LoadPriority.eLow);
         Assert.Same(low, loader.AsyncLoadResources<AudioClip>("Tests/M1", ".mp3", LoadPriority.eLow));
         Assert.Equal(2, low.m_refCount);
-        foreach (AsyncLoadInfo l in new[] { low, missing, high })
+        foreach (AsyncLoadInfo l in new[] { low, missing, high, inner })
             waiter.WaitforResource(queue, l);
 
         loader.OnUpdate();
         Assert.True(high.m_state == LoadState.e_loading && missing.m_state == LoadState.e_waiting);
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < 10; i++)
         {
             Step(1);
             loader.OnUpdate();
             queue.UpdateWaitResources();
         }
-        Assert.Equal("+m2-tests/none+m1", waiter.done);
+        Assert.Equal("+m2-tests/none+m1+deep", waiter.done);
         Assert.Same(high.asset, loader.GetCache("tests/m2"));
     }
 
