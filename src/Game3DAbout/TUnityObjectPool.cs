@@ -19,6 +19,8 @@ namespace Game3DAbout
         public T InstantiateObject(string path,string ext)
         {
             T tempO = ResourcesManager.Instance.LoadResource<T>(path, ext);
+            if (tempO == null)
+                return null;
 
             Queue<T> queue = null;
             // The loaded source asset is the pool key, so every path that loads to the same asset

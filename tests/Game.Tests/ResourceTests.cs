@@ -288,6 +288,7 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         pool.SetPoolSize(100);
 
         TUnityObjectPool<Material> mats = TUnityObjectPool<Material>.instance;
+        Assert.Null(mats.InstantiateObject("tests/none", ".mat"));
         Material m = mats.InstantiateObject("tests/rim", ".mat");
         mats.Recycle(m);
         Assert.Same(m, mats.InstantiateObject("tests/rim", ".mat"));
