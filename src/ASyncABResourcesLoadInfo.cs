@@ -58,6 +58,7 @@ public class ASyncABResourcesLoadInfo : AsyncLoadInfo,INoKeyPoolObj
         m_fileInPck = null;
         m_assetName = null;
         m_realPath = null;
+        loader = null;
         base.reset();
     }
 

@@ -145,6 +145,7 @@ public class GameObjectPool
     {
         m_oToMap.Clear();
         m_pool.Clear();
+        curCacheCount = 0;
         Object.Destroy(rootNode);
         rootNode = null;
     }

@@ -82,8 +82,9 @@ abstract class ResLoaderBase
                 _loadingList.AddLast(l);
             else
             {
-                // A failed start is neither pooled nor removed from the path map, so later
-                // requests for that path get this same info back.
+                // A failed start leaves the path map, so a later request for that path starts a
+                // fresh load; the info is not pooled, as its holders still use it.
+                _queryProcessingMap.Remove(l.m_path);
                 UnityEngine.Debug.LogError(string.Format("load asset failed ! path : {0}", l.m_path));
                 continue;
             }
