@@ -70,8 +70,7 @@ namespace Game3DAbout
         /// </summary>
         public void ReleaseCache()
         {
-            // Objects currently handed out are forgotten, so recycling them later destroys them;
-            // the count is not reset.
+            // Objects currently handed out are forgotten, so recycling them later destroys them.
             m_oToMap.Clear();
             foreach (var pair in m_cacheData)
             {
@@ -79,6 +78,7 @@ namespace Game3DAbout
                     UnityEngine.Object.Destroy(o);
             }
             m_cacheData.Clear();
+            curCacheCount = 0;
         }
     }
 }
