@@ -19,6 +19,8 @@ namespace Game3DAbout
         public T InstantiateObject(string path,string ext)
         {
             T tempO = ResourcesManager.Instance.LoadResource<T>(path, ext);
+            if (tempO == null)
+                return null;
 
             Queue<T> queue = null;
             // The loaded source asset is the pool key, so every path that loads to the same asset
@@ -68,8 +70,7 @@ namespace Game3DAbout
         /// </summary>
         public void ReleaseCache()
         {
-            // Objects currently handed out are forgotten, so recycling them later destroys them;
-            // the count is not reset.
+            // Objects currently handed out are forgotten, so recycling them later destroys them.
             m_oToMap.Clear();
             foreach (var pair in m_cacheData)
             {
@@ -77,6 +78,7 @@ namespace Game3DAbout
                     UnityEngine.Object.Destroy(o);
             }
             m_cacheData.Clear();
+            curCacheCount = 0;
         }
     }
 }

@@ -78,20 +78,21 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         AsyncLoadInfo low = loader.AsyncLoadResources<AudioClip>("tests/m1", ".mp3", LoadPriority.eLow);
         AsyncLoadInfo missing = loader.AsyncLoadResources<AudioClip>("tests/none", ".mp3", LoadPriority.eNormal);
         AsyncLoadInfo high = loader.AsyncLoadResources<AudioClip>("tests/m2", ".mp3", LoadPriority.eHigh);
+        AsyncLoadInfo inner = loader.AsyncLoadResources<AudioClip>("tests/deep", ".wav", LoadPriority.eLow);
         Assert.Same(low, loader.AsyncLoadResources<AudioClip>("Tests/M1", ".mp3", LoadPriority.eLow));
         Assert.Equal(2, low.m_refCount);
-        foreach (AsyncLoadInfo l in new[] { low, missing, high })
+        foreach (AsyncLoadInfo l in new[] { low, missing, high, inner })
             waiter.WaitforResource(queue, l);
 
         loader.OnUpdate();
         Assert.True(high.m_state == LoadState.e_loading && missing.m_state == LoadState.e_waiting);
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < 10; i++)
         {
             Step(1);
             loader.OnUpdate();
             queue.UpdateWaitResources();
         }
-        Assert.Equal("+m2-tests/none+m1", waiter.done);
+        Assert.Equal("+m2-tests/none+m1+deep", waiter.done);
         Assert.Same(high.asset, loader.GetCache("tests/m2"));
     }
 
@@ -153,6 +154,10 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         LoadSceneAssetBundleAsyncRequest noScene = late.LoadSceneAssetBundleAsync("assets/art/Scene/map/none.unity");
         Step(4);
         Assert.True(async.obj is Material && scene.isDone && scene.filesInPckFail == null);
+        Assert.Same(async.obj, late.LoadAssetObject<Material>(Mat).obj);
+        LoadAssetObjAsyncRequest again = late.LoadAssetObjectAsync<Material>(Mat);
+        Step(2);
+        Assert.Same(async.obj, again.obj);
         Assert.Equal(new[] { "scene/map/none.unity.unity3d" }, noScene.filesInPckFail);
     }
 
@@ -188,6 +193,9 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
             Step(1);
         }
         Assert.Equal("-other/absent-other/nothing+mat", waiter.done);
+        UnloadSceneAssetBundleAsyncRequest unload = early.UnloadSceneAssetBundleAsync("assets/art/Scene/map/town.unity");
+        Step(1);
+        Assert.True(unload.isDone);
     }
 
     [Fact]
@@ -280,6 +288,7 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         pool.SetPoolSize(100);
 
         TUnityObjectPool<Material> mats = TUnityObjectPool<Material>.instance;
+        Assert.Null(mats.InstantiateObject("tests/none", ".mat"));
         Material m = mats.InstantiateObject("tests/rim", ".mat");
         mats.Recycle(m);
         Assert.Same(m, mats.InstantiateObject("tests/rim", ".mat"));
