@@ -77,8 +77,8 @@ public static class CGamePathFinder
 
 	/// <summary>
 	/// Native callback. Each point is read at pt + i * sizeof(Pos2D); for example, with an 8-byte
-	/// Pos2D, point 3 is at pt+24. When len is 0 the array is not replaced, so way_points keeps the
-	/// previous path.
+	/// Pos2D, point 3 is at pt+24. When len is 0 the array is not replaced, so way_points stays the
+	/// null the search set.
 	/// </summary>
 	private static void CopyData(IntPtr pt, int len)
 	{
@@ -101,9 +101,8 @@ public static class CGamePathFinder
 	private static UnityEngine.Vector3[] way_points3;
 
 	/// <summary>
-	/// Returns way_points even when the native call reports failure, which can be the path from an
-	/// earlier search. Returns null only when no map is loaded, when no path was ever copied, or
-	/// when copying throws.
+	/// Returns the points this search copied, even when the native call reports failure. Returns
+	/// null when no map is loaded, when the search copied no points, or when copying throws.
 	/// </summary>
 	public static Pos2D[] FindPath(Pos2D from, Pos2D to, bool is4Owner)
 	{
@@ -112,6 +111,7 @@ public static class CGamePathFinder
 		bool stat = false;
 		try
 		{
+			way_points = null;
 			if (is4Owner)
 			{
 				stat = API_PathFinder_FindPath4Owner(from, to, CopyData);
@@ -136,6 +136,7 @@ public static class CGamePathFinder
 		bool stat = false;
 		try
 		{
+			way_points = null;
 			if (is4Owner)
 			{
 				// Only x and z are passed: the finder works on the ground plane and drops the
@@ -146,7 +147,7 @@ public static class CGamePathFinder
 			{
 				stat = API_PathFinder_FindPath(new Pos2D(from.x, from.z), new Pos2D(to.x, to.z), CopyData);
 			}
-			// way_points is still null only if no search has ever produced points.
+			// way_points is still null when this search copied no points.
 			if (way_points == null)
 				return null;
 			way_points3 = new UnityEngine.Vector3[way_points.Length];

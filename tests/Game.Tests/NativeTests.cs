@@ -335,6 +335,10 @@ public class NativeTests
         {
             Assert.True(CGamePathFinder.LinkCheck(new Vector3(path[i - 1].x, 0, path[i - 1].z), new Vector3(path[i].x, 0, path[i].z)));
         }
+        // A search into the wall finds nothing, not the path before it.
+        Assert.Null(CGamePathFinder.FindPath(new Pos2D(1, 3), new Pos2D(4.3f, 3), false));
+        Assert.NotNull(CGamePathFinder.FindPathV3(from, to, false));
+        Assert.Null(CGamePathFinder.FindPathV3(from, new Vector3(4.3f, 0, 3), false));
 
         // The gap is cell 66 (row 5, column 6); a wall or a closed door on its west edge blocks it.
         Vector3 west = new Vector3(3, 0, 0.3f), east = new Vector3(5, 0, 0.3f);
