@@ -55,9 +55,9 @@ public sealed class CGame_Timer : INoKeyPoolObj
 
 		// Scaled time: a velocity of 2 makes events and the end arrive twice as fast.
 		curTick += deltaTime * velocity;
-		// At most one event fires per Tick, so several events that fall due in the same frame run
-		// on successive Ticks.
-		if (timerEvents.Count > eventIndex && timerEvents[eventIndex].frame <= curTick)
+		// Every event that has fallen due fires in this Tick, in order of frame, so none is skipped
+		// when the timer then loops or ends.
+		while (timerEvents.Count > eventIndex && timerEvents[eventIndex].frame <= curTick)
 		{
 			timerEvents[eventIndex].OnTime();
 			eventIndex++;

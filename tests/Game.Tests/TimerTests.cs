@@ -12,18 +12,17 @@ public class TimerTests
     }
 
     [Fact]
-    public void EventsFireOnePerTickInTimeOrderAndTheEndedTimerGoesAtEndLateTick()
+    public void EventsFireInTimeOrder_AllThatFallDueInATick_AndTheEndedTimerGoesAtEndLateTick()
     {
         List<string> fired = new List<string>();
         CGame_TimerMgr mgr = CGame_TimerMgr.Instance;
-        int id = mgr.AddNewTimer(1f, new TimerEvent[] { new Mark(0.2f, "a", fired), new Mark(0.2f, "b", fired), new Mark(0.5f, "c", fired) });
+        int id = mgr.AddNewTimer(1f, new TimerEvent[] { new Mark(0.5f, "c", fired), new Mark(0.2f, "a", fired), new Mark(0.5f, "d", fired) });
 
         mgr.Tick(0.3f);
         Assert.Equal(new[] { "a" }, fired);
-        mgr.Tick(0.3f);
-        Assert.Equal(new[] { "a", "b" }, fired);
-        mgr.Tick(0.5f);
-        Assert.Equal(new[] { "a", "b", "c" }, fired);
+        // A long frame past the end: both events still due fire before the timer ends.
+        mgr.Tick(1f);
+        Assert.Equal(new[] { "a", "c", "d" }, fired);
 
         Assert.True(mgr.t_Query.ContainsKey(id));
         mgr.EndLateTick(0f);
