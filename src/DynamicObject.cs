@@ -50,10 +50,11 @@ public class MoveAgent
 
         Vector3 t1 = newPos - oriPos;
         Vector3 t2 = newPos - m_Dest;
-        // A dot product of zero or more means the step reached or passed the destination, so the
-        // position snaps to it. A zero-length step from the destination also ends the move.
+        // A positive dot product means the step passed the destination, and a step that lands on
+        // it reached it, so the position snaps to it. A zero-length step from the destination also
+        // ends the move; one from elsewhere (a paused frame or speed 0) leaves it moving.
         float result = Vector3.Dot(t1, t2);
-        if (result >= 0)
+        if (result > 0 || newPos == m_Dest)
         {
             m_isMoving = false;
             newPos = m_Dest;

@@ -124,6 +124,10 @@ public partial class WorldTests
         AssertNear(new Vector3(1.6f, 0, 2), man.gameObject.transform.position);
         // Run speed 6 over the base run speed 4.
         Assert.True(anim.IsPlaying("man_run") && anim["man_run"].speed == 1.5f);
+        // A paused frame moves nothing and the move goes on.
+        EngineHost.Step(0f);
+        Assert.True(man.isMoving);
+        AssertNear(new Vector3(1.6f, 0, 2), man.Position);
 
         // Reaches (2,0,2) on the second frame, snaps there, faces 180 and goes idle.
         man.StopMoveTo(new Vector3(2, 0, 2), 6, 180);
