@@ -359,6 +359,8 @@ public class NativeTests
         Assert.Null(CGamePathFinder.FindPath(new Pos2D(1, 3), new Pos2D(7, 3), false));
         Assert.True(CGamePathFinder.GetReachablePos(new Vector3(1, 0, 3), new Vector3(7, 0, 3), out Vector3 stop));
         Assert.Equal(7f, stop.x);
+        // The destination stays at the start's height.
+        Assert.Equal(new Vector3(1, 2, 9), CGame3DUtility.GetDestPos(new Vector3(1, 2, 3), 0, 6));
     }
 
     [Fact]
