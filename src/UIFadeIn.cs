@@ -11,6 +11,7 @@ public class UIFadeIn : MonoBehaviour
     {
         tweenAlpha      = gameObject.AddComponent<TweenAlpha>();
         tweenPosition   = gameObject.AddComponent<TweenPosition>();
+        cachePosition   = transform.localPosition;
         
         if( tweenAlpha != null )
         {

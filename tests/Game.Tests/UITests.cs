@@ -157,11 +157,12 @@ public class UITests : IDisposable
     public void J37_Tweens_FadeInRises_BubbleFadesLate_PopOvershoots_CloudTurns_NameAndFollowerTrack()
     {
         GameObject fade = Child(root, "fade", typeof(UISprite));
+        fade.transform.localPosition = new Vector3(5, 0, 0);
         fade.AddComponent<UIFadeIn>();
         UISprite fadeSprite = fade.GetComponent<UISprite>();
-        Assert.Equal((0f, new Vector3(0, -20, 0)), (fadeSprite.alpha, fade.transform.localPosition));
+        Assert.Equal((0f, new Vector3(5, -20, 0)), (fadeSprite.alpha, fade.transform.localPosition));
         Run(0.2f);
-        Assert.Equal((1f, Vector3.zero), (fadeSprite.alpha, fade.transform.localPosition));
+        Assert.Equal((1f, new Vector3(5, 0, 0)), (fadeSprite.alpha, fade.transform.localPosition));
 
         GameObject bubble = Child(root, "bubble", typeof(UIPanel));
         UIPanel panel = bubble.GetComponent<UIPanel>();
