@@ -105,7 +105,7 @@ public sealed class CGame_Timer : INoKeyPoolObj
 		{
 			timerEvents.AddRange(events);
 			// Events are sorted so Tick can scan them with a single index. insetEvt keeps this
-			// order for events added later.
+			// order among the events still to fire.
 			timerEvents.Sort();
 		}
 	}
@@ -137,12 +137,13 @@ public sealed class CGame_Timer : INoKeyPoolObj
 	#endregion
 
 	/// <summary>
-	/// Inserts after the last event whose frame is &lt;= evt.frame, so events with equal frames
-	/// keep the order they were added in.
+	/// Inserts among the events not yet fired, after the last whose frame is &lt;= evt.frame, so
+	/// events with equal frames keep the order they were added in and no fired event runs again.
+	/// An event earlier than all of them goes first and fires on the next Tick.
 	/// </summary>
 	void insetEvt(TimerEvent evt)
 	{
-		for (int i = timerEvents.Count - 1; i >= 0; --i)
+		for (int i = timerEvents.Count - 1; i >= eventIndex; --i)
 		{
 			if (timerEvents[i].frame <= evt.frame)
 			{
@@ -151,7 +152,7 @@ public sealed class CGame_Timer : INoKeyPoolObj
 			}
 		}
 
-		timerEvents.Insert(0, evt);
+		timerEvents.Insert(eventIndex, evt);
 	}
 
 	void ReleaseEvent()
