@@ -92,8 +92,8 @@ public class SfxTimerEvent : TimerEvent, INoKeyPoolObj
     public SfxTimerEvent() : base() { }
     public SfxTimerEvent(OutLivedSoundParam param, float time, Entity obj) : base(time) { this.param = param; entity = obj; }
     /// <summary>
-    /// This hides TimerEvent.id. The pool writes the allocated id into this field, and OnTime then
-    /// replaces it with the sound handle used by OnKilled.
+    /// This hides TimerEvent.id. It holds the sound handle that OnTime gets and OnKilled stops, and
+    /// stays 0 (no sound) until then; the pool writes its allocated id into TimerEvent.id.
     /// </summary>
     public new int id;
     public void Init(OutLivedSoundParam param, float time, Entity obj)
@@ -248,7 +248,7 @@ public class TimerEventPool
             sfx = new SfxTimerEvent();
         }
         sfx.Init(param, time, obj);
-        sfx.id = m_IDAllocer.AllocID();
+        ((TimerEvent)sfx).id = m_IDAllocer.AllocID();
         return sfx;
     }
 
