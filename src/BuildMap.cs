@@ -42,6 +42,9 @@ public class BuildMap : MonoBehaviour {
 	void OnEnable()
 	{
 		needMove = true;
+		if (Game3DAbout.CMainCamera.instance == null) {
+			return;
+		}
 		// The helper is moved to the current camera target, plus 5 up, before the target is
 		// swapped, so the view does not jump.
 		if (Game3DAbout.CMainCamera.instance.target != null) {
@@ -59,6 +62,9 @@ public class BuildMap : MonoBehaviour {
 	void OnDisable()
 	{
 		needMove = false;
+		if (Game3DAbout.CMainCamera.instance == null) {
+			return;
+		}
 		Game3DAbout.CMainCamera.instance.target = GameObject.FindGameObjectWithTag ("Player");
 		if (Game3DAbout.CMainCamera.instance != null) {
 			Game3DAbout.CMainCamera.instance.transform.Rotate(-8, 0, 0, Space.Self);
