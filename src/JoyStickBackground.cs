@@ -94,6 +94,10 @@ public class JoyStickBackground : MonoBehaviour {
 	
 	void OnDrag (Vector2 delta)
 	{
+		// Only the finger that pressed the stick drags it.
+		if (!mPressed || mTouchID != UICamera.currentTouchID) {
+			return;
+		}
 		Ray cam = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
 		float dist = 0f;
 		Vector3 tarpos  = cam.GetPoint(dist);
