@@ -55,8 +55,8 @@ public class SmoothRotater
 			// The step fraction is capped at 1 so a long frame cannot overshoot the target.
 			Quaternion to = Quaternion.Slerp (ori, m_turnTo,Mathf.Min(1, m_angleSpeed * deltaTime));
 														
-			// Compares raw Y angles, so 359 against 1 degree gives 358 and does not snap.
-			float diff = Mathf.Abs(ori.eulerAngles.y - m_turnTo.eulerAngles.y);
+			// Compares Y angles the short way round, so 359 against 1 degree gives 2.
+			float diff = Mathf.Abs(Mathf.DeltaAngle(ori.eulerAngles.y, m_turnTo.eulerAngles.y));
 			if (diff <= 1.0f)
 			{
 				to = m_turnTo;
