@@ -50,7 +50,7 @@ public class C3DMiniMapHolder : IAsyncObject
 
         parent = e;
         type = mini;
-        // Types with no path (none, door, wall, unknown) still start a load with an empty path.
+        // Types with no path (none, door, wall, unknown) start no load and return false.
         string path = string.Empty;
         switch( (E_MiniMap)mini )
         {
@@ -111,6 +111,9 @@ public class C3DMiniMapHolder : IAsyncObject
             default:
                 break;
         }
+
+        if (path == string.Empty)
+            return false;
 
         AsyncLoadInfo info = ResourcesManager.Instance.AsyncLoadGameObject(path, LoadPriority.eLow);
         WaitforResource( Singleton<AsyncObjectQueue>.instance,info);
