@@ -55,9 +55,9 @@ public sealed class CGame_Timer : INoKeyPoolObj
 
 		// Scaled time: a velocity of 2 makes events and the end arrive twice as fast.
 		curTick += deltaTime * velocity;
-		// At most one event fires per Tick, so several events that fall due in the same frame run
-		// on successive Ticks.
-		if (timerEvents.Count > eventIndex && timerEvents[eventIndex].frame <= curTick)
+		// Every event that has fallen due fires in this Tick, in order of frame, so none is skipped
+		// when the timer then loops or ends.
+		while (timerEvents.Count > eventIndex && timerEvents[eventIndex].frame <= curTick)
 		{
 			timerEvents[eventIndex].OnTime();
 			eventIndex++;
@@ -105,7 +105,7 @@ public sealed class CGame_Timer : INoKeyPoolObj
 		{
 			timerEvents.AddRange(events);
 			// Events are sorted so Tick can scan them with a single index. insetEvt keeps this
-			// order for events added later.
+			// order among the events still to fire.
 			timerEvents.Sort();
 		}
 	}
@@ -137,12 +137,13 @@ public sealed class CGame_Timer : INoKeyPoolObj
 	#endregion
 
 	/// <summary>
-	/// Inserts after the last event whose frame is &lt;= evt.frame, so events with equal frames
-	/// keep the order they were added in.
+	/// Inserts among the events not yet fired, after the last whose frame is &lt;= evt.frame, so
+	/// events with equal frames keep the order they were added in and no fired event runs again.
+	/// An event earlier than all of them goes first and fires on the next Tick.
 	/// </summary>
 	void insetEvt(TimerEvent evt)
 	{
-		for (int i = timerEvents.Count - 1; i >= 0; --i)
+		for (int i = timerEvents.Count - 1; i >= eventIndex; --i)
 		{
 			if (timerEvents[i].frame <= evt.frame)
 			{
@@ -151,7 +152,7 @@ public sealed class CGame_Timer : INoKeyPoolObj
 			}
 		}
 
-		timerEvents.Insert(0, evt);
+		timerEvents.Insert(eventIndex, evt);
 	}
 
 	void ReleaseEvent()
