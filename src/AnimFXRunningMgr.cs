@@ -91,10 +91,10 @@ public class AnimFXRunningMgr
         m_lateUpdateList.Clear();
 
         // End events run after the stops in this same pass. When immediate is true they are
-        // discarded without running.
+        // discarded without running, and so are those of displayers stopped and recycled above.
         foreach (KeyValuePair<int, CircleFXEventHandler> kv in m_EndEvent_Dic)
         {
-            if (m_EndEvent_Dic[kv.Key] != null && !immediate)
+            if (m_EndEvent_Dic[kv.Key] != null && !immediate && m_Dic.ContainsKey(kv.Key))
             {
                 m_EndEvent_Dic[kv.Key]();
             }

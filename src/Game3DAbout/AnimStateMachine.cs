@@ -515,8 +515,12 @@ namespace Game3DAbout
 				{
 					LimitLive(animStateProxy, 0.1f);
 					// Recycled only after PlayStateAnim, because pushAnim still reads this proxy
-					// from slot 0.
+					// from slot 0. When no state animation took its place, the slot is emptied.
 					PlayStateAnim(m_currentState);
+					if (m_currentAnim[0] == animStateProxy)
+					{
+						m_currentAnim[0] = null;
+					}
 					s_animPool.recycle(animStateProxy);
 				}
 			}

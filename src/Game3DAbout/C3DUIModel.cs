@@ -418,8 +418,9 @@ namespace Game3DAbout
         /// </summary>
         public override void reset()
         {
-            // Pending async loads are cancelled first so a late load cannot attach to a recycled
-            // object.
+            // Running effects end first, then pending async loads are cancelled so a late load
+            // cannot attach to a recycled object.
+            StopCurAnimSet(true);
             CancelAllWaitResources();
             UnloadWeapon();
             TakeBackPackOff();

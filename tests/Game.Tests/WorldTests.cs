@@ -85,6 +85,17 @@ public partial class WorldTests
         Assert.True(Vector3.Distance(expected, actual) < 0.001f, "expected " + expected + ", got " + actual);
     }
 
+    // The exceptions the game logged while run ran.
+    static List<string> Thrown(Action run)
+    {
+        var thrown = new List<string>();
+        Action<LogType, string> onLog = (type, text) => { if (type == LogType.Exception) thrown.Add(text); };
+        EngineHost.LogReceived += onLog;
+        run();
+        EngineHost.LogReceived -= onLog;
+        return thrown;
+    }
+
     [Fact]
     public void J27_ObjectManager_CreatesFindsAndDestroysEachKind()
     {
@@ -131,6 +142,11 @@ public partial class WorldTests
         AssertNear(new Vector3(2, 0, 2), man.Position);
         Assert.Equal(180f, man.gameObject.transform.eulerAngles.y, 3);
         Assert.True(anim.IsPlaying("man_stand") && !man.isMoving);
+
+        // An action that runs out in a state with no animation of its own leaves the body free.
+        man.ToState(CharStates.e_control);
+        man.PlayAnimation("attack01", 0.1f);
+        Assert.Empty(Thrown(() => Frames(32)));
         Objects.DestoryObj(91L);
     }
 
@@ -173,6 +189,14 @@ public partial class WorldTests
         Assert.True(sound.isPlaying && sound.clip.name == "hit");
         Frames(31);
         Assert.False(hit.activeSelf);
+
+        // A looping set stopped in the frame its timer ends does not play again.
+        int loop = man.PlayAnimSet("attack", 0.1f, true);
+        Frames(30);
+        man.StopAnimSet(loop);
+        EngineHost.Step(0.5f);
+        Frames(10);
+        Assert.Null(GameObject.Find("hit(Clone)"));
         Objects.DestoryObj(95L);
     }
 
