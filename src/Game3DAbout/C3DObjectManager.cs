@@ -33,10 +33,6 @@ namespace Game3DAbout
             public Quaternion rotation;
             public Entity owner;
             public bool needBreath;
-            /// <summary>
-            /// AddCache never assigns this, so replayed entries use the default enum value rather
-            /// than the priority the caller asked for.
-            /// </summary>
             public LoadPriority loadPriority;
         };
 
@@ -147,7 +143,7 @@ namespace Game3DAbout
             {
                 // The entity is returned and registered at once, but its GameObject only exists
                 // after the scene finishes loading.
-                AddCache(prefabPath, ref pos, ref rotation, c3dCharacter, true);
+                AddCache(prefabPath, ref pos, ref rotation, c3dCharacter, true, LoadPriority.eHigh);
             }
             else
             {
@@ -235,8 +231,8 @@ namespace Game3DAbout
         //创建一个死亡掉落物 
         public C3DDynamicObject CreateDeadBox(long logicID, string prefabPath, Vector3 pos, float angleY, bool isVisitable)
         {
-            // Dead boxes are tracked in their own dictionary; only DestoryDeadBox and ClearAll
-            // remove them.
+            // Dead boxes are tracked in their own dictionary; DestoryDeadBox, DestoryObj(Entity)
+            // and ClearAll remove them.
             C3DDynamicObject dynamicObject = CreateObject<C3DDynamicObject>(logicID, ObjectType.e_DeadBox, prefabPath, pos, angleY, LoadPriority.eNormal, false, isVisitable);
             if (dynamicObject != null)
             {
@@ -263,7 +259,7 @@ namespace Game3DAbout
             // visitability set.
             if (m_needCache)
             {
-                AddCache(prefabPath, ref pos, ref rotation, obj, needBreath);
+                AddCache(prefabPath, ref pos, ref rotation, obj, needBreath, loadPriority);
             }
             else
             {
@@ -385,8 +381,8 @@ namespace Game3DAbout
 
         private void CreateCache()
         {
-            // Runs in the order requests were queued. The queue is not cleared afterwards, so a
-            // second call would rebuild every entry.
+            // Runs in the order requests were queued. The queue is emptied afterwards, so a later
+            // scene load replays only what was queued during it.
             LinkedList<CreateCacheData>.Enumerator enumer = m_CacheData.GetEnumerator();
             while (enumer.MoveNext())
             {
@@ -400,14 +396,14 @@ namespace Game3DAbout
             // The enumerator is a struct obtained explicitly, which avoids the allocation a
             // foreach would make.
             enumer.Dispose();
-            
+            m_CacheData.Clear();
         }
 
         /// <summary>
         /// Loads are deferred for characters and dynamic objects alike; the Vector3 and Quaternion
         /// are passed by ref only to avoid copying.
         /// </summary>
-        protected void AddCache(string prefab, ref Vector3 pos, ref Quaternion rotation, Entity owner,bool needBreath)
+        protected void AddCache(string prefab, ref Vector3 pos, ref Quaternion rotation, Entity owner,bool needBreath, LoadPriority loadPriority)
         {
             CreateCacheData t = new CreateCacheData();
             t.prefabPath = prefab;
@@ -415,6 +411,7 @@ namespace Game3DAbout
             t.rotation = rotation;
             t.owner = owner;
             t.needBreath = needBreath;
+            t.loadPriority = loadPriority;
             m_CacheData.AddLast(t);
         }
 
@@ -449,9 +446,9 @@ namespace Game3DAbout
                 m_BuildingData.Remove(obj.m_logicID);
 
             }else if(key == (int)ObjectType.e_Pickup){
-                // Dead boxes fall through every branch and stay in m_DeadBoxData; use
-                // DestoryDeadBox(long) for them.
                 m_PickupData.Remove(obj.m_logicID);
+            }else if(key == (int)ObjectType.e_DeadBox){
+                m_DeadBoxData.Remove(obj.m_logicID);
             }
             
             // Recycled even when no dictionary held it, as for weapons and backpacks.

@@ -115,10 +115,33 @@ public partial class WorldTests
         Array.ForEach(new long[] { 81, 82, 85 }, Objects.DestoryObj);
         Objects.DestoryPickupObj(83);
         Objects.DestoryDeadBox(84);
+        Objects.DestoryObj(Objects.CreateDeadBox(86, Box, Vector3.zero, 0, true));
         Array.ForEach(all[5..], Objects.DestoryObj);
         Frames(1);
         Assert.All(all, e => Assert.Null(e.gameObject));
-        Assert.Null(Objects.GetObj(81) ?? Objects.GetDeadBox(84) ?? (Entity)Objects.GetChar(85));
+        Assert.Null(Objects.GetObj(81) ?? Objects.GetDeadBox(84) ?? Objects.GetDeadBox(86) ?? (Entity)Objects.GetChar(85));
+    }
+
+    [Fact]
+    public void J27_ObjectManager_BuildsWhatIsAskedForDuringASceneLoadOnce()
+    {
+        // As the game does before a scene: its objects and pools are released.
+        Action restore = KeepCamera(CMainCamera.instance);
+        GameSceneManager.instance.ClearScene();
+        GameSceneManager.instance.LoadScene("town", null);
+        C3DCharacter man = Objects.CreateCharacter(98, (int)ObjectType.e_Player, Man, Vector3.zero, 0, true, Set);
+        C3DDynamicObject box = Objects.CreateDeadBox(99, Box, Vector3.zero, 0, true);
+        MainPlayerController.Instance.SetMainPlayer(man);
+        Assert.Null(box.gameObject);
+        Frames(5);
+        Assert.True(man.isReady && box.isReady);
+        // The next scene, with nothing asked for while it loads, builds nothing again.
+        GameSceneManager.instance.LoadScene("town", null);
+        Frames(5);
+        Assert.Single(Calls("MiniMapManger.OnModel3DReady"), c => c[2] == box);
+        GameSceneManager.instance.ClearScene();
+        CMiniMapCamera.instance.target = null;
+        restore();
     }
 
     [Fact]
