@@ -499,8 +499,13 @@ namespace Game3DAbout
 
         public void UnloadWeapon()
         {
+            // A weapon asked for before the model loaded is only recorded; the record is dropped.
             if (m_mainWeapon == null)
+            {
+                _weaponData.prefabPath = null;
+                _weaponData.mount = null;
                 return;
+            }
 
             if (!m_waitingWeapon)
                 m_BinderMgr.UnBind(m_mainWeapon);
@@ -539,7 +544,11 @@ namespace Game3DAbout
         public void TakeBackPackOff()
         {
 			if( m_Backpack == null )
+			{
+				_backpackData.prefabPath = null;
+				_backpackData.mount = null;
 				return;
+			}
 			
 			if(!m_waitingBackpack)
 				m_BinderMgr.UnBind(m_Backpack);

@@ -47,12 +47,12 @@ namespace Game3DAbout
             for (int i = 0; i < baseRenders.Length; i++)
             {
                 SkinnedMeshRenderer render = baseRenders[i];
-                Transform[] bones = render.bones;
-                // With no switch renderer the base part is kept only in equip mode; otherwise it
-                // is left out of the merge.
+                Transform[] bones = render != null ? render.bones : null;
+                // With no switch renderer the base part is kept only in equip mode; otherwise, or
+                // when the slot has no base part, it is left out of the merge.
                 if (switchRenders[i] == null)
                 {
-                    if (!isEquipMode)
+                    if (!isEquipMode || render == null)
                         continue;
                 }
                 else
@@ -240,7 +240,10 @@ namespace Game3DAbout
                         }
                     }
                     switchRender.bones = transformList.ToArray();
-                    switchRender.rootBone = baseRender.rootBone;
+                    if (baseRender != null)
+                    {
+                        switchRender.rootBone = baseRender.rootBone;
+                    }
                 }
             }
         }

@@ -444,13 +444,13 @@ namespace Game3DAbout
 
             /// <summary>
             /// On a cache miss, it searches the whole hierarchy, including nodes that InitData
-            /// skipped, and caches any hit. _rootNode must be set, because after Reset a miss would
-            /// dereference null.
+            /// skipped, and caches any hit. With no root (before Init or after Reset) a miss gives
+            /// null.
             /// </summary>
             public Transform FindMountPoint(string name)
             {
                 Transform t = null;
-                if (m_Mounts.TryGetValue(name, out t) == false)
+                if (m_Mounts.TryGetValue(name, out t) == false && _rootNode != null)
                 {
                     t = ForceFindMountPos(name, _rootNode);
                     if (t != null)
@@ -483,13 +483,13 @@ namespace Game3DAbout
 
         /// <summary>
         /// A non-zero tag resolves the mount point on the bound entity registered under that tag,
-        /// not on this model.
+        /// not on this model. While there is no model, the root is null.
         /// </summary>
         public Transform GetMountPoint(string name, int tag, bool isRoot = false)
         {
             if (isRoot && name.Length == 0)
             {
-                return this.gameObject.transform;
+                return this.gameObject ? this.gameObject.transform : null;
             }
 
             if (tag != 0)

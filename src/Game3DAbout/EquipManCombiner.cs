@@ -96,6 +96,11 @@ namespace Game3DAbout
                 ResourcesManager.Instance.RecycleLoader(m_waittingDatas[idx].loadInfo);
                 m_waittingDatas[idx].loadInfo = null;
             }
+            // A part still waiting for the next flush goes back to the pool.
+            if (m_waittingDatas[idx].obj != null)
+            {
+                GameObjectPool.Instance.Recycle(m_waittingDatas[idx].obj);
+            }
 
             m_waittingDatas[idx] = WaitingData.defaultValue;
             m_waittingDatas[idx].prefab = prefabPath;
@@ -107,6 +112,8 @@ namespace Game3DAbout
 				go.SetActive(false);
 				go.transform.SetParent (m_ownerObject.transform);
 				m_waittingDatas [idx].obj = go;
+				// A load cancelled above no longer holds the flush back.
+				FlushReadyState();
 			}
 			else
 			{
@@ -123,9 +130,21 @@ namespace Game3DAbout
         public void PartOff(int idx, bool bCreateLimbs)
         {
             recycleEquip(idx);
+            // A load in flight for the slot is cancelled, and a part waiting for the flush goes
+            // back to the pool, so neither puts the part on again.
+            if (m_waittingDatas[idx].isLoading)
+            {
+                CancelWaitResources(m_waittingDatas[idx].loadInfo);
+                ResourcesManager.Instance.RecycleLoader(m_waittingDatas[idx].loadInfo);
+            }
+            if (m_waittingDatas[idx].obj != null)
+            {
+                GameObjectPool.Instance.Recycle(m_waittingDatas[idx].obj);
+            }
 
             m_waittingDatas[idx] = WaitingData.defaultValue;
             m_switchRenders[idx] = null;
+            FlushReadyState();
 
             m_modelDirty = true;
         }
@@ -199,16 +218,19 @@ namespace Game3DAbout
             {
                 // The first merge adds the combined renderer, clones the base material once and
                 // hides the base parts. Later merges free the previous combined mesh before
-                // rebuilding. m_baseRenders[0] must have been found.
+                // rebuilding. The material comes from the first base part found.
                 SkinnedMeshRenderer targetRender = m_ownerObject.GetComponent<SkinnedMeshRenderer>();
                 if (targetRender == null)
                 {
                     targetRender = m_ownerObject.AddComponent<SkinnedMeshRenderer>();
-                    targetRender.material = UnityEngine.Object.Instantiate(m_baseRenders[0].sharedMaterial);
+                    targetRender.material = UnityEngine.Object.Instantiate(Array.Find(m_baseRenders, r => r != null).sharedMaterial);
                     targetRender.material.name = m_ownerObject.name;
                     for (int i = 0; i < m_baseRenders.Length; ++i)
                     {
-                        m_baseRenders[i].gameObject.SetActive(false);
+                        if (m_baseRenders[i] != null)
+                        {
+                            m_baseRenders[i].gameObject.SetActive(false);
+                        }
                     }
                 }
                 else
@@ -240,15 +262,21 @@ namespace Game3DAbout
                         m_switchRenders[i] = m_waittingDatas[i].obj.GetComponentInChildren<SkinnedMeshRenderer>(true);
                     }
                     // An empty slot falls back to its base part; a filled slot shows the equipment
-                    // and hides the base part. Base renderers must exist for all four slots.
+                    // and hides the base part. A slot may have no base part.
                     if (m_switchRenders[i] == null)
                     {
-                        m_baseRenders[i].gameObject.SetActive(true);
+                        if (m_baseRenders[i] != null)
+                        {
+                            m_baseRenders[i].gameObject.SetActive(true);
+                        }
                     }
                     else
                     {
                         m_equipObject[i].SetActive(true);
-                        m_baseRenders[i].gameObject.SetActive(false);
+                        if (m_baseRenders[i] != null)
+                        {
+                            m_baseRenders[i].gameObject.SetActive(false);
+                        }
                     }
                     m_waittingDatas[i] = WaitingData.defaultValue;
                 }
@@ -291,6 +319,10 @@ namespace Game3DAbout
             for (int i = 0; i < m_equipObject.Length; ++i)
             {
                 recycleEquip(i);
+                if (m_waittingDatas[i].obj != null)
+                {
+                    GameObjectPool.Instance.Recycle(m_waittingDatas[i].obj);
+                }
             }
             SkinnedMeshRenderer combineRender = m_ownerObject.GetComponent<SkinnedMeshRenderer>();
             if (combineRender != null)

@@ -198,6 +198,67 @@ public partial class WorldTests
     }
 
     [Fact]
+    public void J29_Outfit_ChangesMadeBeforeThePartsArriveLeaveNoPartBehind()
+    {
+        C3DCharacter man = NewMan(90, Vector3.zero);
+        man.PutOnEquip((int)CharEquip.e_Torso, "models/test/equip", "coat");
+        Frames(3);
+        // The coat twice on the torso, and on the legs while a hood still loads for them.
+        man.PutOnEquip((int)CharEquip.e_Torso, "models/test/equip", "coat");
+        man.PutOnEquip((int)CharEquip.e_Torso, "models/test/equip", "coat");
+        man.PutOnEquip((int)CharEquip.e_Leg, "models/test/equip", "hood");
+        man.PutOnEquip((int)CharEquip.e_Leg, "models/test/equip", "coat");
+        Frames(3);
+        SkinnedMeshRenderer merged = man.gameObject.GetComponent<SkinnedMeshRenderer>();
+        Assert.Equal("feet_man_coat_man_coat_hair_combine", merged.sharedMesh.name);
+        Assert.Equal(2, Array.FindAll(man.gameObject.GetComponentsInChildren<Transform>(true), t => t.name == "man_coat(Clone)").Length);
+        // A cape taken off while it still loads stays off.
+        man.PutOnEquip((int)CharEquip.e_Feet, "models/test/equip", "cape");
+        man.PutOffEquip((int)CharEquip.e_Feet);
+        man.PutOffEquip((int)CharEquip.e_Leg);
+        Frames(3);
+        Assert.Equal("feet_legs_man_coat_hair_combine", merged.sharedMesh.name);
+        Assert.Null(man.gameObject.transform.Find("man_cape(Clone)"));
+        Objects.DestoryObj(90L);
+    }
+
+    [Fact]
+    public void J29_Outfit_AModelWithoutHair_TakesWhatWasAskedForWhileItLoaded()
+    {
+        C3DCharacter man = Objects.CreateCharacter(93, (int)ObjectType.e_Player, "models/test/bald/man", Vector3.zero, 0, true, NoClips);
+        Assert.Null(man.gameObject);
+        // Effects at its root or at a mount play unmounted meanwhile.
+        Assert.True(man.PlayGfx("gfx/hit", "", 0, Vector3.zero, Vector3.zero, 1, 0.05f, false) > 0);
+        Assert.True(man.PlayGfx("gfx/hit", "weapon", 0, Vector3.zero, Vector3.zero, 1, 0.05f, false) > 0);
+        // A weapon and a backpack taken off again before then are not put on.
+        man.HoldWeapon(Sword, "weapon", 2);
+        man.PutBackPackOn(Sword, "weapon");
+        man.UnloadWeapon();
+        man.TakeBackPackOff();
+        Frames(5);
+        Assert.Equal(0, man.gameObject.transform.Find("bip/weapon").childCount);
+
+        // A coat on the torso merges with the parts it has, and its UI copy shows it.
+        man.PutOnEquip((int)CharEquip.e_Torso, "models/test/equip", "coat");
+        Frames(3);
+        SkinnedMeshRenderer merged = man.gameObject.GetComponent<SkinnedMeshRenderer>();
+        Assert.Equal("feet_legs_man_coat_combine", merged.sharedMesh.name);
+        C3DUIModel ui = Objects.CreateUIModel(man);
+        Transform model = ui.gameObject.transform.GetChild(0);
+        Func<int> uiCoats = () => Array.FindAll(model.GetComponentsInChildren<SkinnedMeshRenderer>(), r => r.name == "man_coat(Clone)").Length;
+        Frames(2);
+        Assert.Equal(1, uiCoats());
+        // So does a coat on the head, where it has no part.
+        man.PutOnEquip((int)CharEquip.e_Hair, "models/test/equip", "coat");
+        ui.PutOnEquip((int)CharEquip.e_Hair, "models/test/equip", "coat");
+        Assert.Empty(Thrown(() => Frames(3)));
+        Assert.Equal("feet_legs_man_coat_man_coat_combine", merged.sharedMesh.name);
+        Assert.Equal(2, uiCoats());
+        Objects.DestoryObj(ui);
+        Objects.DestoryObj(93L);
+    }
+
+    [Fact]
     public void J30_AnimSet_PlaysItsClipThenItsGfxAndSoundOnTheTimer()
     {
         C3DCharacter man = NewMan(95, new Vector3(1, 0, 1));
