@@ -73,13 +73,17 @@ namespace Game3DAbout
                 // Vertex count is taken from the UV length, so the final UV array is sized by
                 // these counts.
                 totalVertex += render.sharedMesh.uv.Length;
-                // A part without a texture adds UVs but no atlas rect, so rects[i] and uvList[i]
-                // no longer match.
+                // A part without a texture gets a white one in the atlas, as it renders untextured,
+                // so rects[i] and uvList[i] stay matched.
                 if (render.material.mainTexture != null)
                 {
                     texs.Add(render.GetComponent<Renderer>().material.mainTexture as Texture2D);
                     totalWidth += render.GetComponent<Renderer>().material.mainTexture.width;
                     totalHeight += render.GetComponent<Renderer>().material.mainTexture.height;
+                }
+                else
+                {
+                    texs.Add(Texture2D.whiteTexture);
                 }
                 foreach (Transform bone in bones)//取得一个部位上面的骨骼 如：头发，眼睛上的骨骼
                 {
@@ -98,8 +102,16 @@ namespace Game3DAbout
             for (int i = 0; i < instanceList.Count; i++)
             {
                 // The cache key joins the submesh mesh names in reverse, e.g. meshes A, B give
-                // "B_A_combine"; the same parts in the same order share one result.
+                // "B_A_combine", and then the parts' own texture names the same way; the same
+                // parts in the same order with the same textures share one result.
                 name = string.Format("{0}_{1}", instanceList[i].mesh.name, name);
+            }
+            for (int i = 0; i < texs.Count; i++)
+            {
+                if (texs[i] != Texture2D.whiteTexture)
+                {
+                    name = string.Format("{0}_{1}", texs[i].name, name);
+                }
             }
             if (m_cacheData.ContainsKey(name))
             {

@@ -45,7 +45,7 @@ namespace Game3DAbout
 
 			// SetParent with worldPositionStays false keeps these values as local ones under the
 			// mount point.
-			attacher.gameObject.transform.position += offset;
+			attacher.gameObject.transform.position = offset;
 			attacher.gameObject.transform.rotation = q;
 			attacher.gameObject.transform.localScale = new Vector3(scale, scale, scale);
 			attacher.gameObject.transform.SetParent(container, false);

@@ -20,13 +20,13 @@ namespace Game3DAbout
 
 
         /// <summary>
-        /// Reading r.material makes Unity create a per-renderer instance. The new material takes
-        /// the current main texture before it is assigned.
+        /// Reads sharedMaterial, as reading r.material would make Unity create a per-renderer
+        /// instance. The new material takes the current main texture before it is assigned.
         /// </summary>
         static Material ChangeMaterial(Renderer r, Material newMat)
         {
-            Material oriMat = r.material;
-            newMat.mainTexture = r.material.mainTexture;
+            Material oriMat = r.sharedMaterial;
+            newMat.mainTexture = r.sharedMaterial.mainTexture;
             r.material = newMat;
             return oriMat;
         }
@@ -55,11 +55,14 @@ namespace Game3DAbout
             }
         }
 
+        /// <summary>
+        /// Each renderer gets its own copy of newMat, which takes that renderer's main texture.
+        /// </summary>
         public static void ChangeMaterial(RenderComponent rc, Material newMat)
         {
             foreach (var render in rc.m_renders)
             {
-                ChangeMaterial(render.m_render, newMat);
+                ChangeMaterial(render.m_render, UnityEngine.Object.Instantiate(newMat));
             }
         }
 
@@ -68,8 +71,8 @@ namespace Game3DAbout
 
         /// <summary>
         /// The normal map name is the main texture name up to its last '_' with "_n" added.
-        /// Example: "body_d" gives "models/tex/normal/body_n". A name with no '_' gives -1, and
-        /// Substring throws.
+        /// Example: "body_d" gives "models/tex/normal/body_n". A renderer whose texture name has no
+        /// '_' is skipped.
         /// </summary>
         public static void DoBumpedSpecular(RenderComponent rc)
         {
@@ -81,6 +84,10 @@ namespace Game3DAbout
                 string texName = r.material.mainTexture.name;
 
                 int rm_index = texName.LastIndexOf('_');
+                if (rm_index < 0)
+                {
+                    continue;
+                }
                 texName = texName.Substring(0, rm_index);
                 texName = string.Format("models/tex/normal/{0}_n", texName);
                 Texture2D tex = ResourcesManager.Instance.LoadResource<Texture2D>(texName, ".tga");

@@ -92,6 +92,9 @@ namespace UnityEngine
             this.height = height;
         }
 
+        // The engine's built-in small white texture, one shared object.
+        public static Texture2D whiteTexture { get; } = new Texture2D(4, 4) { name = "UnityWhite" };
+
         // Places the textures side by side, left to right, scaled down to fit maximumAtlasSize;
         // returns one rect per input in 0..1 atlas coordinates and takes the atlas size.
         public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize)
