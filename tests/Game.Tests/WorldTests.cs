@@ -85,6 +85,17 @@ public partial class WorldTests
         Assert.True(Vector3.Distance(expected, actual) < 0.001f, "expected " + expected + ", got " + actual);
     }
 
+    // The exceptions the game logged while run ran.
+    static List<string> Thrown(Action run)
+    {
+        var thrown = new List<string>();
+        Action<LogType, string> onLog = (type, text) => { if (type == LogType.Exception) thrown.Add(text); };
+        EngineHost.LogReceived += onLog;
+        run();
+        EngineHost.LogReceived -= onLog;
+        return thrown;
+    }
+
     [Fact]
     public void J27_ObjectManager_CreatesFindsAndDestroysEachKind()
     {
@@ -104,10 +115,33 @@ public partial class WorldTests
         Array.ForEach(new long[] { 81, 82, 85 }, Objects.DestoryObj);
         Objects.DestoryPickupObj(83);
         Objects.DestoryDeadBox(84);
+        Objects.DestoryObj(Objects.CreateDeadBox(86, Box, Vector3.zero, 0, true));
         Array.ForEach(all[5..], Objects.DestoryObj);
         Frames(1);
         Assert.All(all, e => Assert.Null(e.gameObject));
-        Assert.Null(Objects.GetObj(81) ?? Objects.GetDeadBox(84) ?? (Entity)Objects.GetChar(85));
+        Assert.Null(Objects.GetObj(81) ?? Objects.GetDeadBox(84) ?? Objects.GetDeadBox(86) ?? (Entity)Objects.GetChar(85));
+    }
+
+    [Fact]
+    public void J27_ObjectManager_BuildsWhatIsAskedForDuringASceneLoadOnce()
+    {
+        // As the game does before a scene: its objects and pools are released.
+        Action restore = KeepCamera(CMainCamera.instance);
+        GameSceneManager.instance.ClearScene();
+        GameSceneManager.instance.LoadScene("town", null);
+        C3DCharacter man = Objects.CreateCharacter(98, (int)ObjectType.e_Player, Man, Vector3.zero, 0, true, Set);
+        C3DDynamicObject box = Objects.CreateDeadBox(99, Box, Vector3.zero, 0, true);
+        MainPlayerController.Instance.SetMainPlayer(man);
+        Assert.Null(box.gameObject);
+        Frames(5);
+        Assert.True(man.isReady && box.isReady);
+        // The next scene, with nothing asked for while it loads, builds nothing again.
+        GameSceneManager.instance.LoadScene("town", null);
+        Frames(5);
+        Assert.Single(Calls("MiniMapManger.OnModel3DReady"), c => c[2] == box);
+        GameSceneManager.instance.ClearScene();
+        CMiniMapCamera.instance.target = null;
+        restore();
     }
 
     [Fact]
@@ -135,6 +169,11 @@ public partial class WorldTests
         AssertNear(new Vector3(2, 0, 2), man.Position);
         Assert.Equal(180f, man.gameObject.transform.eulerAngles.y, 3);
         Assert.True(anim.IsPlaying("man_stand") && !man.isMoving);
+
+        // An action that runs out in a state with no animation of its own leaves the body free.
+        man.ToState(CharStates.e_control);
+        man.PlayAnimation("attack01", 0.1f);
+        Assert.Empty(Thrown(() => Frames(32)));
         Objects.DestoryObj(91L);
     }
 
@@ -163,6 +202,67 @@ public partial class WorldTests
     }
 
     [Fact]
+    public void J29_Outfit_ChangesMadeBeforeThePartsArriveLeaveNoPartBehind()
+    {
+        C3DCharacter man = NewMan(90, Vector3.zero);
+        man.PutOnEquip((int)CharEquip.e_Torso, "models/test/equip", "coat");
+        Frames(3);
+        // The coat twice on the torso, and on the legs while a hood still loads for them.
+        man.PutOnEquip((int)CharEquip.e_Torso, "models/test/equip", "coat");
+        man.PutOnEquip((int)CharEquip.e_Torso, "models/test/equip", "coat");
+        man.PutOnEquip((int)CharEquip.e_Leg, "models/test/equip", "hood");
+        man.PutOnEquip((int)CharEquip.e_Leg, "models/test/equip", "coat");
+        Frames(3);
+        SkinnedMeshRenderer merged = man.gameObject.GetComponent<SkinnedMeshRenderer>();
+        Assert.Equal("feet_man_coat_man_coat_hair_combine", merged.sharedMesh.name);
+        Assert.Equal(2, Array.FindAll(man.gameObject.GetComponentsInChildren<Transform>(true), t => t.name == "man_coat(Clone)").Length);
+        // A cape taken off while it still loads stays off.
+        man.PutOnEquip((int)CharEquip.e_Feet, "models/test/equip", "cape");
+        man.PutOffEquip((int)CharEquip.e_Feet);
+        man.PutOffEquip((int)CharEquip.e_Leg);
+        Frames(3);
+        Assert.Equal("feet_legs_man_coat_hair_combine", merged.sharedMesh.name);
+        Assert.Null(man.gameObject.transform.Find("man_cape(Clone)"));
+        Objects.DestoryObj(90L);
+    }
+
+    [Fact]
+    public void J29_Outfit_AModelWithoutHair_TakesWhatWasAskedForWhileItLoaded()
+    {
+        C3DCharacter man = Objects.CreateCharacter(93, (int)ObjectType.e_Player, "models/test/bald/man", Vector3.zero, 0, true, NoClips);
+        Assert.Null(man.gameObject);
+        // Effects at its root or at a mount play unmounted meanwhile.
+        Assert.True(man.PlayGfx("gfx/hit", "", 0, Vector3.zero, Vector3.zero, 1, 0.05f, false) > 0);
+        Assert.True(man.PlayGfx("gfx/hit", "weapon", 0, Vector3.zero, Vector3.zero, 1, 0.05f, false) > 0);
+        // A weapon and a backpack taken off again before then are not put on.
+        man.HoldWeapon(Sword, "weapon", 2);
+        man.PutBackPackOn(Sword, "weapon");
+        man.UnloadWeapon();
+        man.TakeBackPackOff();
+        Frames(5);
+        Assert.Equal(0, man.gameObject.transform.Find("bip/weapon").childCount);
+
+        // A coat on the torso merges with the parts it has, and its UI copy shows it.
+        man.PutOnEquip((int)CharEquip.e_Torso, "models/test/equip", "coat");
+        Frames(3);
+        SkinnedMeshRenderer merged = man.gameObject.GetComponent<SkinnedMeshRenderer>();
+        Assert.Equal("feet_legs_man_coat_combine", merged.sharedMesh.name);
+        C3DUIModel ui = Objects.CreateUIModel(man);
+        Transform model = ui.gameObject.transform.GetChild(0);
+        Func<int> uiCoats = () => Array.FindAll(model.GetComponentsInChildren<SkinnedMeshRenderer>(), r => r.name == "man_coat(Clone)").Length;
+        Frames(2);
+        Assert.Equal(1, uiCoats());
+        // So does a coat on the head, where it has no part.
+        man.PutOnEquip((int)CharEquip.e_Hair, "models/test/equip", "coat");
+        ui.PutOnEquip((int)CharEquip.e_Hair, "models/test/equip", "coat");
+        Assert.Empty(Thrown(() => Frames(3)));
+        Assert.Equal("feet_legs_man_coat_man_coat_combine", merged.sharedMesh.name);
+        Assert.Equal(2, uiCoats());
+        Objects.DestoryObj(ui);
+        Objects.DestoryObj(93L);
+    }
+
+    [Fact]
     public void J30_AnimSet_PlaysItsClipThenItsGfxAndSoundOnTheTimer()
     {
         C3DCharacter man = NewMan(95, new Vector3(1, 0, 1));
@@ -177,6 +277,14 @@ public partial class WorldTests
         Assert.True(sound.isPlaying && sound.clip.name == "hit");
         Frames(31);
         Assert.False(hit.activeSelf);
+
+        // A looping set stopped in the frame its timer ends does not play again.
+        int loop = man.PlayAnimSet("attack", 0.1f, true);
+        Frames(30);
+        man.StopAnimSet(loop);
+        EngineHost.Step(0.5f);
+        Frames(10);
+        Assert.Null(GameObject.Find("hit(Clone)"));
         Objects.DestoryObj(95L);
     }
 
