@@ -88,21 +88,8 @@ namespace Game3DAbout
 
         public void PartOn(int idx, string prefabPath)
         {
-            // A newer request replaces an in-flight load for the same slot, so the stale load is
-            // cancelled and its loader is returned before the slot is reset.
-            if (m_waittingDatas[idx].isLoading)
-            {
-                CancelWaitResources(m_waittingDatas[idx].loadInfo);
-                ResourcesManager.Instance.RecycleLoader(m_waittingDatas[idx].loadInfo);
-                m_waittingDatas[idx].loadInfo = null;
-            }
-            // A part still waiting for the next flush goes back to the pool.
-            if (m_waittingDatas[idx].obj != null)
-            {
-                GameObjectPool.Instance.Recycle(m_waittingDatas[idx].obj);
-            }
-
-            m_waittingDatas[idx] = WaitingData.defaultValue;
+            // A newer request replaces what the slot still waits for.
+            recycleWaiting(idx);
             m_waittingDatas[idx].prefab = prefabPath;
 
 			GameObject go = GameObjectPool.Instance.Instantiate(prefabPath);
@@ -130,19 +117,8 @@ namespace Game3DAbout
         public void PartOff(int idx, bool bCreateLimbs)
         {
             recycleEquip(idx);
-            // A load in flight for the slot is cancelled, and a part waiting for the flush goes
-            // back to the pool, so neither puts the part on again.
-            if (m_waittingDatas[idx].isLoading)
-            {
-                CancelWaitResources(m_waittingDatas[idx].loadInfo);
-                ResourcesManager.Instance.RecycleLoader(m_waittingDatas[idx].loadInfo);
-            }
-            if (m_waittingDatas[idx].obj != null)
-            {
-                GameObjectPool.Instance.Recycle(m_waittingDatas[idx].obj);
-            }
-
-            m_waittingDatas[idx] = WaitingData.defaultValue;
+            // Nothing the slot still waits for puts the part on again.
+            recycleWaiting(idx);
             m_switchRenders[idx] = null;
             FlushReadyState();
 
@@ -291,6 +267,24 @@ namespace Game3DAbout
             }
 
             m_modelDirty = false;
+        }
+
+        /// <summary>
+        /// The stale load in flight for the slot is cancelled and its loader returned, a part
+        /// still waiting for the next flush goes back to the pool, and the slot is reset.
+        /// </summary>
+        void recycleWaiting(int idx)
+        {
+            if (m_waittingDatas[idx].isLoading)
+            {
+                CancelWaitResources(m_waittingDatas[idx].loadInfo);
+                ResourcesManager.Instance.RecycleLoader(m_waittingDatas[idx].loadInfo);
+            }
+            if (m_waittingDatas[idx].obj != null)
+            {
+                GameObjectPool.Instance.Recycle(m_waittingDatas[idx].obj);
+            }
+            m_waittingDatas[idx] = WaitingData.defaultValue;
         }
 
         void recycleEquip(int i)
