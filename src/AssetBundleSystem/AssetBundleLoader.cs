@@ -205,20 +205,20 @@ namespace AssetBundleSystem
             var info = _GetAssetBundleInfo(fileInPck);
             // obj must have come from a load of this same asset. Otherwise the lookup throws, and
             // an unknown pack throws on the null info.
-            var r = info.objToReferenceCount[obj];
+            var refCount = info.objToReferenceCount[obj];
             // At zero the entry is removed, and an empty map is set to null so the removal check
             // can see the pack is unused.
-            if (--r == 0)
+            if (--refCount == 0)
             {
                 info.objToReferenceCount.Remove(obj);
                 if (0 == info.objToReferenceCount.Count)
                     info.objToReferenceCount = null;
             }
             else
-                info.objToReferenceCount[obj] = r;
-            var r2 = new AsyncResult();
-            _mb.StartCoroutine(_CheckToRemoveAssetBundleInfosRecursiveCoroutine(info, r2));
-            while (!r2.isDone)
+                info.objToReferenceCount[obj] = refCount;
+            var r = new AsyncResult();
+            _mb.StartCoroutine(_CheckToRemoveAssetBundleInfosRecursiveCoroutine(info, r));
+            while (!r.isDone)
                 yield return null;
 
             req.isDone = true;
@@ -301,15 +301,15 @@ namespace AssetBundleSystem
             }
 
             var info = _GetAssetBundleInfo(fileInPck);
-            var r = info.objToReferenceCount[obj];
-            if (--r == 0)
+            var refCount = info.objToReferenceCount[obj];
+            if (--refCount == 0)
             {
                 info.objToReferenceCount.Remove(obj);
                 if (0 == info.objToReferenceCount.Count)
                     info.objToReferenceCount = null;
             }
             else
-                info.objToReferenceCount[obj] = r;
+                info.objToReferenceCount[obj] = refCount;
             var lockedFileInPck = _CheckToRemoveAssetBundleInfosRecursive(info);
             if (null != lockedFileInPck)
             {
@@ -669,14 +669,14 @@ namespace AssetBundleSystem
         /// Keeps both directions in step. infosDependOn lists the packs this one needs and
         /// infosSupplyTo lists the packs that need it, and empty sets are always kept as null.
         /// </summary>
-        private void _BindInfos(AssetBundleInfo info, AssetBundleInfo infoDepenOn)
+        private void _BindInfos(AssetBundleInfo info, AssetBundleInfo infoDependOn)
         {
             if (null == info.infosDependOn)
                 info.infosDependOn = new HashSet<AssetBundleInfo>();
-            if (null == infoDepenOn.infosSupplyTo)
-                infoDepenOn.infosSupplyTo = new HashSet<AssetBundleInfo>();
-            info.infosDependOn.Add(infoDepenOn);
-            infoDepenOn.infosSupplyTo.Add(info);
+            if (null == infoDependOn.infosSupplyTo)
+                infoDependOn.infosSupplyTo = new HashSet<AssetBundleInfo>();
+            info.infosDependOn.Add(infoDependOn);
+            infoDependOn.infosSupplyTo.Add(info);
         }
 
         /// <summary>
