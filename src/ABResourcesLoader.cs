@@ -7,8 +7,8 @@ class ABResourcesLoader : ResLoaderBase
 {
     public AssetBundleLoader m_abLoader;
 
-    private Dictionary<string, string> m_asyncPathToFilInPck = new Dictionary<string, string>();
-    private Dictionary<string,string> m_PathToFilInPck = new Dictionary<string,string>();
+    private Dictionary<string, string> m_asyncPathToFileInPck = new Dictionary<string, string>();
+    private Dictionary<string,string> m_PathToFileInPck = new Dictionary<string,string>();
 
     public ABResourcesLoader()
     {
@@ -40,16 +40,16 @@ class ABResourcesLoader : ResLoaderBase
         string assetName = ECUnityHelper.SplitFileName(path, true);
         string realPath = string.Format("assets/resources/{0}{1}", p, ext);
 
-        T a = (T)m_abLoader.LoadAssetObject<T>(realPath).obj;
-        if (a != null)
+        T asset = (T)m_abLoader.LoadAssetObject<T>(realPath).obj;
+        if (asset != null)
         {
-            m_cacheData.Add(p, a);
+            m_cacheData.Add(p, asset);
             // Objects map to the full asset path, not the cache key; UnloadResources relies on
             // that to find the bundle entry.
-            m_ObjToPath.Add(a, realPath);
-            m_PathToFilInPck.Add(realPath,fileInPck);
+            m_ObjToPath.Add(asset, realPath);
+            m_PathToFileInPck.Add(realPath,fileInPck);
         }
-        return a;
+        return asset;
     }
     /// <summary>
     /// 异步加载filePath路径的资源
@@ -107,7 +107,7 @@ class ABResourcesLoader : ResLoaderBase
         _queryProcessingMap.Add(p, loader);
         // Records that this path was loaded asynchronously so unloading uses the async unload
         // call; Add throws if the path was requested again after being cached and unloaded.
-        m_asyncPathToFilInPck.Add(loader.m_realPath, fileInPck);
+        m_asyncPathToFileInPck.Add(loader.m_realPath, fileInPck);
         return loader;
     }
     /// <summary>
@@ -119,16 +119,16 @@ class ABResourcesLoader : ResLoaderBase
         if (m_ObjToPath.ContainsKey(obj))
         {
             string path = m_ObjToPath[obj];
-            if (m_asyncPathToFilInPck.ContainsKey(path))
+            if (m_asyncPathToFileInPck.ContainsKey(path))
             {
                 // Both checks run, so a path in both maps is unloaded once per way it was loaded.
                 m_abLoader.UnloadAssetObjectAsync(path, obj);
-                m_asyncPathToFilInPck.Remove(path);
+                m_asyncPathToFileInPck.Remove(path);
             }
-            if (m_PathToFilInPck.ContainsKey(path))
+            if (m_PathToFileInPck.ContainsKey(path))
             {
                 m_abLoader.UnloadAssetObject(path, obj);
-                m_PathToFilInPck.Remove(path);
+                m_PathToFileInPck.Remove(path);
             }
             foreach (var pair in m_cacheData)
             {
@@ -159,15 +159,15 @@ class ABResourcesLoader : ResLoaderBase
         {
             var o = pair.Value;
             var key = m_ObjToPath[o];
-            if (m_asyncPathToFilInPck.ContainsKey(key))
+            if (m_asyncPathToFileInPck.ContainsKey(key))
             {
                 m_abLoader.UnloadAssetObjectAsync(key,o);
-                m_asyncPathToFilInPck.Remove(key);
+                m_asyncPathToFileInPck.Remove(key);
             }
-            else if(m_PathToFilInPck.ContainsKey(key))
+            else if(m_PathToFileInPck.ContainsKey(key))
             {
                 m_abLoader.UnloadAssetObject(key, o);
-                m_PathToFilInPck.Remove(key);
+                m_PathToFileInPck.Remove(key);
             }
         }
         m_cacheData.Clear();
@@ -177,10 +177,10 @@ class ABResourcesLoader : ResLoaderBase
 
     protected override void addToCache(AsyncLoadInfo loadinfo)
     {
-        ASyncABResourcesLoadInfo l = loadinfo as ASyncABResourcesLoadInfo;
+        ASyncABResourcesLoadInfo abLoadInfo = loadinfo as ASyncABResourcesLoadInfo;
         m_cacheData.Add(loadinfo.m_path, loadinfo.asset);
         // Mirrors the sync path: the cache is keyed by the lower-cased path, the reverse map by
         // the full asset path.
-        m_ObjToPath.Add(l.asset, l.m_realPath);
+        m_ObjToPath.Add(abLoadInfo.asset, abLoadInfo.m_realPath);
     }
 }

@@ -24,17 +24,17 @@ class ResourcesLoader : ResLoaderBase
         if (_queryProcessingMap.ContainsKey(path))
             return null;
 
-        T tempobj = Resources.Load<T>(path);
-        if (tempobj == null)
-            tempobj = Resources.Load<T>(string.Format("inner/{0}", path));
+        T asset = Resources.Load<T>(path);
+        if (asset == null)
+            asset = Resources.Load<T>(string.Format("inner/{0}", path));
 
-        if (tempobj != null)
+        if (asset != null)
         {
-            m_cacheData.Add(path, tempobj);
-            m_ObjToPath.Add(tempobj, path);
+            m_cacheData.Add(path, asset);
+            m_ObjToPath.Add(asset, path);
         }
 
-        return tempobj;
+        return asset;
     }
 
     /// <summary>
