@@ -14,9 +14,9 @@ public abstract class IAsyncObject
     public virtual void WaitforResource(AsyncObjectQueue theQueue, AsyncLoadInfo loadInfo)
     {
         int index = 0;
-        foreach (var de in m_waitResources)
+        foreach (var waiting in m_waitResources)
         {
-            if (de.m_loadPriority > loadInfo.m_loadPriority)
+            if (waiting.m_loadPriority > loadInfo.m_loadPriority)
                 break;
             index++;
         }
@@ -24,7 +24,7 @@ public abstract class IAsyncObject
         if (theQueue != null)
         {
             m_queue = theQueue;
-            theQueue.AddAyncObject(this);
+            theQueue.AddAsyncObject(this);
         }
         m_isReady = false;
     }
@@ -88,12 +88,12 @@ public class AsyncObjectQueue : Singleton<AsyncObjectQueue>
     LinkedList<IAsyncObject> m_asyncObjList = new LinkedList<IAsyncObject>();
 
 
-    public void AddAyncObject(IAsyncObject obj)
+    public void AddAsyncObject(IAsyncObject obj)
     {
         m_asyncObjList.AddLast(obj);
     }
 
-    public void RemoveAyncObject(IAsyncObject obj)
+    public void RemoveAsyncObject(IAsyncObject obj)
     {
         m_asyncObjList.Remove(obj);
     }
