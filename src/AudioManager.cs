@@ -20,7 +20,7 @@ public class AudioManager : MonoBehaviour
 
 	bool m_isMute = false;
 
-	const float MAX_3DSOUND_SQT_DISTANCE = 400f;
+	const float MAX_3DSOUND_SQR_DISTANCE = 400f;
 	const int MAX_3DSOUND_COUNT = 25;
 
 	int max3DSoundCnt = 20;
@@ -114,7 +114,7 @@ public class AudioManager : MonoBehaviour
 		sceneLoadingState = false;
 	}
 	// hand over the listener to an instance
-	public void SetLinster(GameObject go)
+	public void SetListener(GameObject go)
 	{
 		if (go == null)
 		{
@@ -176,7 +176,7 @@ public class AudioManager : MonoBehaviour
 
 
 		// This compares squared distance: 400 equals 20 units, whatever maxDistance is.
-		if (Vector3.SqrMagnitude(pos - _listener.transform.position) > MAX_3DSOUND_SQT_DISTANCE)
+		if (Vector3.SqrMagnitude(pos - _listener.transform.position) > MAX_3DSOUND_SQR_DISTANCE)
 		{
 			return 0;
 		}

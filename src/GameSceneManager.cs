@@ -64,7 +64,7 @@ public class GameSceneManager
     /// </summary>
     public void ClearScene()
     {
-		AudioManager.Instance.SetLinster(AudioManager.Instance.gameObject);
+		AudioManager.Instance.SetListener(AudioManager.Instance.gameObject);
         MainPlayerController.Instance.SetMainPlayer(null);
         C3DObjectManager.Instance.ClearAll();
         GameEngine.Instance.GfxMgr.ClearAll();
@@ -99,7 +99,7 @@ public class GameSceneManager
             player.gameObject.tag = "Player";
             CMainCamera.instance.LookAtImmidiate(player.gameObject);
             CMiniMapCamera.instance.LookAtImmidiate(player.gameObject);
-            AudioManager.Instance.SetLinster(player.gameObject);
+            AudioManager.Instance.SetListener(player.gameObject);
             yield return null;
         }
         if (_tellLuaSceneLoad != null)

@@ -231,7 +231,7 @@ public class ResourceTests : IClassFixture<ResourceTests.Placeholders>
         ResourcesManager.Instance.LoadGameObject("other/maincamera");
         GameObject go = new GameObject("listener");
         AudioListener own = AudioManager.Instance.GetComponent<AudioListener>();
-        AudioManager.Instance.SetLinster(go);
+        AudioManager.Instance.SetListener(go);
         Assert.False(own.enabled);
         GameSceneManager.instance.ClearScene();
         Assert.True(own.enabled && !go.GetComponent<AudioListener>().enabled);
