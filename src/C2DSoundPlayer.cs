@@ -91,8 +91,8 @@ public class C2DSoundPlayer : MonoBehaviour
 	public float	m_fadeoutTime = FADEOUT_TIME;
 	public float	m_playDelta = PLAY_DELTATIME;	// the delta for tow play
 	public float	m_maxVolume = MAX_VOLUME;
-	bool			m_isSwaping = false;
-	bool 			m_isStoping = false;
+	bool			m_isSwapping = false;
+	bool 			m_isStopping = false;
 	bool 			m_isPlaying = false;		// weather there is any sound playing
 	public bool		m_ambMode = false;
 
@@ -122,7 +122,7 @@ public class C2DSoundPlayer : MonoBehaviour
 			{
 				return ;
 			}
-			else if (m_isSwaping)
+			else if (m_isSwapping)
 			{
 				return ;
 			}
@@ -130,8 +130,8 @@ public class C2DSoundPlayer : MonoBehaviour
 		
 		m_nextSnd.Reset();
 		m_nextSnd.LoadRes(path);
-		m_isSwaping = true;
-		m_isStoping = false;
+		m_isSwapping = true;
+		m_isStopping = false;
 	}
 	
 	public void Stop(bool bFadeout)
@@ -140,12 +140,12 @@ public class C2DSoundPlayer : MonoBehaviour
 		m_nextSnd.Reset();
 		
 		// A fade-out keeps the sound going; OnUpdate stops it when the fade ends because
-		// m_isStoping is set.
+		// m_isStopping is set.
 		if (bFadeout)
 		{
 			m_currentSnd.m_currentState = Sound2D.State.e_fadeout;
 			m_currentSnd.m_fadeTime = m_fadeoutTime;
-			m_isStoping = true;
+			m_isStopping = true;
 		}
 		else
 		{
@@ -165,7 +165,7 @@ public class C2DSoundPlayer : MonoBehaviour
 		{
 			// load res failed
 			m_nextSnd.Reset();
-			m_isSwaping = false;
+			m_isSwapping = false;
 			return;
 		}
 		
@@ -194,7 +194,7 @@ public class C2DSoundPlayer : MonoBehaviour
 			m_currentSnd.m_fadeTime = m_fadeoutTime;
 		}
 		
-		m_isSwaping = false;
+		m_isSwapping = false;
 	}
 
 	private bool _isMute = false;
@@ -230,7 +230,7 @@ public class C2DSoundPlayer : MonoBehaviour
 	public void OnUpdate (float deltaTime)
 	{
 		// if there is any resource loading process, just update it	
-		if (m_isSwaping)
+		if (m_isSwapping)
 			UpdateResLoad();
 			
 		if (m_isPlaying)
@@ -280,10 +280,10 @@ public class C2DSoundPlayer : MonoBehaviour
 				if (m_currentSnd.m_fadingTime >= m_currentSnd.m_fadeTime)
 				{
 					m_audioSrc.Stop();
-					if (m_isStoping)
+					if (m_isStopping)
 					{
 						m_currentSnd.m_currentState = Sound2D.State.e_none;
-						m_isStoping = false;
+						m_isStopping = false;
 						m_isPlaying = false;
 					}
 					else
@@ -291,7 +291,7 @@ public class C2DSoundPlayer : MonoBehaviour
 						if (m_nextSnd.m_name != string.Empty)
 						{
 							m_isPlaying = false;
-							m_isSwaping = true;
+							m_isSwapping = true;
 						}
 						else
 						{

@@ -58,7 +58,7 @@ public class C3DSoundPlayer : MonoBehaviour
 		}
 	}
 
-	float suriveTime = 0;
+	float surviveTime = 0;
 	WaitAsyncAudioClip m_wait = new WaitAsyncAudioClip();
 	Transform _followTarget = null;
 	/// <summary>
@@ -67,7 +67,7 @@ public class C3DSoundPlayer : MonoBehaviour
 	/// </summary>
 	public bool OnUpdate(float deltaTime)
 	{
-		suriveTime += deltaTime;
+		surviveTime += deltaTime;
 		if (m_wait.state == LoadState.e_loaded)
 		{
 			if (audioSrc.clip == null)
@@ -78,7 +78,7 @@ public class C3DSoundPlayer : MonoBehaviour
 			}
 			// Ends on elapsed unscaled time from Init, including load time, rather than on the
 			// playback position.
-			if (!isLoop && suriveTime >= audioSrc.clip.length)
+			if (!isLoop && surviveTime >= audioSrc.clip.length)
 			{
 				ShutDown();
 				return true;
@@ -115,7 +115,7 @@ public class C3DSoundPlayer : MonoBehaviour
 		audioSrc.loop = false;
 		// A large time makes the next OnUpdate end the sound. Clearing loop lets this work for
 		// looping clips as well.
-		suriveTime = 9999;
+		surviveTime = 9999;
 	}
 
 
@@ -146,7 +146,7 @@ public class C3DSoundPlayer : MonoBehaviour
 		AsyncLoadInfo loadInfo = ResourcesManager.Instance.AsyncLoadResource<AudioClip>(sndName, ".wav", LoadPriority.eLow);
 		m_wait.WaitforResource(Singleton<AsyncObjectQueue>.instance, loadInfo);
 		m_wait.state = LoadState.e_loading;
-		suriveTime = 0;
+		surviveTime = 0;
 		return true;
 	}
 
