@@ -5,8 +5,8 @@ public class LRUcache{
 
 	private int vol;
 	private int used;
-	private int min_index_damage;
-	private ArrayList worker;
+	private int nextIndex;
+	private ArrayList elements;
 	float initial;
 	float accelerate;
 	float life;
@@ -16,14 +16,14 @@ public class LRUcache{
 	/// </summary>
 	public LRUcache(ArrayList queue, int cap) {
 		vol = cap;
-		min_index_damage = 0;
+		nextIndex = 0;
 		used = 0;
-		worker = new ArrayList();
+		elements = new ArrayList();
 		life = 0.5f;
 		initial = 220.0f;
 		accelerate = -80.0f;
 		for( int i = 0; i < queue.Count; i++) {
-			worker.Add(new Element(queue[i] as Transform));
+			elements.Add(new Element(queue[i] as Transform));
 		}
 	}
 	public int Used {
@@ -45,10 +45,10 @@ public class LRUcache{
 
 	public void insert(Vector3 Pos, Vector3 scaleStart, Vector3 scaleEnd, int damage, Color color, float time) {
 		// 如果达到容量，从头开始复用
-		if (min_index_damage >= vol) {
-			min_index_damage = 0;
+		if (nextIndex >= vol) {
+			nextIndex = 0;
 		}
-		Element element = worker[min_index_damage] as Element;
+		Element element = elements[nextIndex] as Element;
 		// 如果这个元素是无效的， used++
 		if (element.Time < 0f) {
 			used++;
@@ -69,15 +69,15 @@ public class LRUcache{
 		element.Own.localScale = scaleStart;
 		TweenScale.Begin(element.Own.gameObject, time, scaleEnd);
 		TweenPosition.Begin(element.Own.gameObject, 0.50f, new Vector3(element.Own.localPosition.x+10f,element.Own.localPosition.y+50f,element.Own.localPosition.z));
-		min_index_damage++;
+		nextIndex++;
 	}
 
 	public void insert(Vector3 Pos, Vector3 scaleStart, Vector3 scaleEnd, string text, Color color, int typ, float time) {
 		// 如果达到容量，从头开始复用
-		if (min_index_damage >= vol) {
-			min_index_damage = 0;
+		if (nextIndex >= vol) {
+			nextIndex = 0;
 		}
-		Element element = worker[min_index_damage] as Element;
+		Element element = elements[nextIndex] as Element;
 		// 如果这个元素是无效的， used++
 		if (element.Time < 0f) {
 			used++;
@@ -94,7 +94,7 @@ public class LRUcache{
 		element.Own.localScale = scaleStart;
 		TweenScale.Begin(element.Own.gameObject, time, scaleEnd);
 		TweenPosition.Begin(element.Own.gameObject, 0.50f, new Vector3(element.Own.localPosition.x+10f,element.Own.localPosition.y+50f,element.Own.localPosition.z));
-		min_index_damage++;
+		nextIndex++;
 	}
 
 	private void updatePosition(Element p) {
@@ -105,8 +105,8 @@ public class LRUcache{
 	}
 
 	public void update() {
-		for(int i = 0; i < worker.Count; i++) {
-			Element element = worker[i] as Element;
+		for(int i = 0; i < elements.Count; i++) {
+			Element element = elements[i] as Element;
 			if (element.Time > -1f) {
 				if (element.Duration < life) {
 					float cur = Time.realtimeSinceStartup;
