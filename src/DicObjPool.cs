@@ -60,12 +60,12 @@ public class DicObjPool<KEY> : IPoolGCInterface
         var iter = m_data.GetEnumerator();
         while (iter.MoveNext())
         {
-            var iter1 = iter.Current.Value.GetEnumerator();
-            while (iter1.MoveNext())
+            var objIter = iter.Current.Value.GetEnumerator();
+            while (objIter.MoveNext())
             {
-                iter1.Current.destory();
+                objIter.Current.destory();
             }
-            iter1.Dispose();
+            objIter.Dispose();
             iter.Current.Value.Clear();
         }
         iter.Dispose();

@@ -50,12 +50,12 @@ public class ObjArrayPool : IPoolGCInterface
 
         for (int i = 0; i < m_data.Length; ++i)
         {
-            var iter1 = m_data[i].GetEnumerator();
-            while (iter1.MoveNext())
+            var objIter = m_data[i].GetEnumerator();
+            while (objIter.MoveNext())
             {
-                iter1.Current.destory();
+                objIter.Current.destory();
             }
-            iter1.Dispose();
+            objIter.Dispose();
             // Lists are emptied but kept, so the pool stays usable after gc.
             m_data[i].Clear();
         }
