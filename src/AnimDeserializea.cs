@@ -98,8 +98,8 @@ public static class AnimDeserializea
                 {
                     // '#' stands in for a space, since spaces separate tokens. Example: "HH=A#B"
                     // gives "A B".
-                    string strParant = strValue.Replace('#', ' ');
-                    param.parentName = strParant;
+                    string strParent = strValue.Replace('#', ' ');
+                    param.parentName = strParent;
                     break;
                 }
             case "POS":
@@ -153,10 +153,10 @@ public static class AnimDeserializea
 
             case "TIME":
                 {
-                    float legth;
-                    if (float.TryParse(strValue, out legth))
+                    float length;
+                    if (float.TryParse(strValue, out length))
                     {
-                        param.length = legth;
+                        param.length = length;
                     }
                     else
                     {
@@ -193,11 +193,11 @@ public static class AnimDeserializea
                 }
             case "END":
                 {
-                    int eventType;
-                    if (int.TryParse(strValue, out eventType))
+                    int endValue;
+                    if (int.TryParse(strValue, out endValue))
                     {
                         // Only 0 clears bAnmScope. Any other integer leaves it true.
-                        if (eventType == 0)
+                        if (endValue == 0)
                         {
                             param.bAnmScope = false;
                         }
@@ -211,11 +211,11 @@ public static class AnimDeserializea
                 }
             case "STATIC":
                 {
-                    int eventType;
-                    if (int.TryParse(strValue, out eventType))
+                    int staticValue;
+                    if (int.TryParse(strValue, out staticValue))
                     {
                         // Only 1 sets the flag. Other integers leave it false.
-                        if (eventType == 1)
+                        if (staticValue == 1)
                         {
                             param.isStatic = true;
                         }

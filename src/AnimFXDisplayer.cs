@@ -128,28 +128,28 @@ public class AnimFXDisplayer : INoKeyPoolObj
     /// </summary>
     private static float GetLongestTime(AnimSet set)
     {
-        float t1 = 0f;
+        float longest = 0f;
         for (int i = 0; i < set.gfx_list.Length; i++)
         {
             if (set.gfx_list[i].param.inf)
             {
                 return -1f;
             }
-            if (t1 < set.gfx_list[i].time + set.gfx_list[i].param.length)
+            if (longest < set.gfx_list[i].time + set.gfx_list[i].param.length)
             {
-                t1 = set.gfx_list[i].time + set.gfx_list[i].param.length;
+                longest = set.gfx_list[i].time + set.gfx_list[i].param.length;
             }
         }
 
         for (int j = 0; j < set.sfx_list.Length; j++)
         {
-            if (t1 < set.sfx_list[j].time)
+            if (longest < set.sfx_list[j].time)
             {
-                t1 = set.sfx_list[j].time;
+                longest = set.sfx_list[j].time;
             }
         }
 
-        return t1;
+        return longest;
     }
 
     public void destory()

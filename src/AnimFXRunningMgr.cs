@@ -79,11 +79,11 @@ public class AnimFXRunningMgr
         {
             if (m_Dic.ContainsKey(id))
             {
-                AnimFXDisplayer animFxDispldyer = m_Dic[id];
-                if (animFxDispldyer.animName != string.Empty)
+                AnimFXDisplayer displayer = m_Dic[id];
+                if (displayer.animName != string.Empty)
                 {
                     // The body animation is stopped before the effect timer ends.
-                    this.owner.StopAnimation(animFxDispldyer.animName);
+                    this.owner.StopAnimation(displayer.animName);
                 }
                 m_Dic[id].EndAnimFX();
             }

@@ -60,49 +60,48 @@ public class AnimSetMgr
 	/// other funcs are dropped. Dictionary.Add throws on a repeated name, so names must be unique
 	/// and this must not run twice without Release.
 	/// </summary>
-	public void Convet2StaticData()
+	public void Convert2StaticData()
 	{
-		float realtimeSinceStartup = Time.realtimeSinceStartup;
-		DataPoolVariable dataPoolVariable = anim_DataPool.Query("animset");
-		List<GfxData> list = new List<GfxData>();
-		List<SfxData> list2 = new List<SfxData>();
-		for (int i = 0; i < dataPoolVariable.GetLength(); i++)
+		DataPoolVariable animSets = anim_DataPool.Query("animset");
+		List<GfxData> gfxList = new List<GfxData>();
+		List<SfxData> sfxList = new List<SfxData>();
+		for (int i = 0; i < animSets.GetLength(); i++)
 		{
-			for (int j = 0; j < dataPoolVariable[i]["anim"].GetLength(); j++)
+			for (int j = 0; j < animSets[i]["anim"].GetLength(); j++)
 			{
-				DataPoolVariable dataPoolVariable2 = dataPoolVariable[i]["anim"][j];
-				if (dataPoolVariable2["func"].ToString() == "PlayGfx")
+				DataPoolVariable animEvent = animSets[i]["anim"][j];
+				if (animEvent["func"].ToString() == "PlayGfx")
 				{
-					GfxData item = new GfxData
+					GfxData gfx = new GfxData
 					{
-						data = dataPoolVariable2["param"].ToString(),
-						time = dataPoolVariable2["time"].ToFloat(),
-						param = AnimDeserializea.GetGFXParamFromString(dataPoolVariable2["param"].ToString())
+						data = animEvent["param"].ToString(),
+						time = animEvent["time"].ToFloat(),
+						param = AnimDeserializea.GetGFXParamFromString(animEvent["param"].ToString())
 					};
-					list.Add(item);
+					gfxList.Add(gfx);
 				}
-				else if (dataPoolVariable2["func"].ToString() == "PlaySound")
+				else if (animEvent["func"].ToString() == "PlaySound")
 				{
-					SfxData item2 = new SfxData
+					SfxData sfx = new SfxData
 					{
-						data = dataPoolVariable2["param"].ToString(),
-						time = dataPoolVariable2["time"].ToFloat(),
-						param = AnimDeserializea.GetSoundParamFromString(dataPoolVariable2["param"].ToString())
+						data = animEvent["param"].ToString(),
+						time = animEvent["time"].ToFloat(),
+						param = AnimDeserializea.GetSoundParamFromString(animEvent["param"].ToString())
 					};
-					list2.Add(item2);
+					sfxList.Add(sfx);
 				}
 			}
 			AnimSet animSet = new AnimSet
 			{
-				name = dataPoolVariable[i]["name"].ToString(),
-				anim = dataPoolVariable[i]["anim_name"].ToString(),
-				gfx_list = list.ToArray(),
-				sfx_list = list2.ToArray()
+				name = animSets[i]["name"].ToString(),
+				anim = animSets[i]["anim_name"].ToString(),
+				gfx_list = gfxList.ToArray(),
+				sfx_list = sfxList.ToArray()
 			};
 			// The two lists are reused for every entry. ToArray has already copied them, and
 			// clearing keeps the next set from inheriting these events.
-			list.Clear();
-			list2.Clear();
+			gfxList.Clear();
+			sfxList.Clear();
 			anim_name_Dic.Add(animSet.name, animSet);
 		}
 	}

@@ -71,8 +71,8 @@ public class DataAnimEvent {
             // and skipped, so the result can be shorter than the array.
             for (int i = 0; i != var.GetLength(); ++i)
             {
-                var _var = var[i];
-                if (!_var.IsValid())
+                var entry = var[i];
+                if (!entry.IsValid())
                 {
                     UnityEngine.Debug.LogWarning("Animation Event Data pool load Error: " + animclipName + " Var Is Not Vaild");
                     continue;
@@ -81,9 +81,9 @@ public class DataAnimEvent {
                 AnimationEvent animationEvent = new AnimationEvent();
                 // Each event takes its function name from "func", its string parameter from
                 // "param" and its time from "time". ToString copies the text out of native memory.
-                animationEvent.functionName = _var["func"].ToString();
-                animationEvent.stringParameter = _var["param"].ToString();
-                animationEvent.time = _var["time"].ToFloat();
+                animationEvent.functionName = entry["func"].ToString();
+                animationEvent.stringParameter = entry["param"].ToString();
+                animationEvent.time = entry["time"].ToFloat();
                 animationEvents.Add(animationEvent);
             }
             return animationEvents.ToArray();

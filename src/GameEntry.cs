@@ -208,7 +208,7 @@ public class GameEntry : MonoBehaviour
         // 初始化动画集
         if (GameEngine.Instance.Anim_SetMgr.Init())
         {
-            GameEngine.Instance.Anim_SetMgr.Convet2StaticData();
+            GameEngine.Instance.Anim_SetMgr.Convert2StaticData();
         }
 
         GameEngine.Instance.CreateMainCamera();

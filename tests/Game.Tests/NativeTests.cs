@@ -327,7 +327,7 @@ public class NativeTests
         AnimSetMgr mgr = AnimSetMgr.Instance;
         mgr.Release();
         Assert.True(mgr.Init());
-        mgr.Convet2StaticData();
+        mgr.Convert2StaticData();
 
         AnimSet attack = mgr.anim_name_Dic["hero_attack"];
         Assert.Equal("attack01", attack.anim);
