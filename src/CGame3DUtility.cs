@@ -15,8 +15,7 @@ public static class CGame3DUtility {
         // The straight-line target is clamped by the path finder to a reachable point; validDest
         // starts as dest in case the call leaves it unchanged.
         CGamePathFinder.GetReachablePos(from, dest,out validDest);
-        dest = validDest;
-        return dest;
+        return validDest;
 
     }
 }

@@ -48,13 +48,13 @@ public class MoveAgent
         // unit.
         Vector3 newPos = oriPos + (m_Dest - oriPos).normalized * m_speed * deltaTime;
 
-        Vector3 t1 = newPos - oriPos;
-        Vector3 t2 = newPos - m_Dest;
+        Vector3 step = newPos - oriPos;
+        Vector3 pastDest = newPos - m_Dest;
         // A positive dot product means the step passed the destination, and a step that lands on
         // it reached it, so the position snaps to it. A zero-length step from the destination also
         // ends the move; one from elsewhere (a paused frame or speed 0) leaves it moving.
-        float result = Vector3.Dot(t1, t2);
-        if (result > 0 || newPos == m_Dest)
+        float dot = Vector3.Dot(step, pastDest);
+        if (dot > 0 || newPos == m_Dest)
         {
             m_isMoving = false;
             newPos = m_Dest;

@@ -71,21 +71,21 @@ public class MainPlayerController
         Vector3 myPos = m_3DChar.Position;
         Vector3 dest = myPos + offset * speed;
         Vector3 newDest;
-        Vector3 middlePos;
-        Vector3 middlePos2 = dest;
-        Vector3 middlePos3;
-        if (!CGamePathFinder.GetReachablePos(myPos, dest, out newDest,out middlePos,out middlePos3))
+        Vector3 stopLeftTop;
+        Vector3 result = dest;
+        Vector3 stopRightBottom;
+        if (!CGamePathFinder.GetReachablePos(myPos, dest, out newDest,out stopLeftTop,out stopRightBottom))
         {
             float dis = Vector3.SqrMagnitude(newDest - myPos);
             if (dis > CharacterConst.MOVE_STOP_DISTANCE)
             {
                 return newDest;
             }
-            Vector3 newDir = middlePos;
-            Vector3 newDir2 = middlePos;
-            newDir.x = middlePos3.x;
-            newDir2.z = middlePos3.z;
-            Vector3 tempDir = (newDir - middlePos);
+            Vector3 newDir = stopLeftTop;
+            Vector3 newDir2 = stopLeftTop;
+            newDir.x = stopRightBottom.x;
+            newDir2.z = stopRightBottom.z;
+            Vector3 tempDir = (newDir - stopLeftTop);
             Vector3 offsetNormal = offset;
             float offsetScalar = Vector3.Dot(tempDir, offsetNormal);
             offsetNormal = tempDir;
@@ -97,7 +97,7 @@ public class MainPlayerController
             offsetNormal.y = 0.0f;
             offsetNormal.Normalize();
             dest = myPos + offsetNormal * speed;
-            middlePos2 = dest;
+            result = dest;
             if (!CGamePathFinder.GetReachablePos(myPos, dest, out newDest))
             {
                 dis = Vector3.SqrMagnitude(newDest - myPos);
@@ -105,7 +105,7 @@ public class MainPlayerController
                 {
                     return newDest;
                 }
-                tempDir = (newDir2 - middlePos);
+                tempDir = (newDir2 - stopLeftTop);
                 offsetNormal = offset;
                 offsetScalar = Vector3.Dot(tempDir, offsetNormal);
                 offsetNormal = tempDir;
@@ -119,10 +119,10 @@ public class MainPlayerController
                 dest = myPos + offsetNormal * speed;
 
                 CGamePathFinder.GetReachablePos(myPos, dest, out newDest);
-                middlePos2 = newDest;
+                result = newDest;
             }
         }
-        return middlePos2;
+        return result;
     }
     public void StopMove()
     {
@@ -136,9 +136,9 @@ public class MainPlayerController
 		}
 		_luaStopFunction.Call();
     }
-    public void SetCameraShakeParam(float shake, float shakeAmount, float decreateFactor)
+    public void SetCameraShakeParam(float shake, float shakeAmount, float decreaseFactor)
     {
-        GameEngine.Instance.mainCamera.SetCameraShakeParam(shake, shakeAmount, decreateFactor);
+        GameEngine.Instance.mainCamera.SetCameraShakeParam(shake, shakeAmount, decreaseFactor);
     }
 
     public void ChangeCameraViewField(float field, float rate)

@@ -22,7 +22,7 @@ public class SmoothRotater
 			m_angleSpeed = speed;
 		}
 	
-	public Quaternion LookAtImmidite(Vector3 dir)
+	public Quaternion LookAtImmediate(Vector3 dir)
 	{
 		m_isRotating = false;
 		return calcQuaternion (dir);
@@ -41,7 +41,7 @@ public class SmoothRotater
 			m_isRotating = true;
 			m_angleSpeed = speed;
 		}
-		public Quaternion TurnToImmidite(float angleY)
+		public Quaternion TurnToImmediate(float angleY)
 		{
 			m_isRotating = false;
 			return Quaternion.Euler (0,angleY,0);

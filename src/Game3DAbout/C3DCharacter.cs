@@ -328,7 +328,7 @@ namespace Game3DAbout
 		{
             if (immediate)
             {
-                Rotation = m_smoothRotater.TurnToImmidite(angle);
+                Rotation = m_smoothRotater.TurnToImmediate(angle);
             }
             else
             {
@@ -348,7 +348,7 @@ namespace Game3DAbout
             dir.Normalize();
             if (immediate)
             {
-                Rotation = m_smoothRotater.LookAtImmidite(dir);
+                Rotation = m_smoothRotater.LookAtImmediate(dir);
             }
             else
             {
