@@ -130,7 +130,7 @@ public class AuxLine: MonoBehaviour
         // Clearing first keeps old indices from pointing past a shorter new vertex array.
         dst.Clear();
         vertexes.Clear();
-        CaculateLineVertexes(uns, without);
+        CalculateLineVertexes(uns, without);
         dst.vertices = vertexes.ToArray();
         dst.SetIndices(indexes.ToArray(), MeshTopology.Lines, 0);	// 顶点的索引
         dst.RecalculateBounds();
@@ -147,7 +147,7 @@ public class AuxLine: MonoBehaviour
         Destroy(redmesh);
         Destroy(bluemesh);
     }
-    void CaculateLineVertexes(int[] unreachables, List<int> without)
+    void CalculateLineVertexes(int[] unreachables, List<int> without)
     {
         indexes.Clear();
         float width = mapcellwidth;
@@ -202,7 +202,6 @@ public class AuxLine: MonoBehaviour
         int width = (int)Mathf.Round(mapwidth / MapCellSize);
         int i = index % width;
         int j = index / width;
-        Vector3 pos = new Vector3(lefttopcorner.x + i * MapCellSize + MapCellSize / 2, 0, lefttopcorner.z - j * MapCellSize - MapCellSize / 2);
-        return pos;
+        return new Vector3(lefttopcorner.x + i * MapCellSize + MapCellSize / 2, 0, lefttopcorner.z - j * MapCellSize - MapCellSize / 2);
     }
 }

@@ -14,7 +14,7 @@ public class BuildMap : MonoBehaviour {
 	/// Layer bit masks: 1 is layer 0 for ground hits, 32|256 is layers 5 and 8 for UI hits.
 	/// </summary>
 	LayerMask mask = 1;
-	LayerMask mask2 = 32|256;
+	LayerMask uiMask = 32|256;
 	Vector3 start;
 	Vector3 end;
 	bool isDrag = false;
@@ -131,7 +131,7 @@ public class BuildMap : MonoBehaviour {
 			if(!isDrag)
 			{
 				//获取碰撞体和点击地点
-				GetColisionPos(end);
+				GetCollisionPos(end);
 			}
 			isDrag=false;
 		}
@@ -179,7 +179,7 @@ public class BuildMap : MonoBehaviour {
 				if(!isDrag)
 				{
 					//获取碰撞体和点击地点
-					GetColisionPos(end);
+					GetCollisionPos(end);
 				}
 				isDrag=false;
 			}
@@ -189,8 +189,8 @@ public class BuildMap : MonoBehaviour {
 	void CheckOnUI()
 	{
 		Ray ray = UICamera.currentCamera.ScreenPointToRay (Input.mousePosition);
-		RaycastHit hite;
-		if (Physics.Raycast (ray, out hite, 1000,mask2)) {
+		RaycastHit hit;
+		if (Physics.Raycast (ray, out hit, 1000,uiMask)) {
 			onui = true;
 		} else {
 			onui = false;
@@ -219,15 +219,15 @@ public class BuildMap : MonoBehaviour {
 		}
 	}
 
-	void GetColisionPos(Vector3 pos)
+	void GetCollisionPos(Vector3 pos)
 	{
 		Ray ray = UnityEngine.Camera.main.ScreenPointToRay (pos);
-		RaycastHit hite;
+		RaycastHit hit;
 		// Lua validates the hit and returns the position to use; only its first return value is
 		// read.
-		if (Physics.Raycast (ray, out hite, 1000, mask)) {  
+		if (Physics.Raycast (ray, out hit, 1000, mask)) {  
 			//调用lua获取选择返回的坐标 判断该坐标是否合法，通过则给 tarpos赋值，否则 不给tarpos赋值
-			tarpos = (Vector3)Util.CallLuaMethod("BuildPanel","DealWithClick",hite.collider.gameObject,hite.point)[0];
+			tarpos = (Vector3)Util.CallLuaMethod("BuildPanel","DealWithClick",hit.collider.gameObject,hit.point)[0];
 		}
 	}
 
@@ -235,10 +235,10 @@ public class BuildMap : MonoBehaviour {
 	{
 		// Casts from the screen centre instead of a tap.
 		Ray ray = UnityEngine.Camera.main.ScreenPointToRay(new Vector3(Screen.width/2,Screen.height/2,0));
-		RaycastHit hite;
-		if (Physics.Raycast (ray, out hite, 1000, mask)) {  
+		RaycastHit hit;
+		if (Physics.Raycast (ray, out hit, 1000, mask)) {  
 			//调用lua获取选择返回的坐标 判断该坐标是否合法，通过则给 tarpos赋值，否则 不给tarpos赋值
-			tarpos = (Vector3)Util.CallLuaMethod("BuildPanel","AutoBuild",hite.collider.gameObject,hite.point)[0];
+			tarpos = (Vector3)Util.CallLuaMethod("BuildPanel","AutoBuild",hit.collider.gameObject,hit.point)[0];
 		}
 	}
 

@@ -4,7 +4,7 @@ public class CloudMove : MonoBehaviour {
 	float pos = 0.0f;
 	public float speed = 0.05f;
 	public float bounds = 6.0f;
-	private int fator = 1;
+	private int factor = 1;
 
 	// Use this for initialization
 	void Start () {
@@ -15,11 +15,11 @@ public class CloudMove : MonoBehaviour {
 	void Update () {
 		// Reverses once pos passes ±bounds, so with defaults z swings between about -6 and 6.
 		if (pos > bounds) {
-			fator = -1;
+			factor = -1;
 		} else if (pos < -bounds) {
-			fator = 1;
+			factor = 1;
 		}
-		pos += Time.deltaTime * speed * fator;
+		pos += Time.deltaTime * speed * factor;
 		transform.localPosition = new Vector3(0.0f, 0.0f,pos);
 	}
 }
