@@ -151,9 +151,9 @@ public class AimController : MonoBehaviour
         m_hide = value;
     }
 
-    public void SetLuaFunc(LuaFunction tab)
+    public void SetLuaFunc(LuaFunction func)
     {
-        m_AimChangeEvent = tab;
+        m_AimChangeEvent = func;
     }
 
     public void NoticeLuaAimInfo(float percent)

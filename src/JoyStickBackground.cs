@@ -64,12 +64,12 @@ public class JoyStickBackground : MonoBehaviour {
 					mTouchID = UICamera.currentTouchID;
 					mPressed = true;
 					mStarted = false;
-					Ray cam = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
+					Ray ray = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
 					float dist = 0f;
 
 					// Distance 0 takes the ray's own origin, the touch point on the UI camera's
 					// near plane.
-					Vector3 tarpos  = cam.GetPoint(dist);
+					Vector3 tarpos  = ray.GetPoint(dist);
 					thumb.position = tarpos;
 
 					mLastPos = tarpos;
@@ -98,9 +98,9 @@ public class JoyStickBackground : MonoBehaviour {
 		if (!mPressed || mTouchID != UICamera.currentTouchID) {
 			return;
 		}
-		Ray cam = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
+		Ray ray = UICamera.currentCamera.ScreenPointToRay(UICamera.currentTouch.pos);
 		float dist = 0f;
-		Vector3 tarpos  = cam.GetPoint(dist);
+		Vector3 tarpos  = ray.GetPoint(dist);
 		Vector3 moveDelta = tarpos-mLastPos;
 		UpdateVector3FromOrigin(tarpos);
 		mLastPos = tarpos;

@@ -65,16 +65,16 @@ public class UIChatFormat : MonoBehaviour {
         
 		// _x scales emoji offsets against a 1280x720 layout. For example, 1024x768 is narrower
 		// than 16:9 and gives 1280/1024 = 1.25, while 1920x1080 gives 1.
-		float sceneRatial = (float)Screen.width / Screen.height;
-		float widthRatial = 1280f / Screen.width;
-		float heightRatial = 720f / Screen.height;
+		float screenRatio = (float)Screen.width / Screen.height;
+		float widthRatio = 1280f / Screen.width;
+		float heightRatio = 720f / Screen.height;
 
 		_x = 1;
-		if (sceneRatial < 16f / 9)
+		if (screenRatio < 16f / 9)
 		{
-			_x = widthRatial;
-		} else if (sceneRatial > 16f / 9) {
-			_x = heightRatial;
+			_x = widthRatio;
+		} else if (screenRatio > 16f / 9) {
+			_x = heightRatio;
 		}
 	}
 	
@@ -92,7 +92,7 @@ public class UIChatFormat : MonoBehaviour {
 		lineList.Clear();
 		eList.Clear();
 		int index = 0;
-		int lastWeight = 0;
+		int lastWidth = 0;
 		int lastIndex = 0;
 		string line = string.Empty;
 		int width = 0;
@@ -113,57 +113,57 @@ public class UIChatFormat : MonoBehaviour {
 			if (text[i] == '#' && i + 4 < length && text [i+1] == 'e') {
 				string next = text.Substring (i + 2, 3);
 				
-				int exc = 0;
+				int emojiId = 0;
 				Vector3 pos = Vector3.zero;
 				
-				if (int.TryParse (next, out exc)) {					
+				if (int.TryParse (next, out emojiId)) {					
 					float cameraX = 0;
 					text = text.Remove (i, 5);
 					text = text.Insert (i, space);
 					length = text.Length;
 					
-					lastWeight = Mathf.RoundToInt(NGUIText.CalculatePrintedSize (text.Substring (lastIndex, i - lastIndex)).x);
+					lastWidth = Mathf.RoundToInt(NGUIText.CalculatePrintedSize (text.Substring (lastIndex, i - lastIndex)).x);
 					
 					// 176 is the wrap width, BASELINEWIDTH minus 24.
-					if(lastWeight > (BASELINEWIDTH - 24)) {
+					if(lastWidth > (BASELINEWIDTH - 24)) {
 						width = BASELINEWIDTH;
 						line = text.Substring(lastIndex, i - lastIndex+1) ;
 						lineList.Add(line);
 						
 						// Each emoji on the line takes 2.5 off its stored width. For example, 170
 						// with three emoji gives 162.5.
-						mapWidth[index] = lastWeight - spaceNum*2.5f;
+						mapWidth[index] = lastWidth - spaceNum*2.5f;
 						spaceNum = 0;
 						
-						// Here lastWeight is already over 176, so this branch is taken only from
+						// Here lastWidth is already over 176, so this branch is taken only from
 						// 200 up. Between 177 and 199 the emoji stays at the end of the current
 						// line.
-						if(lastWeight <= (BASELINEWIDTH - 24) || lastWeight >= BASELINEWIDTH) {
+						if(lastWidth <= (BASELINEWIDTH - 24) || lastWidth >= BASELINEWIDTH) {
 							cameraX = 0;
 							index++;
 							lastIndex = i;
 							pos.x = cameraX - m_offsetX;
 							pos.y = index;
-							pos.z = exc;
+							pos.z = emojiId;
 						} else {
-							cameraX = lastWeight;
+							cameraX = lastWidth;
 							lastIndex = i + space.Length;
 							pos.x = cameraX - m_offsetX;
 							pos.y = index;
-							pos.z = exc;
+							pos.z = emojiId;
 							index++;
 						}
 					} else {
-						cameraX = lastWeight;
+						cameraX = lastWidth;
 						
 						pos.x = cameraX - m_offsetX;
 						pos.y = index;
-						pos.z = exc;
+						pos.z = emojiId;
 						spaceNum ++;
 					}
 				}
 				
-				if (exc != 0) {
+				if (emojiId != 0) {
 					eList.Add (pos);
 				}
 				
@@ -186,11 +186,11 @@ public class UIChatFormat : MonoBehaviour {
 				}
 
 				Vector2 size = NGUIText.CalculatePrintedSize (text.Substring (lastIndex, i - lastIndex));
-				float curWeight = Mathf.RoundToInt(NGUIText.CalculatePrintedSize (text.Substring (lastIndex, i - lastIndex+1)).x);
-				if (curWeight > (BASELINEWIDTH - 24)) {
+				float curWidth = Mathf.RoundToInt(NGUIText.CalculatePrintedSize (text.Substring (lastIndex, i - lastIndex+1)).x);
+				if (curWidth > (BASELINEWIDTH - 24)) {
 					if (spaceIndex != 0) {
 						i = spaceIndex;
-						curWeight = Mathf.RoundToInt(NGUIText.CalculatePrintedSize (text.Substring (lastIndex, i - lastIndex+1)).x);
+						curWidth = Mathf.RoundToInt(NGUIText.CalculatePrintedSize (text.Substring (lastIndex, i - lastIndex+1)).x);
 					}					
 					width = BASELINEWIDTH;
 					line = text.Substring(lastIndex, i - lastIndex+1);
@@ -198,7 +198,7 @@ public class UIChatFormat : MonoBehaviour {
 					lastIndex = i + 1;
 					spaceIndex = 0;
 					
-					mapWidth[index] = curWeight - spaceNum*2.5f;
+					mapWidth[index] = curWidth - spaceNum*2.5f;
 					spaceNum = 0;
 					
 					index++;
@@ -213,7 +213,7 @@ public class UIChatFormat : MonoBehaviour {
 					
 					line = text.Substring(lastIndex, i - lastIndex + 1);					
 					lineList.Add (line);
-					int currentWidth = System.Convert.ToInt32 (curWeight + backgroundOffset.x);
+					int currentWidth = System.Convert.ToInt32 (curWidth + backgroundOffset.x);
 
 					if (width < currentWidth)
 						width = currentWidth;
@@ -222,7 +222,7 @@ public class UIChatFormat : MonoBehaviour {
 						width = recordWidth;
 					}
 					
-					mapWidth[index] = curWeight - spaceNum*2.5f;
+					mapWidth[index] = curWidth - spaceNum*2.5f;
 					
 					index++;
 				}

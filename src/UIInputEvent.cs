@@ -20,11 +20,11 @@ public class UIInputChangeEvent : MonoBehaviour
 
     private UIEventListener.VoidDelegate onChange;
 
-    public void AddLuaChangeFunction(LuaFunction luafuc)
+    public void AddLuaChangeFunction(LuaFunction luaFunc)
     {
         onChange = delegate(GameObject o)
         {
-            luafuc.Call(o);
+            luaFunc.Call(o);
         };
     }
 
@@ -58,11 +58,11 @@ public class UIInputSubmitEvent : MonoBehaviour
 
     private UIEventListener.VoidDelegate onSubmit;
 
-    public void AddLuaSubmitFunction(LuaFunction luafuc)
+    public void AddLuaSubmitFunction(LuaFunction luaFunc)
     {
         onSubmit = delegate(GameObject o)
         {
-            luafuc.Call(o);
+            luaFunc.Call(o);
         };
     }
 

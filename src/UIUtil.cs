@@ -6,9 +6,9 @@ public static class UIUtil
     //游戏事件
     public static void RegisterGameEvent( string cmd, string name, LuaFunction func )
     {
-        GameEventManager.GameEventHandler handler = delegate( object[] param0 )
+        GameEventManager.GameEventHandler handler = delegate( object[] args )
 		{
-			func.Call<object>( param0 );
+			func.Call<object>( args );
 		};
         GameEventManager.Instance.RegisterEvent( cmd, name, handler );
     }
@@ -57,8 +57,7 @@ public static class UIUtil
 
     public static string LoadSepFile(string file)
     {
-        byte[] bufStr = CGame.Instance.LoadSepFile(file);
-        string str = System.Text.Encoding.UTF8.GetString(bufStr);
-        return str;
+        byte[] buffer = CGame.Instance.LoadSepFile(file);
+        return System.Text.Encoding.UTF8.GetString(buffer);
     }
 }

@@ -5,13 +5,13 @@ using LuaInterface;
 public class autoLeave : MonoBehaviour {
 	public  int timeLimit = 30;// 时限，如果是30， 那么就会在30秒以上退出
 
-	private bool flag = true;
+	private bool isCounting = true;
 	private float time;
 	LuaFunction func = null;
 	LuaFunction reset_func = null;
 	private void Awake() {
 		time = 0;
-		flag = true;
+		isCounting = true;
 	}
 	private void Update() {
 		// Any held key or button resets the timer and, if the panel was shown, calls
@@ -20,8 +20,8 @@ public class autoLeave : MonoBehaviour {
 			if (time > 0) {
 				time = 0.0f;
 			}
-			if (!flag) {
-				flag = true;
+			if (!isCounting) {
+				isCounting = true;
 				if (reset_func == null) {
 					reset_func = LuaClient.Instance.Lua.GetFunction("TimeOutPanel.Reset");
 					reset_func.Call();
@@ -30,7 +30,7 @@ public class autoLeave : MonoBehaviour {
 				}
 			}
 		} else {
-			if (flag) {
+			if (isCounting) {
 				time += Time.deltaTime;
 				if (time > timeLimit) {
 					if (func == null) {
@@ -39,8 +39,8 @@ public class autoLeave : MonoBehaviour {
 					} else {
 						func.Call(true);
 					}
-					// Clearing flag stops the timer, so the panel shows once until input resumes.
-					flag = false;
+					// Clearing isCounting stops the timer, so the panel shows once until input resumes.
+					isCounting = false;
 				}
 			}
 		}
