@@ -42,7 +42,7 @@ public class GameEntry : MonoBehaviour
     private int isPlayerTimeOutClear = 0;
     private bool isPlayerReload = false;
     private int isServerMaintaining = 0;
-    private string serverMaintaingString = string.Empty;
+    private string serverMaintainingString = string.Empty;
     private LuaFunction _ServerFunc;
     private LuaFunction _ServerKickout;
     private LuaFunction _ServerReload;
@@ -195,8 +195,7 @@ public class GameEntry : MonoBehaviour
         IEnumerator _updateGameEp = GameUpdateManager.instance.UpdateCoroutine().GetEnumerator();
         while (_updateGameEp.MoveNext())
         {
-            object item = _updateGameEp.Current;
-            yield return item;
+            yield return _updateGameEp.Current;
         }
         
         m_eInitStep = e_InitStep.Update;
@@ -279,7 +278,7 @@ public class GameEntry : MonoBehaviour
     public void MaintainServer(int reason,string str)
     {
         isServerMaintaining = reason;
-        serverMaintaingString = str;
+        serverMaintainingString = str;
     }
 
     private void UpdatePlayerStatus()
@@ -322,7 +321,6 @@ public class GameEntry : MonoBehaviour
 
         if (isPlayerOutDate != 0)
         {
-            int _status = isPlayerOutDate;
             isPlayerOutDate = 0;
             Debug.Log("NET_SERVER_CLIENT_OUTDATE");
         }
@@ -341,7 +339,6 @@ public class GameEntry : MonoBehaviour
 
         if (isServerMaintaining != 0)
         {
-           int _status = isServerMaintaining;
            isServerMaintaining = 0;
            Debug.Log("NET_SERVER_MAINTAINING");
         }
@@ -374,8 +371,7 @@ public class GameEntry : MonoBehaviour
     {
 		#if UNITY_ANDROID && !UNITY_EDITOR
 						AndroidJavaObject currentActivity = PRIBERENPlatformManager.clsUnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-					    var nettype = currentActivity.CallStatic<int>("GetNetWorkState");
-						return nettype;
+					    return currentActivity.CallStatic<int>("GetNetWorkState");
 		#endif
         return 0;
     }
