@@ -57,10 +57,10 @@ public class EdiotorPlayer : MonoBehaviour {
 			Vector3 dir = target-beginPos;
 			dir.Normalize();
             Quaternion look = Quaternion.LookRotation(dir);
-            Vector3 v3 = look.eulerAngles;
+            Vector3 euler = look.eulerAngles;
 			// Keeps only yaw so the character never tilts.
-			v3.x=0;v3.z=0;
-			this.transform.rotation =Quaternion.Euler(v3);
+			euler.x=0;euler.z=0;
+			this.transform.rotation =Quaternion.Euler(euler);
 			PlayAnim(runAnim);
 		}else{
 			PlayAnim(idleAnim);

@@ -14,23 +14,23 @@ public class NativePlatformMethod
 
         // The Java method is called statically through the current activity object. A negative
         // reading is reported as 1.0.
-        float temp = jo.CallStatic<float>("GetScreenBrightness");
-        if (temp < 0)
+        float brightness = jo.CallStatic<float>("GetScreenBrightness");
+        if (brightness < 0)
         {
-            temp = 1.0f;
+            brightness = 1.0f;
         }
 
-        return temp;
+        return brightness;
     }
 
     public static void SetScreenBrightness(float value)
     {
         // Values outside 0..1 are clamped before they reach Java.
-        float temp = Mathf.Clamp01(value);
+        float brightness = Mathf.Clamp01(value);
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
-        jo.CallStatic("SetScreenBrightness", temp);
+        jo.CallStatic("SetScreenBrightness", brightness);
     }
 
     public static void TryKillBackgroundProcesses()

@@ -42,8 +42,7 @@ public class PRIBERENPlatformManager
 		}
 
 		AndroidJavaObject currentActivity = clsUnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		string returnString = currentActivity.CallStatic<string>(strName);
-		return returnString;
+		return currentActivity.CallStatic<string>(strName);
 	}
 
 	public static string CallStaticMethodWithParamAndReturnParam(string strName, string keyword)
@@ -55,8 +54,7 @@ public class PRIBERENPlatformManager
 		}
 
 		AndroidJavaObject currentActivity = clsUnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-		string returnString = currentActivity.CallStatic<string>(strName, new object[] { keyword });
-		return returnString;
+		return currentActivity.CallStatic<string>(strName, new object[] { keyword });
 	}
 
 	//android notification
