@@ -38,7 +38,7 @@ public sealed class CGame_Timer : INoKeyPoolObj
 	/// <returns></returns>
 	public bool AddEvent(TimerEvent new_event)
 	{
-		insetEvt(new_event);
+		insertEvt(new_event);
 		return true;
 	}
 
@@ -104,7 +104,7 @@ public sealed class CGame_Timer : INoKeyPoolObj
 		if (events != null)
 		{
 			timerEvents.AddRange(events);
-			// Events are sorted so Tick can scan them with a single index. insetEvt keeps this
+			// Events are sorted so Tick can scan them with a single index. insertEvt keeps this
 			// order among the events still to fire.
 			timerEvents.Sort();
 		}
@@ -141,7 +141,7 @@ public sealed class CGame_Timer : INoKeyPoolObj
 	/// events with equal frames keep the order they were added in and no fired event runs again.
 	/// An event earlier than all of them goes first and fires on the next Tick.
 	/// </summary>
-	void insetEvt(TimerEvent evt)
+	void insertEvt(TimerEvent evt)
 	{
 		for (int i = timerEvents.Count - 1; i >= eventIndex; --i)
 		{
