@@ -11,7 +11,7 @@ namespace LANRAREL
     /// </summary>
     public class GameClientNet : IGameClient
     {
-        System.Random _rand_pool = new System.Random(); //随机数   
+        System.Random _rand = new System.Random(); //随机数   
 
         public GameClientNet()
         {
@@ -32,8 +32,7 @@ namespace LANRAREL
         /// <param name="info"></param>
         public void OnServerMaintaining(Octets info)
         {
-            var msg = info.ToString();
-            GameEntry.Instance.MaintainServer(5, msg);
+            GameEntry.Instance.MaintainServer(5, info.ToString());
         }
 
         /// <summary>
@@ -122,7 +121,7 @@ namespace LANRAREL
         /// <returns></returns>
         public int RandomInt()
         {
-            return _rand_pool.Next();
+            return _rand.Next();
         }
 
         /// <summary>
@@ -133,8 +132,7 @@ namespace LANRAREL
         {
             XmlNode node;
             PlatformConfig.GetAllConfig(out node);
-            var cid = node.Value;
-            return new Octets(cid);
+            return new Octets(node.Value);
         }
 
         /// <summary>

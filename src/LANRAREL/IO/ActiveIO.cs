@@ -29,29 +29,29 @@ namespace LANRAREL.IO
         [DllImport(IMPORT_NAME)]        
         public extern static bool IsSupportsIPv6([MarshalAs(UnmanagedType.LPStr)]string str);
 
-        ActiveIO(Socket ssc, IPEndPoint sa, NetSession session)
+        ActiveIO(Socket sock, IPEndPoint addr, NetSession session)
         {
             assoc_session = session;
             assoc_session.InitSession();
-            ssc.BeginConnect(sa, new AsyncCallback(ConnectCallback), ssc);
+            sock.BeginConnect(addr, new AsyncCallback(ConnectCallback), sock);
         }
 
-        ActiveIO(Socket ssc, NetSession session, string hostName, int port)
+        ActiveIO(Socket sock, NetSession session, string hostName, int port)
         {
             assoc_session = session;
             assoc_session.InitSession();
-            ssc.BeginConnect(hostName, port, new AsyncCallback(ConnectCallback), ssc);
+            sock.BeginConnect(hostName, port, new AsyncCallback(ConnectCallback), sock);
         }
 
         void ConnectCallback(IAsyncResult ar)
         {
             try
             {
-                Socket ssc = (Socket)ar.AsyncState;
-                ssc.EndConnect(ar);
+                Socket sock = (Socket)ar.AsyncState;
+                sock.EndConnect(ar);
                 NetSession session = (NetSession)(assoc_session.Clone());
-                session.setPeerAddress((IPEndPoint)(ssc.RemoteEndPoint));
-                PollIO.register(new StreamIO(ssc,session));
+                session.setPeerAddress((IPEndPoint)(sock.RemoteEndPoint));
+                PollIO.register(new StreamIO(sock,session));
             }
             catch (SocketException e)
             {
@@ -72,13 +72,13 @@ namespace LANRAREL.IO
             if (assoc_session == null || manager == null)
                 return null;
 
-            AddressFamily add_f = AddressFamily.InterNetwork;
+            AddressFamily family = AddressFamily.InterNetwork;
 
             Socket sock;
 
             if (udp)
             {
-                sock = new Socket(add_f, SocketType.Dgram, ProtocolType.Udp);
+                sock = new Socket(family, SocketType.Dgram, ProtocolType.Udp);
                 sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer, SO_SENDBUF);
                 sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, SO_RECVBUF);
                 NetSession session = (NetSession)(assoc_session.Clone());
@@ -97,7 +97,7 @@ namespace LANRAREL.IO
                 return null;
             }
 
-            sock = new Socket(add_f, SocketType.Stream, ProtocolType.Tcp);
+            sock = new Socket(family, SocketType.Stream, ProtocolType.Tcp);
             sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
             sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer, SO_SENDBUF);
             sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, SO_RECVBUF);
