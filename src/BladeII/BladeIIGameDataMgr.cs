@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace BladeII
 {
-	public partial class BladeIIGameDataMgr
+	public class BladeIIGameDataMgr : MonoSingleton<BladeIIGameDataMgr>
 	{	
-	}
+	} // public class BladeIIGameDataMgr
 }
