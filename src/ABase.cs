@@ -142,8 +142,8 @@ public static class ABase
 
 		if (t.IsClass)
 		{
-			FieldInfo[] fileds = t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-			foreach (FieldInfo f1 in fileds)
+			FieldInfo[] fields = t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (FieldInfo f1 in fields)
 			{
 				object v1 = f1.GetValue(t1);
 

@@ -86,7 +86,7 @@ public class AFileImage : AFileBase
 		// A non-text file may start with a four-byte OsUB tag; when the first word is anything
 		// else the pointer is rewound so the word is read again as data, and when it matches,
 		// reading starts after it.
-		if((m_nFileLength>=4) && (!bTextFile) && ReadInt32(out val) && val!=unchecked((int)0x4255734F) /*OsUB*/)
+		if((m_nFileLength>=4) && (!bTextFile) && ReadInt32(out val) && val!=0x4255734F /*OsUB*/)
 			ResetPointer();	// no OsUB
 
 		m_strFileName = new AString(szRelativePath);
@@ -127,7 +127,7 @@ public class AFileImage : AFileBase
 			m_bTextFile = bTextFile;
 
 			int val;
-			if((m_nFileLength>=4) && (!bTextFile) && ReadInt32(out val) && val!=unchecked((int)0x4255734F) /*OsUB*/)
+			if((m_nFileLength>=4) && (!bTextFile) && ReadInt32(out val) && val!=0x4255734F /*OsUB*/)
 				ResetPointer();	// no OsUB
 
 			m_strFileName = new AString(szRelativePath);
@@ -417,7 +417,7 @@ public class AFileImage : AFileBase
 			// that method can resolve, for example from this assembly or mscorlib.
 			Type elementType = Type.GetType(type.FullName.Replace("[]", System.String.Empty));
 			Array array = Array.CreateInstance(elementType, size);
-			int rstArryConut = -1;
+			int resultLength = -1;
 			object o = Activator.CreateInstance(elementType);
 			for (int i = 0; i < array.Length; ++i)
 			{
@@ -430,21 +430,21 @@ public class AFileImage : AFileBase
 				array.SetValue(elementValue, i);
 				// The element type must implement IComparable, otherwise the 'as' cast yields null
 				// and the call throws.
-				if (rstArryConut == -1 && (elementValue as IComparable).CompareTo(o) == 0)
+				if (resultLength == -1 && (elementValue as IComparable).CompareTo(o) == 0)
 				{
-					rstArryConut = i;
+					resultLength = i;
 				}
 			}
-			if (rstArryConut != -1)
+			if (resultLength != -1)
 			{
 				// If the first element is already the terminator, the result is null rather than
 				// an empty array.
-				if (rstArryConut == 0)
+				if (resultLength == 0)
 				{
 					obj = null;
 					return true;
 				}
-				Array rstArry = Array.CreateInstance(elementType, rstArryConut);
+				Array rstArry = Array.CreateInstance(elementType, resultLength);
 				for (int i = 0; i < rstArry.Length; ++i)
 				{
 					rstArry.SetValue(array.GetValue(i), i);
@@ -771,12 +771,12 @@ public class AFileImage : AFileBase
 	/// </summary>
 	public bool ReadInt32Array(Int32[] ar, int start, int count)
 	{
-		int left = 4 * count;
-		if(!CheckReadSize(left))
+		int byteCount = 4 * count;
+		if(!CheckReadSize(byteCount))
 			return false;
 
 		System.Runtime.InteropServices.Marshal.Copy(GetCurPtr(),ar ,start, count);
-		m_nCurPtr += left;
+		m_nCurPtr += byteCount;
 
 		return true;
 	}
@@ -788,12 +788,12 @@ public class AFileImage : AFileBase
 
 	public bool ReadChar16Array(Char[] ar, int start, int count)
 	{
-		int left = 2 * count;
-		if(!CheckReadSize(left))
+		int byteCount = 2 * count;
+		if(!CheckReadSize(byteCount))
 			return false;
 
 		System.Runtime.InteropServices.Marshal.Copy(GetCurPtr(),ar ,start, count);
-		m_nCurPtr += left;
+		m_nCurPtr += byteCount;
 
 		return true;
 	}

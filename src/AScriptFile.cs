@@ -18,7 +18,7 @@ public class AScriptFile
     /// A reusable scratch buffer that holds the current token plus a trailing zero for strcmp.
     /// m_szToken is a fresh copy without the zero.
     /// </summary>
-    private byte[] resverd_szToken;
+    private byte[] tokenBuffer;
     private int tokenLength;
     public byte[] m_szToken;
     public byte[] pFileBuf;
@@ -32,7 +32,7 @@ public class AScriptFile
 
     public AScriptFile()
     {
-        resverd_szToken = new byte[MAX_LINELEN];
+        tokenBuffer = new byte[MAX_LINELEN];
     }
 
     /// <summary>
@@ -205,7 +205,7 @@ public class AScriptFile
             {
                 if (nTokenIndex >= MAX_LINELEN - 1)
                     return false;
-                resverd_szToken[nTokenIndex++] = pFileBuf[pCur++];
+                tokenBuffer[nTokenIndex++] = pFileBuf[pCur++];
 
             }
             pCur++;
@@ -218,18 +218,18 @@ public class AScriptFile
                 if (nTokenIndex >= MAX_LINELEN - 1)
                     return false;
 
-                resverd_szToken[nTokenIndex++] = pFileBuf[pCur++];
+                tokenBuffer[nTokenIndex++] = pFileBuf[pCur++];
             }
         }
 
 
         // An empty quoted string "" gives a zero-length token and still returns true.
-        resverd_szToken[nTokenIndex] = 0x00;
+        tokenBuffer[nTokenIndex] = 0x00;
         tokenLength = nTokenIndex;
         m_szToken = new byte[nTokenIndex];
         for (int i = 0; i < nTokenIndex; ++i)
         {
-            m_szToken[i] = resverd_szToken[i];
+            m_szToken[i] = tokenBuffer[i];
         }
 
         return true;
@@ -260,7 +260,7 @@ public class AScriptFile
         {
             if (bCaseSensitive)
             {
-                if (strcmp(resverd_szToken, szToken)==0)
+                if (strcmp(tokenBuffer, szToken)==0)
                     return true;
             }
             else

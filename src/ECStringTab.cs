@@ -165,7 +165,7 @@ public class AWScriptFile {
 public const int MAX_LINELEN = 2048;
 
 
-char[] resverd_szToken;
+char[] tokenBuffer;
 int tokenLength;
 
 public char[] m_szToken;
@@ -181,7 +181,7 @@ long iLine;
 
 public AWScriptFile()
 {
-	resverd_szToken = new char[MAX_LINELEN];
+	tokenBuffer = new char[MAX_LINELEN];
 }
 
 //  返回值与c语言的strcmp函数相同 到"\0"结束
@@ -345,15 +345,15 @@ public bool GetNextToken(bool bCrossLine)
 	i = 0;
 	if (pFileBuf[pCur] == '"' || pFileBuf[pCur] == '(')
 	{
-		char dwTerminater;
-		if (pFileBuf[pCur] == '"') dwTerminater = '\"'; else dwTerminater = ')';
+		char terminator;
+		if (pFileBuf[pCur] == '"') terminator = '\"'; else terminator = ')';
 		pCur++;
-		while ((pCur < pEnd) && (pFileBuf[pCur] != dwTerminater))
+		while ((pCur < pEnd) && (pFileBuf[pCur] != terminator))
 		{
 			// Tokens longer than MAX_LINELEN-1 chars make the call fail partway, leaving pCur
 			// inside the token.
 			if (i >= MAX_LINELEN - 1) return false;
-			resverd_szToken[i++] = pFileBuf[pCur++];
+			tokenBuffer[i++] = pFileBuf[pCur++];
 		}
 		pCur++;
 	}
@@ -362,16 +362,16 @@ public bool GetNextToken(bool bCrossLine)
 		while ((pCur < pEnd) && (pFileBuf[pCur] > ' ' && pFileBuf[pCur] != ';' && pFileBuf[pCur] != ','))
 		{
 			if (i >= MAX_LINELEN - 1) return false;
-			resverd_szToken[i++] = pFileBuf[pCur++];
+			tokenBuffer[i++] = pFileBuf[pCur++];
 		}
 	}
 
-	resverd_szToken[i] = '\0';
+	tokenBuffer[i] = '\0';
 	tokenLength = i;
 	
 	m_szToken = new char[i];
 	for(int z=0;z<i;++z)
-		m_szToken[z] = resverd_szToken[z];	
+		m_szToken[z] = tokenBuffer[z];	
 	
 	return true;
 }
@@ -399,7 +399,7 @@ public bool MatchToken(char[] szToken, bool bCaseSensitive)
 	{
 		if (bCaseSensitive)
 		{
-			if (strcmp(resverd_szToken, szToken) == 0) return true;
+			if (strcmp(tokenBuffer, szToken) == 0) return true;
 		}
 		else
 		{
