@@ -39,8 +39,7 @@ public class ACodingUtility{
             Encoding utf8 = Encoding.GetEncoding(65001);
             Encoding gb2312 = AOTEncoding936.GetEncoding();
             byte[] bytes = utf8.GetBytes(str);
-            byte[] bytes02 = Encoding.Convert(utf8, gb2312, bytes);
-            return bytes02;
+            return Encoding.Convert(utf8, gb2312, bytes);
         }
         catch
         {
@@ -64,8 +63,7 @@ public class ACodingUtility{
             byte[] bytes02 = Encoding.Convert(gb2312, utf8, bytes);
             char[] tmp = new char[utf8.GetCharCount(bytes02, 0, bytes02.Length)];
             utf8.GetChars(bytes02, 0, bytes02.Length, tmp, 0);
-            string str02 = new string(tmp);
-            return str02;
+            return new string(tmp);
         }
         catch
         {

@@ -295,16 +295,14 @@ public class AString
 		if (IsEmpty()) return 0;
 		System.Text.Encoding enc = System.Text.Encoding.ASCII; 
 		string str = enc.GetString(m_Data);
-		int res = System.Convert.ToInt32(str);
-		return res;
+		return System.Convert.ToInt32(str);
 	}
 	public float ToFloat() 
 	{ 
 		if (IsEmpty()) return 0.0f;
 		System.Text.Encoding enc = System.Text.Encoding.ASCII; 
 		string str = enc.GetString(m_Data);
-		float res = System.Convert.ToSingle(str, System.Globalization.CultureInfo.InvariantCulture);
-		return res;
+		return System.Convert.ToSingle(str, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public override string ToString()
@@ -552,16 +550,14 @@ public class AStringEx
 		if (IsEmpty()) return 0;
 		System.Text.Encoding enc = System.Text.Encoding.ASCII; 
 		string str = enc.GetString(m_Data);
-		int res = System.Convert.ToInt32(str);
-		return res;
+		return System.Convert.ToInt32(str);
 	}
 	public float ToFloat() 
 	{ 
 		if (IsEmpty()) return 0.0f;
 		System.Text.Encoding enc = System.Text.Encoding.ASCII; 
 		string str = enc.GetString(m_Data);
-		float res = System.Convert.ToSingle(str, System.Globalization.CultureInfo.InvariantCulture);
-		return res;
+		return System.Convert.ToSingle(str, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public override string ToString()

@@ -162,8 +162,7 @@ public class DataPool {
     /// </summary>
     public bool LoadFromStreamingAssets(string filename, DataPoolLoad load) {
         fileName = filename;
-        string curPath = filename;
-        cobj = DataPool_CreateFromFileA(curPath, (uint)load);
+        cobj = DataPool_CreateFromFileA(filename, (uint)load);
         if (!cobj.Equals(IntPtr.Zero)) {
             itBegin = new DataPoolIterator(DataPool.DataPool_Begin(cobj));
             itEnd = new DataPoolIterator(DataPool.DataPool_End(cobj));
@@ -255,8 +254,7 @@ public class DataPool {
             string variableName = DataPoolVariable.IntPtrToStringASCII(szVariable,length);
             // The array is queried again by name and then indexed. Both steps create variable
             // wrappers, and each wrapper queues its own release when finalized.
-            DataPoolVariable newValue = Query(variableName)[nIndex];
-            return newValue;
+            return Query(variableName)[nIndex];
         }
         return null;
     }

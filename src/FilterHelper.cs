@@ -41,7 +41,6 @@ public sealed class FilterHelper
         {
             if (t.Contains(w) && !w.Equals(string.Empty))
             {
-                string temp = t;
                 // The mask has one '*' per char, so "abc" becomes "***".
                 int length = w.ToCharArray().Length;
                 string preplaceString = string.Empty;
@@ -49,8 +48,7 @@ public sealed class FilterHelper
                 {
                     preplaceString = preplaceString + "*";
                 }
-                temp = temp.Replace(w, preplaceString);
-                t = temp;
+                t = t.Replace(w, preplaceString);
             }
         }
 
