@@ -31,7 +31,7 @@ public class CDataManager
             Application.persistentDataPath :
             OuterDataParentFullPath;
         // clear, compare to OuterDataID
-        CFileSystem.TranverseDir(OuterDataParentFullPath, this.DeleteExpireDataDir);
+        CFileSystem.TraverseDir(OuterDataParentFullPath, this.DeleteExpireDataDir);
 		
 #if UNITY_IPHONE
         const string Platform = "ios";

@@ -16,7 +16,7 @@ internal class CppLog
 	/// <summary>
 	/// Held in a static field so the delegate is not collected while native code keeps its pointer.
 	/// </summary>
-	private static OutPutLogHandle cytavel;
+	private static OutPutLogHandle logHandler;
 
 	private static void OutPutLog(int logLevel, IntPtr pt, int len) {
 		string s = Marshal.PtrToStringAnsi(pt, len);
@@ -30,7 +30,7 @@ internal class CppLog
 	}
 
 	public static void SetCppLog() {
-		cytavel = OutPutLog;
-		SetLogFunc (cytavel);
+		logHandler = OutPutLog;
+		SetLogFunc (logHandler);
 	}
 }

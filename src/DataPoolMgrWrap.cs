@@ -81,13 +81,13 @@ public class DataPoolMgrWrap
 	{
 		try
 		{
-			// Three arguments counting self: the manager, then file path, then file name, in that
-			// order.
+			// Three arguments counting self: the manager, then table name, then data pool name, in
+			// that order.
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			DataPoolMgr obj = (DataPoolMgr)LuaInterface.ToLua.CheckObject<DataPoolMgr>(L, 1);
-			string filePath = LuaInterface.ToLua.CheckString(L, 2);
-			string fileName = LuaInterface.ToLua.CheckString(L, 3);
-			obj.ReloadDPC(filePath, fileName);
+			string tabName = LuaInterface.ToLua.CheckString(L, 2);
+			string dpcName = LuaInterface.ToLua.CheckString(L, 3);
+			obj.ReloadDPC(tabName, dpcName);
 			return 0;
 		}
 		catch (System.Exception e)
@@ -197,13 +197,13 @@ public class DataPoolMgrWrap
 	{
 		try
 		{
-			// Four arguments in fixed order: store, array name, member name, key name.
+			// Four arguments in fixed order: store, key space, array name, key member name.
 			LuaInterface.ToLua.CheckArgsCount(L, 4);
 			DataPoolMgr.EDataPoolStore dataPool = (DataPoolMgr.EDataPoolStore)LuaInterface.ToLua.CheckObject(L, 1, typeof(DataPoolMgr.EDataPoolStore));
-			string arrName = LuaInterface.ToLua.CheckString(L, 2);
-			string memberName = LuaInterface.ToLua.CheckString(L, 3);
+			string keySpace = LuaInterface.ToLua.CheckString(L, 2);
+			string arrayName = LuaInterface.ToLua.CheckString(L, 3);
 			string keyName = LuaInterface.ToLua.CheckString(L, 4);
-			DataPoolMgr.SetKeyOfArray(dataPool, arrName, memberName, keyName);
+			DataPoolMgr.SetKeyOfArray(dataPool, keySpace, arrayName, keyName);
 			return 0;
 		}
 		catch (System.Exception e)

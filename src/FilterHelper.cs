@@ -43,12 +43,12 @@ public sealed class FilterHelper
             {
                 // The mask has one '*' per char, so "abc" becomes "***".
                 int length = w.ToCharArray().Length;
-                string preplaceString = string.Empty;
+                string mask = string.Empty;
                 for (int j = 0; j < length; j++)
                 {
-                    preplaceString = preplaceString + "*";
+                    mask = mask + "*";
                 }
-                t = t.Replace(w, preplaceString);
+                t = t.Replace(w, mask);
             }
         }
 
@@ -71,8 +71,8 @@ public sealed class FilterHelper
         return true;
     }
 
-    public bool IsValid(string txt, string patten)
+    public bool IsValid(string txt, string pattern)
     {
-        return Regex.IsMatch(txt, patten);
+        return Regex.IsMatch(txt, pattern);
     }
 }
