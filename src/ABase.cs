@@ -38,14 +38,12 @@ public static class ABase
 			throw new System.ArgumentNullException("Object cannot be null");
 		Type objType = obj.GetType();
 		FieldInfo[] fieldInfo = objType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-		int i = 0;
 		foreach(FieldInfo fi in fieldInfo)
 		{
 			object fieldValue = fi.GetValue(obj);
 			if (fieldValue == null)
 				continue;
 			fi.SetValue(toret, Process(fieldValue));
-			i++;
 		}
 	}
 	

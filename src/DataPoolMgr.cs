@@ -51,22 +51,22 @@ public class DataPoolMgr
 		VersionDP = new DataPool();
 		GameUIDP = new DataPool();
 
-	    bool b1 = false, b2=false, b3=false;
+	    bool elementLoaded = false, versionLoaded=false, gameUILoaded=false;
 	    if (isReadDPC)
 	    {
-		    b1 = ElementDP.Load(DPC_PATH + "/elementdata.dpc", DataPool.DataPoolLoad.ReadOnly);
-		    b2 = VersionDP.Load(DPC_PATH + "/version.dpc", DataPool.DataPoolLoad.ReadOnly);
-		    b3 = GameUIDP.Load(DPC_PATH + "/gameui_eng.dpc", DataPool.DataPoolLoad.ReadOnly);
+		    elementLoaded = ElementDP.Load(DPC_PATH + "/elementdata.dpc", DataPool.DataPoolLoad.ReadOnly);
+		    versionLoaded = VersionDP.Load(DPC_PATH + "/version.dpc", DataPool.DataPoolLoad.ReadOnly);
+		    gameUILoaded = GameUIDP.Load(DPC_PATH + "/gameui_eng.dpc", DataPool.DataPoolLoad.ReadOnly);
 	    }
 	    else
 	    {
-			b1 = ElementDP.LoadFromPackage(@"DataPool\elementdata.dpc", DataPool.DataPoolLoad.ReadOnly);
-			b2 = VersionDP.LoadFromPackage(@"DataPool\version.dpc", DataPool.DataPoolLoad.ReadOnly);
-			b3 = GameUIDP.LoadFromPackage(@"DataPool\gameui_eng.dpc", DataPool.DataPoolLoad.ReadOnly);
+			elementLoaded = ElementDP.LoadFromPackage(@"DataPool\elementdata.dpc", DataPool.DataPoolLoad.ReadOnly);
+			versionLoaded = VersionDP.LoadFromPackage(@"DataPool\version.dpc", DataPool.DataPoolLoad.ReadOnly);
+			gameUILoaded = GameUIDP.LoadFromPackage(@"DataPool\gameui_eng.dpc", DataPool.DataPoolLoad.ReadOnly);
 	    }
 
 	    // All three pools are attempted even if one fails; success needs all three.
-	    return b1 && b2 && b3;
+	    return elementLoaded && versionLoaded && gameUILoaded;
     }
 
 	////重载DataPool
@@ -322,22 +322,22 @@ public class DataPoolMgr
 		{
 			for (DataPoolIterator it = var.begin(); it != var.end();  it++)
 			{
-				DataPoolVariable var2 = it.ToVariable();
+				DataPoolVariable member = it.ToVariable();
 				// Dynamic array members become nested 1-based tables.
-				if (var2.IsDynamicArray())
+				if (member.IsDynamicArray())
 				{
 					LuaTable array = LuaClient.Instance.Lua.NewTable(0, 0);
-					DataPoolVariable[] vars = GetArray(var2);
+					DataPoolVariable[] vars = GetArray(member);
 					for (int i = 0; i < vars.Length; i++)
 					{
 
 						SetArrayTable(array, i + 1, vars[i]);
 					}
-					pTable[var2.VariableName()] = array;
+					pTable[member.VariableName()] = array;
 				}
 				else
 				{
-					SetTable(pTable, var2);
+					SetTable(pTable, member);
 				}
 			}
 		}

@@ -155,15 +155,15 @@ public class DataPoolMgrWrap
 	{
 		try
 		{
-			// Argument order is store, key string, then cell number; the cell is truncated to int.
+			// Argument order is store, key space, then key value; the value is truncated to int.
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			// Relies on the type check installed by DataPoolMgr_EDataPoolStoreWrap.Register, so
 			// that wrapper must be registered first.
 			DataPoolMgr.EDataPoolStore dataPool = (DataPoolMgr.EDataPoolStore)LuaInterface.ToLua.CheckObject(L, 1, typeof(DataPoolMgr.EDataPoolStore));
-			string key = LuaInterface.ToLua.CheckString(L, 2);
-			int cell;
-			cell = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-			DataPoolVariable o = DataPoolMgr.FindByKey(dataPool, key, cell);
+			string keySpace = LuaInterface.ToLua.CheckString(L, 2);
+			int id;
+			id = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+			DataPoolVariable o = DataPoolMgr.FindByKey(dataPool, keySpace, id);
 			// PushObject pushes nil to Lua when the lookup result is null.
 			LuaInterface.ToLua.PushObject(L, o);
 			return 1;
@@ -221,8 +221,8 @@ public class DataPoolMgrWrap
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 1);
-			DataPoolVariable memberDic = (DataPoolVariable)LuaInterface.ToLua.CheckObject<DataPoolVariable>(L, 1);
-			LuaInterface.LuaTable o = DataPoolMgr.TransVar2Table(memberDic);
+			DataPoolVariable var = (DataPoolVariable)LuaInterface.ToLua.CheckObject<DataPoolVariable>(L, 1);
+			LuaInterface.LuaTable o = DataPoolMgr.TransVar2Table(var);
 			LuaInterface.ToLua.Push(L, (LuaInterface.LuaBaseRef)o);
 			return 1;
 		}
