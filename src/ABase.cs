@@ -38,14 +38,12 @@ public static class ABase
 			throw new System.ArgumentNullException("Object cannot be null");
 		Type objType = obj.GetType();
 		FieldInfo[] fieldInfo = objType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-		int i = 0;
 		foreach(FieldInfo fi in fieldInfo)
 		{
 			object fieldValue = fi.GetValue(obj);
 			if (fieldValue == null)
 				continue;
 			fi.SetValue(toret, Process(fieldValue));
-			i++;
 		}
 	}
 	
@@ -142,8 +140,8 @@ public static class ABase
 
 		if (t.IsClass)
 		{
-			FieldInfo[] fileds = t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-			foreach (FieldInfo f1 in fileds)
+			FieldInfo[] fields = t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (FieldInfo f1 in fields)
 			{
 				object v1 = f1.GetValue(t1);
 
