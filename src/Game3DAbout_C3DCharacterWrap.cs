@@ -99,9 +99,9 @@ public class Game3DAbout_C3DCharacterWrap
 			// dot call obj.key() passes 0 and fails this check.
 			LuaInterface.ToLua.CheckArgsCount(L, 1);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			int num = c3DCharacter.key();
+			int key = c3DCharacter.key();
 			// The int result is pushed as a Lua integer, so scripts see a whole number.
-			LuaInterface.LuaDLL.lua_pushinteger(L, num);
+			LuaInterface.LuaDLL.lua_pushinteger(L, key);
 			result = 1;
 		}
 		catch (System.Exception exception)
@@ -118,13 +118,13 @@ public class Game3DAbout_C3DCharacterWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			// The key is read as a 64-bit integer, so values above the int range are kept whole. A
+			// The logic ID is read as a 64-bit integer, so values above the int range are kept whole. A
 			// plain Lua number would lose precision above 2^53.
-			long key = LuaInterface.LuaDLL.tolua_checkint64(L, 2);
+			long logicID = LuaInterface.LuaDLL.tolua_checkint64(L, 2);
 			// The type argument must already be an ObjectType value on the Lua side. A raw number
 			// is not converted here.
 			ObjectType type = (ObjectType)LuaInterface.ToLua.CheckObject(L, 3, typeof(ObjectType));
-			c3DCharacter.Init(key, type);
+			c3DCharacter.Init(logicID, type);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -143,9 +143,9 @@ public class Game3DAbout_C3DCharacterWrap
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
 			// Lua numbers are doubles and are narrowed to float here. Very precise speeds lose
 			// digits, for example 0.1 becomes about 0.100000001.
-			float baseSpeed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			float battleSpeed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-			c3DCharacter.SetBaseSpeed(baseSpeed, battleSpeed);
+			float walkSpeed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			float runSpeed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+			c3DCharacter.SetBaseSpeed(walkSpeed, runSpeed);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -160,12 +160,12 @@ public class Game3DAbout_C3DCharacterWrap
 		int result;
 		try
 		{
-			// Two arguments means the object plus one time value. A missing or extra argument
+			// Two arguments means the object plus one speed value. A missing or extra argument
 			// raises a Lua error before ToRunning is called.
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			float updateTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			c3DCharacter.ToRunning(updateTime);
+			float speed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			c3DCharacter.ToRunning(speed);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -182,8 +182,8 @@ public class Game3DAbout_C3DCharacterWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			float speed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			c3DCharacter.SetProwlParam(speed);
+			float param = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			c3DCharacter.SetProwlParam(param);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -200,8 +200,8 @@ public class Game3DAbout_C3DCharacterWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			float updateTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			c3DCharacter.ToWalk(updateTime);
+			float speed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			c3DCharacter.ToWalk(speed);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -229,13 +229,13 @@ public class Game3DAbout_C3DCharacterWrap
 			}
 			if (i == 4)
 			{
-				Game3DAbout.C3DCharacter c3DCharacter2 = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-				CharStates newState2 = (CharStates)LuaInterface.ToLua.CheckObject(L, 2, typeof(CharStates));
-				// CheckString raises a Lua error for a non-string argument, so the animation name
+				Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
+				CharStates newState = (CharStates)LuaInterface.ToLua.CheckObject(L, 2, typeof(CharStates));
+				// CheckString raises a Lua error for a non-string argument, so the anim set name
 				// must be given explicitly in the 4-argument form.
-				string animName = LuaInterface.ToLua.CheckString(L, 3);
-				float closeTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
-				c3DCharacter2.ToState(newState2, animName, closeTime);
+				string animSetName = LuaInterface.ToLua.CheckString(L, 3);
+				float fade = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
+				c3DCharacter.ToState(newState, animSetName, fade);
 				result = 0;
 				return result;
 			}
@@ -295,13 +295,13 @@ public class Game3DAbout_C3DCharacterWrap
 		int result;
 		try
 		{
-			// The animation name and time are both required. There is no overload without the
-			// time.
+			// The animation name and fade time are both required. There is no overload without the
+			// fade time.
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
 			string anim = LuaInterface.ToLua.CheckString(L, 2);
-			float animTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-			c3DCharacter.PlayAnimation(anim, animTime);
+			float fadeTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+			c3DCharacter.PlayAnimation(anim, fadeTime);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -338,9 +338,9 @@ public class Game3DAbout_C3DCharacterWrap
 			// before the flag is read.
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			float updateTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			bool turnFlag = LuaInterface.LuaDLL.luaL_checkboolean(L, 3);
-			c3DCharacter.TurnTo(updateTime, turnFlag);
+			float angle = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			bool immediate = LuaInterface.LuaDLL.luaL_checkboolean(L, 3);
+			c3DCharacter.TurnTo(angle, immediate);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -371,10 +371,10 @@ public class Game3DAbout_C3DCharacterWrap
 			}
 			if (i == 3)
 			{
-				Game3DAbout.C3DCharacter c3DCharacter2 = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-				UnityEngine.Vector3 lookAtPos2 = LuaInterface.ToLua.ToVector3(L, 2);
-				bool lookFlag = LuaInterface.LuaDLL.luaL_checkboolean(L, 3);
-				c3DCharacter2.LookAt(lookAtPos2, lookFlag);
+				Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
+				UnityEngine.Vector3 lookAtPos = LuaInterface.ToLua.ToVector3(L, 2);
+				bool immediate = LuaInterface.LuaDLL.luaL_checkboolean(L, 3);
+				c3DCharacter.LookAt(lookAtPos, immediate);
 				result = 0;
 				return result;
 			}
@@ -392,25 +392,25 @@ public class Game3DAbout_C3DCharacterWrap
 		int result;
 		try
 		{
-			// There are two overloads, with 3 or 4 arguments. The shorter one calls MoveTo without
-			// continueTime, so the C# default for that parameter applies.
+			// There are two overloads, with 3 or 4 arguments. The shorter one calls the MoveTo that
+			// takes a speed, the longer one the MoveTo that takes a time and faceTo.
 			int i = LuaInterface.LuaDLL.lua_gettop(L);
 			if (i == 3)
 			{
 				Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
 				UnityEngine.Vector3 targetPos = LuaInterface.ToLua.ToVector3(L, 2);
-				float updateTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-				c3DCharacter.MoveTo(targetPos, updateTime);
+				float speed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+				c3DCharacter.MoveTo(targetPos, speed);
 				result = 0;
 				return result;
 			}
 			if (i == 4)
 			{
-				Game3DAbout.C3DCharacter c3DCharacter2 = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-				UnityEngine.Vector3 targetPos2 = LuaInterface.ToLua.ToVector3(L, 2);
-				float updateTime2 = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-				bool continueTime = LuaInterface.LuaDLL.luaL_checkboolean(L, 4);
-				c3DCharacter2.MoveTo(targetPos2, updateTime2, continueTime);
+				Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
+				UnityEngine.Vector3 targetPos = LuaInterface.ToLua.ToVector3(L, 2);
+				float time = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+				bool faceTo = LuaInterface.LuaDLL.luaL_checkboolean(L, 4);
+				c3DCharacter.MoveTo(targetPos, time, faceTo);
 				result = 0;
 				return result;
 			}
@@ -430,12 +430,12 @@ public class Game3DAbout_C3DCharacterWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 4);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			UnityEngine.Vector3 moveDir = LuaInterface.ToLua.ToVector3(L, 2);
+			UnityEngine.Vector3 from = LuaInterface.ToLua.ToVector3(L, 2);
 			// The (int) cast truncates toward zero. For example, 2.7 becomes 2 and -1.5 becomes
-			// -1, so fractional speed levels are silently dropped.
-			int speedLevel = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-			float updateTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
-			c3DCharacter.Move(moveDir, speedLevel, updateTime);
+			// -1, so fractional angles are silently dropped.
+			int angle = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+			float speed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
+			c3DCharacter.Move(from, angle, speed);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -467,14 +467,14 @@ public class Game3DAbout_C3DCharacterWrap
 		int result;
 		try
 		{
-			// The argument order here is position, time, then speed level, which is not the same
+			// The argument order here is position, speed, then facing angle, which is not the same
 			// as in Move. Scripts must match each signature separately.
 			LuaInterface.ToLua.CheckArgsCount(L, 4);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
 			UnityEngine.Vector3 targetPos = LuaInterface.ToLua.ToVector3(L, 2);
-			float updateTime = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-			int speedLevel = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
-			c3DCharacter.StopMoveTo(targetPos, updateTime, speedLevel);
+			float speed = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+			int faceDir = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
+			c3DCharacter.StopMoveTo(targetPos, speed, faceDir);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -491,14 +491,14 @@ public class Game3DAbout_C3DCharacterWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 4);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			// The part type is passed as a plain int with the same truncation, for example 3.9
+			// The position is passed as a plain int with the same truncation, for example 3.9
 			// becomes 3. Its range is not checked at this layer.
-			int partType = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			string equipName = LuaInterface.ToLua.CheckString(L, 3);
-			// Both the equipment name and its bundle name are required strings. nil is not
+			int pos = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			string rootPath = LuaInterface.ToLua.CheckString(L, 3);
+			// Both the root path and the prefab postfix are required strings. nil is not
 			// accepted.
-			string equipBundle = LuaInterface.ToLua.CheckString(L, 4);
-			c3DCharacter.PutOnEquip(partType, equipName, equipBundle);
+			string prefabPostFixName = LuaInterface.ToLua.CheckString(L, 4);
+			c3DCharacter.PutOnEquip(pos, rootPath, prefabPostFixName);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -515,8 +515,8 @@ public class Game3DAbout_C3DCharacterWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			int partType = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			c3DCharacter.PutOffEquip(partType);
+			int pos = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			c3DCharacter.PutOffEquip(pos);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -533,11 +533,11 @@ public class Game3DAbout_C3DCharacterWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			int partType = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			// The drop flag is required here. Unlike HoldWeapon, this method has no overload that
+			int pos = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			// The limbs flag is required here. Unlike HoldWeapon, this method has no overload that
 			// defaults it.
-			bool isDrop = LuaInterface.LuaDLL.luaL_checkboolean(L, 3);
-			c3DCharacter.DropPart(partType, isDrop);
+			bool createLimbs = LuaInterface.LuaDLL.luaL_checkboolean(L, 3);
+			c3DCharacter.DropPart(pos, createLimbs);
 			result = 0;
 		}
 		catch (System.Exception exception)
@@ -554,11 +554,11 @@ public class Game3DAbout_C3DCharacterWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			int partType = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			bool b = c3DCharacter.HasPart(partType);
+			int mask = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			bool hasPart = c3DCharacter.HasPart(mask);
 			// The result is pushed as a Lua boolean, so scripts receive true or false and never
 			// nil.
-			LuaInterface.LuaDLL.lua_pushboolean(L, b);
+			LuaInterface.LuaDLL.lua_pushboolean(L, hasPart);
 			result = 1;
 		}
 		catch (System.Exception exception)
@@ -573,28 +573,28 @@ public class Game3DAbout_C3DCharacterWrap
 		int result;
 		try
 		{
-			// With 4 arguments isDrop defaults to false. With 5 arguments the fifth value is read
+			// With 4 arguments ignore defaults to false. With 5 arguments the fifth value is read
 			// as a boolean. Any other count throws.
 			int i = LuaInterface.LuaDLL.lua_gettop(L);
 			if (i == 4)
 			{
 				Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-				string name = LuaInterface.ToLua.CheckString(L, 2);
-				string assetName = LuaInterface.ToLua.CheckString(L, 3);
-				// The slot is truncated to an int, for example 1.5 becomes 1.
-				int weaponSlot = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
-				c3DCharacter.HoldWeapon(name, assetName, weaponSlot, false);
+				string prefabPath = LuaInterface.ToLua.CheckString(L, 2);
+				string mount = LuaInterface.ToLua.CheckString(L, 3);
+				// The anim group is truncated to an int, for example 1.5 becomes 1.
+				int animGroup = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
+				c3DCharacter.HoldWeapon(prefabPath, mount, animGroup, false);
 				result = 0;
 				return result;
 			}
 			if (i == 5)
 			{
-				Game3DAbout.C3DCharacter c3DCharacter2 = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-				string name2 = LuaInterface.ToLua.CheckString(L, 2);
-				string assetName2 = LuaInterface.ToLua.CheckString(L, 3);
-				int weaponSlot2 = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
-				bool isDrop = LuaInterface.LuaDLL.luaL_checkboolean(L, 5);
-				c3DCharacter2.HoldWeapon(name2, assetName2, weaponSlot2, isDrop);
+				Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
+				string prefabPath = LuaInterface.ToLua.CheckString(L, 2);
+				string mount = LuaInterface.ToLua.CheckString(L, 3);
+				int animGroup = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
+				bool ignore = LuaInterface.LuaDLL.luaL_checkboolean(L, 5);
+				c3DCharacter.HoldWeapon(prefabPath, mount, animGroup, ignore);
 				result = 0;
 				return result;
 			}
@@ -629,13 +629,13 @@ public class Game3DAbout_C3DCharacterWrap
 		int result;
 		try
 		{
-			// The name and asset name are both required. The backpack is identified by strings
+			// The prefab path and mount are both required. The backpack is identified by strings
 			// only.
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			Game3DAbout.C3DCharacter c3DCharacter = (Game3DAbout.C3DCharacter)LuaInterface.ToLua.CheckObject<Game3DAbout.C3DCharacter>(L, 1);
-			string name = LuaInterface.ToLua.CheckString(L, 2);
-			string assetName = LuaInterface.ToLua.CheckString(L, 3);
-			c3DCharacter.PutBackPackOn(name, assetName);
+			string prefabPath = LuaInterface.ToLua.CheckString(L, 2);
+			string mount = LuaInterface.ToLua.CheckString(L, 3);
+			c3DCharacter.PutBackPackOn(prefabPath, mount);
 			result = 0;
 		}
 		catch (System.Exception exception)

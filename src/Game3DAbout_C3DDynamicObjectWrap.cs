@@ -21,9 +21,9 @@ public class Game3DAbout_C3DDynamicObjectWrap {
 	[global::LuaInterface.MonoPInvokeCallbackAttribute(typeof(global::LuaInterface.LuaCSFunction))]
 	private static int _CreateGame3DAbout_C3DDynamicObject(global::System.IntPtr L) {
 		try {
-			int num = global::LuaInterface.LuaDLL.lua_gettop(L);
+			int count = global::LuaInterface.LuaDLL.lua_gettop(L);
 			// New takes no arguments, so any argument at all raises the ctor error below.
-			if (num == 0) {
+			if (count == 0) {
 				global::Game3DAbout.C3DDynamicObject obj = new global::Game3DAbout.C3DDynamicObject();
 				global::LuaInterface.ToLua.PushObject(L, obj);
 				return 1;
@@ -41,11 +41,11 @@ public class Game3DAbout_C3DDynamicObjectWrap {
 			// and number, with no optional parameters.
 			global::LuaInterface.ToLua.CheckArgsCount(L, 3);
 			global::Game3DAbout.C3DDynamicObject c3DDynamicObject = (global::Game3DAbout.C3DDynamicObject)global::LuaInterface.ToLua.CheckObject<global::Game3DAbout.C3DDynamicObject>(L, 1);
-			string text = global::LuaInterface.ToLua.CheckString(L, 2);
+			string anim = global::LuaInterface.ToLua.CheckString(L, 2);
 			// Lua numbers arrive as double and are narrowed to float here, so very precise or huge
 			// values lose digits.
-			float value_ = (float)global::LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-			c3DDynamicObject.PlayAnimation(text, value_);
+			float fadeTime = (float)global::LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+			c3DDynamicObject.PlayAnimation(anim, fadeTime);
 			return 0;
 		} catch(global::System.Exception e) {
 			return global::LuaInterface.LuaDLL.toluaL_exception(L, e);
@@ -58,8 +58,8 @@ public class Game3DAbout_C3DDynamicObjectWrap {
 			// Argument 2 is passed straight to OnUpdate as a float after the object in argument 1.
 			global::LuaInterface.ToLua.CheckArgsCount(L, 2);
 			global::Game3DAbout.C3DDynamicObject c3DDynamicObject = (global::Game3DAbout.C3DDynamicObject)global::LuaInterface.ToLua.CheckObject<global::Game3DAbout.C3DDynamicObject>(L, 1);
-			float num = (float)global::LuaInterface.LuaDLL.luaL_checknumber(L, 2);
-			c3DDynamicObject.OnUpdate(num);
+			float deltaTime = (float)global::LuaInterface.LuaDLL.luaL_checknumber(L, 2);
+			c3DDynamicObject.OnUpdate(deltaTime);
 			return 0;
 		} catch(global::System.Exception e) {
 			return global::LuaInterface.LuaDLL.toluaL_exception(L, e);
@@ -71,8 +71,8 @@ public class Game3DAbout_C3DDynamicObjectWrap {
 		try {
 			global::LuaInterface.ToLua.CheckArgsCount(L, 1);
 			global::Game3DAbout.C3DDynamicObject c3DDynamicObject = (global::Game3DAbout.C3DDynamicObject)global::LuaInterface.ToLua.CheckObject<global::Game3DAbout.C3DDynamicObject>(L, 1);
-			int num = c3DDynamicObject.key();
-			global::LuaInterface.LuaDLL.lua_pushinteger(L, num);
+			int key = c3DDynamicObject.key();
+			global::LuaInterface.LuaDLL.lua_pushinteger(L, key);
 			// The return value is how many results were pushed for Lua: 1 here for the key, 0 in
 			// the methods that push nothing.
 			return 1;
@@ -86,8 +86,8 @@ public class Game3DAbout_C3DDynamicObjectWrap {
 		try {
 			global::LuaInterface.ToLua.CheckArgsCount(L, 2);
 			global::Game3DAbout.C3DDynamicObject c3DDynamicObject = (global::Game3DAbout.C3DDynamicObject)global::LuaInterface.ToLua.CheckObject<global::Game3DAbout.C3DDynamicObject>(L, 1);
-			string text = global::LuaInterface.ToLua.CheckString(L, 2);
-			c3DDynamicObject.StopAnimation(text);
+			string anim = global::LuaInterface.ToLua.CheckString(L, 2);
+			c3DDynamicObject.StopAnimation(anim);
 			return 0;
 		} catch(global::System.Exception e) {
 			return global::LuaInterface.LuaDLL.toluaL_exception(L, e);
