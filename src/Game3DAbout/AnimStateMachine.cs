@@ -26,7 +26,7 @@ namespace Game3DAbout
 
 			public AnimType animType;
 
-			public float suriveTime;
+			public float surviveTime;
 
 			public float fadeTime;
 
@@ -40,7 +40,7 @@ namespace Game3DAbout
 			{
 				animState = null;
 				name = null;
-				suriveTime = 0f;
+				surviveTime = 0f;
 				fadeTime = 0f;
 				isState = false;
 				isLooping = false;
@@ -62,7 +62,7 @@ namespace Game3DAbout
 
 		private int m_WeaponAnimGroup = 1;
 
-		private bool m_isRuning = true;
+		private bool m_isRunning = true;
 
 		public float walkAnimRate = 1f;
 
@@ -95,15 +95,15 @@ namespace Game3DAbout
 			prefix = anim.gameObject.name;
 			// Cuts at the first '(' and then at the first '_', e.g. "hero_01(Clone)" -> "hero_01"
 			// -> "hero".
-			int num = prefix.IndexOf('(');
-			if (num >= 0)
+			int cut = prefix.IndexOf('(');
+			if (cut >= 0)
 			{
-				prefix = prefix.Substring(0, num);
+				prefix = prefix.Substring(0, cut);
 			}
-			num = prefix.IndexOf('_');
-			if (num >= 0)
+			cut = prefix.IndexOf('_');
+			if (cut >= 0)
 			{
-				prefix = prefix.Substring(0, num);
+				prefix = prefix.Substring(0, cut);
 			}
 		}
 
@@ -150,19 +150,19 @@ namespace Game3DAbout
 			}
 		}
 
-		public bool isRuning
+		public bool isRunning
 		{
 			get
 			{
-				return m_isRuning;
+				return m_isRunning;
 			}
 			set
 			{
 				// Replays only if the flag really changed while moving, so setting the same value
 				// does not restart the animation.
-				bool isRuning = m_isRuning;
-				m_isRuning = value;
-				if (m_currentState == CharStates.e_moving && isRuning != m_isRuning)
+				bool wasRunning = m_isRunning;
+				m_isRunning = value;
+				if (m_currentState == CharStates.e_moving && wasRunning != m_isRunning)
 				{
 					ToState(m_currentState);
 				}
@@ -202,7 +202,7 @@ namespace Game3DAbout
 		{
 			// Prowl scales the base speed. With prowl_RateParam 0.5, speed 1 and BASE_SPEED_WALK
 			// 2, the rate is 1/(2*0.5) = 1.
-			float num = (m_standState != CharStandState.e_prowl) ? 1f : prowl_RateParam;
+			float prowlRate = (m_standState != CharStandState.e_prowl) ? 1f : prowl_RateParam;
 			if (speed > 0.001f)
 			{
 				if (isRun)
@@ -210,7 +210,7 @@ namespace Game3DAbout
 					// e.g. speed 6 with BASE_SPEED_RUN 4 gives rate 1.5. The change applies at
 					// once only to the body slot while moving, and is otherwise kept for the next
 					// state animation.
-					runAnimRate = speed / (BASE_SPEED_RUN * num);
+					runAnimRate = speed / (BASE_SPEED_RUN * prowlRate);
 					if (m_currentAnim[0] != null && m_currentState == CharStates.e_moving)
 					{
 						updateAnimStateSpeed(m_currentAnim[0].animState, runAnimRate);
@@ -218,7 +218,7 @@ namespace Game3DAbout
 				}
 				else
 				{
-					walkAnimRate = speed / (BASE_SPEED_WALK * num);
+					walkAnimRate = speed / (BASE_SPEED_WALK * prowlRate);
 					if (m_currentAnim[0] != null && m_currentState == CharStates.e_moving)
 					{
 						updateAnimStateSpeed(m_currentAnim[0].animState, walkAnimRate);
@@ -305,7 +305,7 @@ namespace Game3DAbout
 			animStateProxy.animState.layer = 2;
 			// Ends 0.1 s early, scaled by rate, e.g. a 1.1 s clip at rate 2 gives 0.5 s. A rate of
 			// 0 makes the time infinite.
-			animStateProxy.suriveTime = (clip.length - 0.1f) / rate;
+			animStateProxy.surviveTime = (clip.length - 0.1f) / rate;
 			animStateProxy.isLooping = (clip.wrapMode == WrapMode.Loop);
 			animStateProxy.animState.blendMode = AnimDB.GetBlendMode(anim);
 			pushAnim(animStateProxy);
@@ -348,21 +348,21 @@ namespace Game3DAbout
 				Debug.LogError(string.Format("anim {0} not find !", anim));
 				return;
 			}
-			AnimStateProxy animStateProxy2 = alloc();
-			animStateProxy2.animType = AnimType.e_body;
-			animStateProxy2.name = anim;
-			animStateProxy2.animState = m_animPlayer[anim];
-			animStateProxy2.animState.speed = animRate;
+			AnimStateProxy stateProxy = alloc();
+			stateProxy.animType = AnimType.e_body;
+			stateProxy.name = anim;
+			stateProxy.animState = m_animPlayer[anim];
+			stateProxy.animState.speed = animRate;
 			// State animations always crossfade in 0.2 s on the bottom layer.
-			animStateProxy2.fadeTime = 0.2f;
-			animStateProxy2.animState.layer = 0;
-			animStateProxy2.suriveTime = clip.length / animRate;
-			animStateProxy2.isLooping = (clip.wrapMode == WrapMode.Loop);
+			stateProxy.fadeTime = 0.2f;
+			stateProxy.animState.layer = 0;
+			stateProxy.surviveTime = clip.length / animRate;
+			stateProxy.isLooping = (clip.wrapMode == WrapMode.Loop);
 			// Marks a state animation. OnUpdate never replaces it when its time runs out, and
 			// StopAnim leaves it alone.
-			animStateProxy2.isState = true;
-			animStateProxy2.animState.blendMode = AnimDB.GetBlendMode(anim);
-			pushAnim(animStateProxy2);
+			stateProxy.isState = true;
+			stateProxy.animState.blendMode = AnimDB.GetBlendMode(anim);
+			pushAnim(stateProxy);
 		}
 
 		private void PlayStateAnim(CharStates eState)
@@ -384,7 +384,7 @@ namespace Game3DAbout
 			}
 			else if (eState == CharStates.e_moving)
 			{
-				if (m_isRuning)
+				if (m_isRunning)
 				{
 					rate = runAnimRate;
 					animName = StateAnimNames.run;
@@ -427,15 +427,15 @@ namespace Game3DAbout
 					animName = StateAnimNames.supineDie;
 				}
 			}
-			string text = BuildRealAnimName(AnimDB.GetAnimName(animName, m_WeaponAnimGroup));
-			AnimationClip clip = m_animPlayer.GetClip(text);
+			string realName = BuildRealAnimName(AnimDB.GetAnimName(animName, m_WeaponAnimGroup));
+			AnimationClip clip = m_animPlayer.GetClip(realName);
 			// Falls back to weapon group 1. A missing fallback clip is only logged, in
 			// PlayStateAnim.
 			if (clip == null)
 			{
-				text = BuildRealAnimName(AnimDB.GetAnimName(animName, 1));
+				realName = BuildRealAnimName(AnimDB.GetAnimName(animName, 1));
 			}
-			PlayStateAnim(text, rate);
+			PlayStateAnim(realName, rate);
 		}
 
 		public string BuildRealAnimName(string animName)
@@ -496,13 +496,13 @@ namespace Game3DAbout
 		/// </summary>
 		public void OnUpdate(float deltaTime)
 		{
-			for (int num = m_fadeoutAnims.Count - 1; num >= 0; num--)
+			for (int i = m_fadeoutAnims.Count - 1; i >= 0; i--)
 			{
-				AnimationState animationState = m_animPlayer[m_fadeoutAnims[num]];
+				AnimationState animationState = m_animPlayer[m_fadeoutAnims[i]];
 				if (animationState != null && animationState.weight <= 0f)
 				{
 					animationState.enabled = false;
-					m_fadeoutAnims.RemoveAt(num);
+					m_fadeoutAnims.RemoveAt(i);
 					resetAnimState(animationState);
 				}
 			}
@@ -510,8 +510,8 @@ namespace Game3DAbout
 			// Looping animations never expire.
 			if (animStateProxy != null && !animStateProxy.isLooping)
 			{
-				animStateProxy.suriveTime -= deltaTime;
-				if (animStateProxy.suriveTime <= 0f && !animStateProxy.isState)
+				animStateProxy.surviveTime -= deltaTime;
+				if (animStateProxy.surviveTime <= 0f && !animStateProxy.isState)
 				{
 					LimitLive(animStateProxy, 0.1f);
 					// Recycled only after PlayStateAnim, because pushAnim still reads this proxy
@@ -528,8 +528,8 @@ namespace Game3DAbout
 			{
 				if (m_currentAnim[i] != null && !m_currentAnim[i].isLooping)
 				{
-					m_currentAnim[i].suriveTime -= deltaTime;
-					if (m_currentAnim[i].suriveTime <= 0f)
+					m_currentAnim[i].surviveTime -= deltaTime;
+					if (m_currentAnim[i].surviveTime <= 0f)
 					{
 						LimitLive(m_currentAnim[i], 0.1f);
 						s_animPool.recycle(m_currentAnim[i]);
@@ -621,19 +621,17 @@ namespace Game3DAbout
 		public string DebugOutPut()
 		{
 			string text = "----------------------\n";
-			text += string.Format("state : {0} stand {1} runing {2} \n", m_currentState, m_standState, m_isRuning);
+			text += string.Format("state : {0} stand {1} runing {2} \n", m_currentState, m_standState, m_isRunning);
 			for (int i = 0; i < 3; i++)
 			{
 				if (m_currentAnim[i] != null)
 				{
-					object obj = text;
-					text = string.Concat(obj, "\tcurrent idx", i, " , name ", m_currentAnim[i].name, "  weight ", m_currentAnim[i].animState.weight, " enable ", m_currentAnim[i].animState.enabled, "\n");
+					text = string.Concat(text, "\tcurrent idx", i, " , name ", m_currentAnim[i].name, "  weight ", m_currentAnim[i].animState.weight, " enable ", m_currentAnim[i].animState.enabled, "\n");
 				}
 			}
 			foreach (AnimationState item in m_animPlayer)
 			{
-				object obj2 = text;
-				text = obj2 + "\t\tname " + item.name + " weight " + item.weight + " layer " + item.layer + " enable " + item.enabled + "\n";
+				text = text + "\t\tname " + item.name + " weight " + item.weight + " layer " + item.layer + " enable " + item.enabled + "\n";
 			}
 			return text;
 		}

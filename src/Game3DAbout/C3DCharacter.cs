@@ -135,7 +135,7 @@ namespace Game3DAbout
 
 		public void ToRunning( float speed )
         {
-            m_asm.isRuning = true;
+            m_asm.isRunning = true;
             m_asm.SetSpeed(speed,true);
         }
 
@@ -145,7 +145,7 @@ namespace Game3DAbout
         }
 		public void ToWalk( float speed )
         {
-            m_asm.isRuning = false;
+            m_asm.isRunning = false;
             m_asm.SetSpeed(speed,false);
         }
 
@@ -366,7 +366,7 @@ namespace Game3DAbout
 
             if (isReady)
             {
-                m_asm.SetSpeed( speed,m_asm.isRuning );
+                m_asm.SetSpeed( speed,m_asm.isRunning );
                 m_asm.ToState(CharStates.e_moving);
             }
 		}
