@@ -104,14 +104,14 @@ namespace Game3DAbout
         GameObject m_obj;
         Transform m_bindRoot;
         Vector3 m_offset = Vector3.zero;
-        Vector3 m_RotatEuler = Vector3.zero;
+        Vector3 m_rotateEuler = Vector3.zero;
         float m_scale = 1.0f;
 
-        float m_suriveTime;
+        float m_surviveTime;
         float m_length;
         float m_limitLife;
 
-        bool m_isFadeoutting;
+        bool m_isFadingOut;
         bool m_bInfinite;
         bool m_isFollow;
         bool m_bScaled;
@@ -128,10 +128,10 @@ namespace Game3DAbout
         {
             m_bindRoot = bindTo;
             m_offset = offset;
-            m_RotatEuler = euler;
+            m_rotateEuler = euler;
             m_length = length;
-            m_suriveTime = length;
-            m_bInfinite = m_suriveTime <= 0f; 
+            m_surviveTime = length;
+            m_bInfinite = m_surviveTime <= 0f; 
             m_isFollow = isFollow;
             m_scale = Mathf.Max(scale, 0.0001f);
             
@@ -168,7 +168,7 @@ namespace Game3DAbout
 
         public bool OnLateUpdate(float deltaTime)
         {
-            if (m_isFadeoutting)
+            if (m_isFadingOut)
             {
                 m_limitLife -= deltaTime;
                 if (m_limitLife <= 0)
@@ -179,8 +179,8 @@ namespace Game3DAbout
             }
             else if(m_bInfinite == false)
             {
-                m_suriveTime -= deltaTime;
-                if (m_suriveTime <= 0f)
+                m_surviveTime -= deltaTime;
+                if (m_surviveTime <= 0f)
                 {
                     Stop();
                     return false;
@@ -218,7 +218,7 @@ namespace Game3DAbout
             else
             {
                 m_obj.transform.position = m_offset;
-                m_obj.transform.rotation = Quaternion.Euler(m_RotatEuler);
+                m_obj.transform.rotation = Quaternion.Euler(m_rotateEuler);
             }            
         }
 
@@ -227,7 +227,7 @@ namespace Game3DAbout
             m_obj.transform.position = m_bindRoot.position;
             m_obj.transform.rotation = m_bindRoot.rotation;
             m_obj.transform.Translate(m_offset);
-            m_obj.transform.Rotate(m_RotatEuler);
+            m_obj.transform.Rotate(m_rotateEuler);
         }
 
         const float GFX_FADE_FPS = 20f;
@@ -237,8 +237,8 @@ namespace Game3DAbout
             {
                 fadeout(m_obj.transform);
             }
-            m_isFadeoutting = true;
-            m_limitLife = Mathf.Min(0.2f * m_length, m_suriveTime);
+            m_isFadingOut = true;
+            m_limitLife = Mathf.Min(0.2f * m_length, m_surviveTime);
 
         }
         
@@ -289,12 +289,12 @@ namespace Game3DAbout
             
             m_bindRoot = null;
             m_offset = Vector3.zero;
-            m_RotatEuler = Vector3.zero;
+            m_rotateEuler = Vector3.zero;
             m_scale = 1.0f;
 
-            m_suriveTime = 0f;
+            m_surviveTime = 0f;
 
-            m_isFadeoutting = false;
+            m_isFadingOut = false;
             m_limitLife = 0f;
 
             m_bInfinite = false;
