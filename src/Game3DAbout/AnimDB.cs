@@ -32,7 +32,7 @@ namespace Game3DAbout
 
         /* 动画重定向表 */
         public static Dictionary<int, AnimationStatic> m_AnimationSets = new Dictionary<int, AnimationStatic>();
-        private static List<string> addtiveAnimKeyWorld = new List<string>();
+        private static List<string> additiveAnimKeywords = new List<string>();
 
         /// <summary>
         /// Creates the group on first use. Registering the same state again overwrites its name.
@@ -83,7 +83,7 @@ namespace Game3DAbout
 
         public static void RegAddttiveAnimKeyWorld(string str)
         {
-            addtiveAnimKeyWorld.Add(str);
+            additiveAnimKeywords.Add(str);
         }
         /// <summary>
         /// Matches by substring, so any keyword inside the name makes it Additive. An empty keyword
@@ -91,9 +91,9 @@ namespace Game3DAbout
         /// </summary>
         public static AnimationBlendMode GetBlendMode(string name)
         {
-            for (int i = 0; i != addtiveAnimKeyWorld.Count; i++)
+            for (int i = 0; i != additiveAnimKeywords.Count; i++)
             {
-                if (name.Contains(addtiveAnimKeyWorld[i]))
+                if (name.Contains(additiveAnimKeywords[i]))
                 {
                     return AnimationBlendMode.Additive;
                 }

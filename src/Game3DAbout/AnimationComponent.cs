@@ -78,13 +78,13 @@ namespace Game3DAbout
 		/// </summary>
 		public string GetRealAnim(string postAnim)
 		{
-			string text = postAnim;
+			string anim = postAnim;
 			string value = null;
-			if (m_set != null && m_set.m_AnimGrpMap.TryGetValue(text, out value))
+			if (m_set != null && m_set.m_AnimGrpMap.TryGetValue(anim, out value))
 			{
-				text = value;
+				anim = value;
 			}
-			return CharacterAnimStringCache.BuildRealAnimName(m_prefix, text);
+			return CharacterAnimStringCache.BuildRealAnimName(m_prefix, anim);
 		}
 
 		/// <summary>

@@ -91,9 +91,9 @@ namespace Game3DAbout
 		EquipData[] _equipDataList = new EquipData[4];
 		WeaponData _weaponData = new WeaponData();
         BackpackData  _backpackData = new BackpackData();
-		public override void Init(long logieID, ObjectType ot)
+		public override void Init(long logicID, ObjectType ot)
 		{
-			base.Init(logieID, ot);
+			base.Init(logicID, ot);
 			// Only these types get a combiner; other types leave m_Combiner null, so the equipment
 			// and part methods must not be called on them.
 			if ( ot == ObjectType.e_Player || ot == ObjectType.e_EquipNPC )

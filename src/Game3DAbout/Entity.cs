@@ -67,9 +67,9 @@ namespace Game3DAbout
 
         public abstract int key();
 
-        public virtual void Init(long logieID,ObjectType ot)
+        public virtual void Init(long logicID,ObjectType ot)
         {
-            m_logicID = logieID;
+            m_logicID = logicID;
             m_objType = ot;
         }
 

@@ -18,23 +18,23 @@ namespace Game3DAbout
 
         public T InstantiateObject(string path,string ext)
         {
-            T tempO = ResourcesManager.Instance.LoadResource<T>(path, ext);
-            if (tempO == null)
+            T source = ResourcesManager.Instance.LoadResource<T>(path, ext);
+            if (source == null)
                 return null;
 
             Queue<T> queue = null;
             // The loaded source asset is the pool key, so every path that loads to the same asset
             // shares one queue.
-            if (m_cacheData.TryGetValue(tempO, out queue) && queue.Count > 0)
+            if (m_cacheData.TryGetValue(source, out queue) && queue.Count > 0)
             {
                 T obj = queue.Dequeue();
                 curCacheCount--;
-                m_oToMap.Add(obj, tempO);
+                m_oToMap.Add(obj, source);
                 return obj;
             }
 
-            T newObj = UnityEngine.Object.Instantiate(tempO) as T;
-            m_oToMap.Add(newObj, tempO);
+            T newObj = UnityEngine.Object.Instantiate(source) as T;
+            m_oToMap.Add(newObj, source);
             return newObj;
         }
 
