@@ -30,7 +30,6 @@ namespace Game3DAbout
                                        Transform root,
                                        bool isEquipMode)
         {
-        	float time = Time.realtimeSinceStartup;
 			
             List<CombineInstance> instanceList = new List<CombineInstance>();
             List<Transform> transformList = new List<Transform>();//一共完整的bone

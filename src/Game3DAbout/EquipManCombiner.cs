@@ -48,13 +48,13 @@ namespace Game3DAbout
         public EquipManCombiner(bool isCombine)
         {
             m_isCombine = isCombine;
-            int num = 4;
-            m_baseRenders = new SkinnedMeshRenderer[num];
-            m_switchRenders = new SkinnedMeshRenderer[num];
-            m_equipObject = new GameObject[num];
-            m_waittingDatas = new WaitingData[num];
+            int slotCount = 4;
+            m_baseRenders = new SkinnedMeshRenderer[slotCount];
+            m_switchRenders = new SkinnedMeshRenderer[slotCount];
+            m_equipObject = new GameObject[slotCount];
+            m_waittingDatas = new WaitingData[slotCount];
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < slotCount; ++i)
             {
                 m_waittingDatas[i] = WaitingData.defaultValue;
             }
@@ -303,11 +303,11 @@ namespace Game3DAbout
             CancelAllWaitResources();
             if (m_ownerObject == null)
                 return;
-            foreach (var i in m_baseRenders)
+            foreach (var render in m_baseRenders)
             {
-                if (i != null)
+                if (render != null)
                 {
-                    i.gameObject.SetActive(true);
+                    render.gameObject.SetActive(true);
                 }
             }
             for (int i = 0; i < m_equipObject.Length; ++i)

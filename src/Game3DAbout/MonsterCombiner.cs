@@ -24,10 +24,10 @@ namespace Game3DAbout
 
         public MonsterCombiner()
         {
-            int num = 7;
+            int partCount = 7;
 
-            m_baseRenders = new SkinnedMeshRenderer[num];
-            m_switchRenders = new SkinnedMeshRenderer[num];
+            m_baseRenders = new SkinnedMeshRenderer[partCount];
+            m_switchRenders = new SkinnedMeshRenderer[partCount];
         }
 
 
@@ -142,11 +142,11 @@ namespace Game3DAbout
         {
             if (m_ownerObject == null)
                 return;
-            foreach (var i in m_baseRenders)
+            foreach (var render in m_baseRenders)
             {
-                if (i != null)
+                if (render != null)
                 {
-                    i.gameObject.SetActive(true);
+                    render.gameObject.SetActive(true);
                 }
             }
             SkinnedMeshRenderer combineRender = m_ownerObject.GetComponent<SkinnedMeshRenderer>();
