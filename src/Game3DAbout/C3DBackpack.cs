@@ -19,9 +19,9 @@ namespace Game3DAbout
 		/// <summary>
 		/// Marked ready right after base init, with no asynchronous wait.
 		/// </summary>
-		protected override void InitCompoment()
+		protected override void InitComponent()
 		{
-			base.InitCompoment();
+			base.InitComponent();
 			this.m_isReady = true;
 		}
 	}

@@ -152,7 +152,7 @@ namespace Game3DAbout
 		public void ToState(CharStates eState)
 		{
 			// The state is always cached, so a request made before loading is replayed by
-			// InitCompoment.
+			// InitComponent.
 			m_stateCache = eState;
             if (isReady)
                 m_asm.ToState(eState);
@@ -191,9 +191,9 @@ namespace Game3DAbout
         /// Runs once the model is loaded; the equipment, weapon and backpack recorded while loading
         /// are applied here, before the character is marked ready.
         /// </summary>
-        protected override void InitCompoment()//typeid  这里有一个 m_objtype 动态变化
+        protected override void InitComponent()//typeid  这里有一个 m_objtype 动态变化
         {
-            base.InitCompoment();
+            base.InitComponent();
             Animation anim = m_gameObj.GetComponent<Animation>();
             m_animComponent.Init(_prefabPath, _prefixName, anim);
             SetAnimGroup(m_animComponent.m_set.defaultAnimGrp);
@@ -432,7 +432,7 @@ namespace Game3DAbout
 			ed.pos = Pos;
 			ed.rootPath = rootPath;
 			ed.postFixName = prefabPostFixName;
-			// The slot is recorded even before the model exists, so InitCompoment can put it on
+			// The slot is recorded even before the model exists, so InitComponent can put it on
 			// later.
 			_equipDataList[Pos] = ed;
             if (m_gameObj == null)

@@ -10,9 +10,9 @@ namespace Game3DAbout
         Animation m_animPlayer = null;
 
 
-        protected override void InitCompoment()
+        protected override void InitComponent()
         {
-            base.InitCompoment();
+            base.InitComponent();
 
             m_animPlayer = m_gameObj.GetComponent<Animation>();
             m_isReady = true;
@@ -63,7 +63,7 @@ namespace Game3DAbout
             // The prefix is taken from the new object's name, so components load with its own
             // prefix.
             _prefixName = ECUnityHelper.SplitFileName(m_gameObj.name, true);
-            InitCompoment();
+            InitComponent();
             m_isReady = true;
         }
 

@@ -43,7 +43,7 @@ namespace Game3DAbout
         {
             _prefabPath = prefabPath;
             _prefixName = ECUnityHelper.GetPrefixName(prefabPath);
-            // Stays false until InitCompoment runs, whether the model comes from the pool or from
+            // Stays false until InitComponent runs, whether the model comes from the pool or from
             // the async load.
             m_isReady = false;
 
@@ -60,7 +60,7 @@ namespace Game3DAbout
             if (uiModel != null)
             {
                 SetUIGameObject(uiModel);
-                InitCompoment();
+                InitComponent();
             }else{
                 AsyncLoadInfo loadInfo = ResourcesManager.Instance.AsyncLoadGameObject(prefabPath, loadPriority);
                 // When the async load completes it arrives in updateForItem, which finishes setup.
@@ -103,7 +103,7 @@ namespace Game3DAbout
                 uiModel = GameObjectPool.Instance.Instantiate(go);
             }
             SetUIGameObject(uiModel);
-            InitCompoment();
+            InitComponent();
         
             Position = Vector3.zero;
             Rotation = Quaternion.identity;
@@ -265,12 +265,12 @@ namespace Game3DAbout
             // The callback for the async model load started in CreateObject.
             GameObject go = GameObjectPool.Instance.Instantiate(loadInfo.asset as GameObject);
             SetUIGameObject(go);
-            InitCompoment();
+            InitComponent();
             // The loader goes back to the manager once the asset has been instantiated.
             ResourcesManager.Instance.RecycleLoader(loadInfo);
         }
 
-        protected override void InitCompoment()
+        protected override void InitComponent()
         {
             _prefabName = m_uiModel.name;
             

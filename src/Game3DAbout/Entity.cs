@@ -89,7 +89,7 @@ namespace Game3DAbout
             m_gameObj = GameObjectPool.Instance.Instantiate(prefabPath);
             if (m_gameObj != null)
             {
-                InitCompoment();
+                InitComponent();
             }
             else
             {
@@ -105,7 +105,7 @@ namespace Game3DAbout
             m_fxMgr.owner = this;
         }
 
-        protected virtual void InitCompoment()
+        protected virtual void InitComponent()
         {
             _prefabName = m_gameObj.name;
             m_mountPt.Init(m_gameObj.transform);
@@ -121,7 +121,7 @@ namespace Game3DAbout
             m_gameObj = GameObjectPool.Instance.Instantiate(loadInfo.asset as GameObject);
             m_gameObj.transform.position = Position;
             m_gameObj.transform.rotation = Rotation;
-            InitCompoment();
+            InitComponent();
             ResourcesManager.Instance.RecycleLoader(loadInfo);
         }
 
