@@ -180,11 +180,11 @@ namespace Game3DAbout
                 anim = BuildRealAnimName(anim);
 
             m_asm.PlayStateAnim(anim,1.0f);
-            AnimFXDisplayer dis = AnimFXDisplayMgr.Instance.GetAnimDisplayer(m_fxMgr);
-            dis.PlayAnimFX(animSetName,false);
+            AnimFXDisplayer displayer = AnimFXDisplayMgr.Instance.GetAnimDisplayer(m_fxMgr);
+            displayer.PlayAnimFX(animSetName,false);
             // Dictionary.Add throws if an effect with the same id is already registered.
-            m_fxMgr.m_Dic.Add(dis.id, dis);
-            return dis.id;
+            m_fxMgr.m_Dic.Add(displayer.id, displayer);
+            return displayer.id;
         }
 
         /// <summary>

@@ -120,11 +120,11 @@ namespace Game3DAbout
         }
 
         //创建主角扮演者 
-        public C3DCharacter CreateCharacter(long logicID, int t, string prefabPath, Vector3 pos, float angleY, bool isVisitable,int animationSetID)
+        public C3DCharacter CreateCharacter(long logicID, int objType, string prefabPath, Vector3 pos, float angleY, bool isVisitable,int animationSetID)
         {
             // The pool is keyed by the object type value, so a recycled object only comes back for
             // the same type.
-            ObjectType ot = (ObjectType)t;
+            ObjectType ot = (ObjectType)objType;
             C3DCharacter c3dCharacter = s_ObjectPool.alloc((int)ot) as C3DCharacter;
             if (c3dCharacter == null)
             {
@@ -156,10 +156,10 @@ namespace Game3DAbout
             return c3dCharacter;
         }
         //创建 一个动态物体 
-        public C3DDynamicObject CreateDynamicObject(long logicID,int t, string prefabPath, Vector3 pos, float angleY, bool isVisitable)
+        public C3DDynamicObject CreateDynamicObject(long logicID,int objType, string prefabPath, Vector3 pos, float angleY, bool isVisitable)
         {
             //暂时这里 不判断类型是否和key 对应
-            ObjectType ot = (ObjectType)t;
+            ObjectType ot = (ObjectType)objType;
             // A duplicate ID is logged and null is returned, so callers must handle null here.
             if (m_DynamicData.ContainsKey(logicID))
             {

@@ -297,12 +297,12 @@ namespace Game3DAbout
         public void SetUIGameObject(GameObject go)
         {
             //删除召听器 
-            AudioListener listen = go.GetComponentInChildren<AudioListener>();
+            AudioListener listener = go.GetComponentInChildren<AudioListener>();
             // DestroyImmediate runs at once so the copy does not add a second AudioListener to the
             // scene, even for one frame.
-            if(listen!=null)
+            if(listener!=null)
             {
-                GameObject.DestroyImmediate(listen);
+                GameObject.DestroyImmediate(listener);
             }
 
             GameObject head = ECUnityHelper.FindChild(go, "HeadText");
