@@ -91,9 +91,9 @@ namespace Game3DAbout
 		EquipData[] _equipDataList = new EquipData[4];
 		WeaponData _weaponData = new WeaponData();
         BackpackData  _backpackData = new BackpackData();
-		public override void Init(long logieID, ObjectType ot)
+		public override void Init(long logicID, ObjectType ot)
 		{
-			base.Init(logieID, ot);
+			base.Init(logicID, ot);
 			// Only these types get a combiner; other types leave m_Combiner null, so the equipment
 			// and part methods must not be called on them.
 			if ( ot == ObjectType.e_Player || ot == ObjectType.e_EquipNPC )
@@ -135,7 +135,7 @@ namespace Game3DAbout
 
 		public void ToRunning( float speed )
         {
-            m_asm.isRuning = true;
+            m_asm.isRunning = true;
             m_asm.SetSpeed(speed,true);
         }
 
@@ -145,14 +145,14 @@ namespace Game3DAbout
         }
 		public void ToWalk( float speed )
         {
-            m_asm.isRuning = false;
+            m_asm.isRunning = false;
             m_asm.SetSpeed(speed,false);
         }
 
 		public void ToState(CharStates eState)
 		{
 			// The state is always cached, so a request made before loading is replayed by
-			// InitCompoment.
+			// InitComponent.
 			m_stateCache = eState;
             if (isReady)
                 m_asm.ToState(eState);
@@ -180,20 +180,20 @@ namespace Game3DAbout
                 anim = BuildRealAnimName(anim);
 
             m_asm.PlayStateAnim(anim,1.0f);
-            AnimFXDisplayer dis = AnimFXDisplayMgr.Instance.GetAnimDisplayer(m_fxMgr);
-            dis.PlayAnimFX(animSetName,false);
+            AnimFXDisplayer displayer = AnimFXDisplayMgr.Instance.GetAnimDisplayer(m_fxMgr);
+            displayer.PlayAnimFX(animSetName,false);
             // Dictionary.Add throws if an effect with the same id is already registered.
-            m_fxMgr.m_Dic.Add(dis.id, dis);
-            return dis.id;
+            m_fxMgr.m_Dic.Add(displayer.id, displayer);
+            return displayer.id;
         }
 
         /// <summary>
         /// Runs once the model is loaded; the equipment, weapon and backpack recorded while loading
         /// are applied here, before the character is marked ready.
         /// </summary>
-        protected override void InitCompoment()//typeid  这里有一个 m_objtype 动态变化
+        protected override void InitComponent()//typeid  这里有一个 m_objtype 动态变化
         {
-            base.InitCompoment();
+            base.InitComponent();
             Animation anim = m_gameObj.GetComponent<Animation>();
             m_animComponent.Init(_prefabPath, _prefixName, anim);
             SetAnimGroup(m_animComponent.m_set.defaultAnimGrp);
@@ -366,7 +366,7 @@ namespace Game3DAbout
 
             if (isReady)
             {
-                m_asm.SetSpeed( speed,m_asm.isRuning );
+                m_asm.SetSpeed( speed,m_asm.isRunning );
                 m_asm.ToState(CharStates.e_moving);
             }
 		}
@@ -432,7 +432,7 @@ namespace Game3DAbout
 			ed.pos = Pos;
 			ed.rootPath = rootPath;
 			ed.postFixName = prefabPostFixName;
-			// The slot is recorded even before the model exists, so InitCompoment can put it on
+			// The slot is recorded even before the model exists, so InitComponent can put it on
 			// later.
 			_equipDataList[Pos] = ed;
             if (m_gameObj == null)
