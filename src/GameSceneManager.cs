@@ -97,8 +97,8 @@ public class GameSceneManager
                 yield return null;
             }
             player.gameObject.tag = "Player";
-            CMainCamera.instance.LookAtImmidiate(player.gameObject);
-            CMiniMapCamera.instance.LookAtImmidiate(player.gameObject);
+            CMainCamera.instance.LookAtImmediate(player.gameObject);
+            CMiniMapCamera.instance.LookAtImmediate(player.gameObject);
             AudioManager.Instance.SetListener(player.gameObject);
             yield return null;
         }

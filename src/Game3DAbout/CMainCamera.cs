@@ -121,7 +121,7 @@ namespace Game3DAbout
             return Quaternion.Euler(0, transform.rotation.eulerAngles.y, 0);
         }
         public bool bLockPos = false;
-        public void LookAtImmidiate(GameObject go)
+        public void LookAtImmediate(GameObject go)
         {
             target = go;
             // Jumps without smoothing; go must not be null.

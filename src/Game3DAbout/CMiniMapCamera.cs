@@ -87,7 +87,7 @@ namespace Game3DAbout
         /// <summary>
         /// Snaps to the new target at once; go must not be null.
         /// </summary>
-        public void LookAtImmidiate(GameObject go)
+        public void LookAtImmediate(GameObject go)
         {
             target = go;
             transform.position = go.transform.position + followOffset;
